@@ -1,0 +1,9 @@
+namespace DailyMotion.ApiBase
+{
+    public interface IResponse
+    {
+        bool IsSuccessful { get; }
+
+        string ErrorMessage { get; }
+    }
+}

@@ -1,0 +1,7 @@
+using System.Web;
+using System.Windows.Forms;
+
+
+namespace BriviRa.Quamelix.AddinFramework.Classes
+{
+}
