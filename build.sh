@@ -9,6 +9,16 @@ if [ -d stubs/win32 ]; then
   for lib in user32 kernel32; do
     gcc -shared -fPIC -O2 -o bin/lib$lib.so stubs/win32/$lib.c
   done
+  # Mono's own config maps "kernel32.dll" into the runtime itself; an assembly's .config beside it
+  # sends that assembly's kernel32 calls to bin/libkernel32.so instead (the project's own assemblies,
+  # those built with a .pdb).
+  for asm in bin/*.dll bin/*.exe; do
+    [ -f "${asm%.*}.pdb" ] || continue
+    grep -qai 'kernel32\.dll' "$asm" || continue
+    [ -f "$asm.config" ] || printf '<configuration>\n</configuration>\n' > "$asm.config"
+    grep -q 'libkernel32.so' "$asm.config" ||
+      sed -i 's#</configuration>#  <dllmap dll="i:kernel32.dll" target="libkernel32.so" />\n</configuration>#' "$asm.config"
+  done
 fi
 if [ "$1" = test ]; then
   packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')

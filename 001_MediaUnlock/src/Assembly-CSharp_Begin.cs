@@ -21,7 +21,7 @@ internal static class MediaGraphHelper
 		bool flag = (object)MediaGraphHelper.unlockObject != null;
 		if (flag)
 		{
-			bool flag2 = Marshal.ReleaseComObject(MediaGraphHelper.unlockObject) != 0;
+			bool flag2 = Marshal.IsComObject(MediaGraphHelper.unlockObject) && Marshal.ReleaseComObject(MediaGraphHelper.unlockObject) != 0;
 		}
 		MediaGraphHelper.unlockObject = null;
 	}
@@ -57,7 +57,7 @@ internal static class MediaGraphHelper
 			// The capture module is set to "exit" while the graph reference is still held, before
 			// it is released.
 			vhcomgraphClass.set_PropertyStr("media_capture_module", "exit");
-			bool flag2 = System.Runtime.InteropServices.Marshal.ReleaseComObject(vhcomgraphClass) == 0;
+			bool flag2 = System.Runtime.InteropServices.Marshal.IsComObject(vhcomgraphClass) && System.Runtime.InteropServices.Marshal.ReleaseComObject(vhcomgraphClass) == 0;
 		}
 		// The slot is cleared even when empty, so repeated calls do nothing further.
 		MediaGraphHelper.graphs[isSecondary ? 1 : 0] = null;

@@ -546,7 +546,7 @@ namespace Kick
                 if (e.Response == null) return false;
 
                 var resp = Utility.GenerateStringFromStream(e.Response.GetResponseStream());
-                if (resp != null || resp.Trim() != string.Empty)
+                if (resp != null && resp.Trim() != string.Empty)
                 {
                     Utility.WriteToDebugView($"WebException response stream: {resp}");
                     // The response is expected to be some JSON IF ANY, so try parse it as it will throw an exception if

@@ -344,8 +344,8 @@ namespace InstUtil
                 else if (args[0].Equals("import", StringComparison.OrdinalIgnoreCase) && args.Length >= 2)
                 {
                     int aImportResult = Utils.ImportBroadcastPluginsFromOldLocation(args[1], _email, _console);
-                    if ((aImportResult & (int)BroadcastPluginImportResult.DataAvailable) == (int)BroadcastPluginImportResult.DataAvailable &&
-                        (aImportResult & (int)BroadcastPluginImportResult.MissingPlugins) == 0)
+                    if ((aImportResult & (int)Utils.ImportBroadcastPluginsResult.ImportedFromOldLocation) == (int)Utils.ImportBroadcastPluginsResult.ImportedFromOldLocation &&
+                        (aImportResult & (int)Utils.ImportBroadcastPluginsResult.UserBasePathWasMissing) == 0)
                     {
                         _exitCode = ExitCodes.ShouldInstallMissingPlugins;
                     }

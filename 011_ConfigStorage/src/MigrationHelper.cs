@@ -13,6 +13,7 @@ namespace ConfigStorage
     using System.Management;
     using System.Security.Cryptography;
     using QuameLix.CommonUtils;
+    using Process = System.Diagnostics.Process;
 
     internal class MigrationHelper
     {
@@ -218,7 +219,7 @@ namespace ConfigStorage
             bool keyFound = false;
             bool keyMoved = false;
             String keyPath = null;
-            SecurityIdentifier sid = QuameLix.CommonUtils.Utils.ParseSIDOrName<SecurityIdentifier>(account);
+            SecurityIdentifier sid = ParseSidOrAccount<SecurityIdentifier>(account);
             if (!string.IsNullOrEmpty(userSid))
             {
                 keyPath = String.Format(CompressedStringPool.ReadString(480), userSid);
@@ -281,7 +282,7 @@ namespace ConfigStorage
             String targetFolderName = CompressedStringPool.ReadString(603);
             String roamingDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             String localDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            String userSid = QuameLix.CommonUtils.Utils.ParseSIDOrName<String>(account);
+            String userSid = ParseSidOrAccount<String>(account);
             // Space is checked before each copy so the user can stop between steps; an Abort or
             // Ignore leaves later folders uncopied.
             CheckDiskSpace(commonDataPath, requiredSpace, processId);

@@ -1,0 +1,13 @@
+namespace ZenbeTro {
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Coclass interface of QuameLixBandwidthTesterClass: its default interface under the coclass's name, so
+    /// callers can hold the object without naming the class.
+    /// </summary>
+    [ComImport()]
+    [Guid("DE82C24A-7B62-4781-89F6-5CC931570C7A")]
+    [CoClass(typeof(QuameLixBandwidthTesterClass))]
+    public interface QuameLixBandwidthTester : IXSplitBandwidthTester {
+    }
+}

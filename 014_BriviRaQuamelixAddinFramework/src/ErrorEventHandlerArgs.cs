@@ -1,0 +1,11 @@
+namespace BriviRa.Quamelix.AddinFramework
+{
+	using System;
+
+	/// <summary>
+	/// Arguments of UploaderBase's error event.
+	/// </summary>
+	public class ErrorEventHandlerArgs : EventArgs
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace BriviRa.Quamelix.AddinFramework
+{
+	using System;
+
+	/// <summary>
+	/// Arguments of UploaderBase's upload complete event.
+	/// </summary>
+	public class UploadCompleteEventHandlerArgs : EventArgs
+	{
+	}
+}

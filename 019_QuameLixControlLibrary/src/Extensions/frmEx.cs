@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Forms;
+
+namespace QuameLix.ControlLibrary.Extensions
+{
+    /// <summary>
+    /// Runs an action on a control's UI thread.
+    /// </summary>
+    public static class frmEx
+    {
+        /// <summary>
+        /// Runs the action now when on the control's thread (or before it has a handle), else
+        /// invokes it there and waits for it.
+        /// </summary>
+        public static void InvokeIfRequired(this Control control, Action action)
+        {
+            if (control.InvokeRequired)
+                control.Invoke(action);
+            else
+                action();
+        }
+
+        /// <summary>
+        /// Like InvokeIfRequired, but from another thread it queues the action without waiting.
+        /// </summary>
+        public static void BeginInvokeIfRequired(this Control control, Action action)
+        {
+            if (control.InvokeRequired)
+                control.BeginInvoke(action);
+            else
+                action();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the embedded browser's view (the renderer is a host program that isn't here):
+// it keeps the address that was loaded and renders nothing.
+namespace QuameLix.ControlLibrary
+{
+    public class Overlay
+    {
+        public Overlay(string url)
+        {
+            Url = url;
+        }
+
+        /// <summary>
+        /// The address (or page content) that this view loaded.
+        /// </summary>
+        public string Url { get; private set; }
+
+        /// <summary>
+        /// The factors between the page's pixels and the window's; the stand-in renders at 1:1.
+        /// </summary>
+        public static double ScaleX { get; set; } = 1.0;
+
+        public static double ScaleY { get; set; } = 1.0;
+    }
+}

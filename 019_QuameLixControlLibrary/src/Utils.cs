@@ -1,0 +1,124 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+
+namespace QuameLix.ControlLibrary
+{
+    public static class Utils
+    {
+        private static readonly object debugViewFileLock = new object();
+
+        /// <summary>
+        /// Writes the message to the debug output (DebugView) when its label (null meaning "default") is
+        /// among those that CefControl.DebugLevel lets through, and also appends it to
+        /// StaticClass.LogFileFullPath when StaticClass.WriteToDebugViewFile is set.
+        /// </summary>
+        public static void WriteToDebugView(string message, string label = null)
+        {
+            if (string.IsNullOrEmpty(label))
+                label = "default";
+            if (!IsDebugLabelOn(label))
+                return;
+
+            string line = string.Format(CultureInfo.InvariantCulture, "[{0}] {1}", label, message);
+            Trace.WriteLine(line);
+
+            string logFile = Classes.StaticClass.LogFileFullPath;
+            if (Classes.StaticClass.WriteToDebugViewFile && !string.IsNullOrEmpty(logFile))
+            {
+                try
+                {
+                    lock (debugViewFileLock)
+                    {
+                        File.AppendAllText(logFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff ", CultureInfo.InvariantCulture) + line + Environment.NewLine);
+                    }
+                }
+                catch (Exception)
+                {
+                    // the debug log is best effort
+                }
+            }
+        }
+
+        /// <summary>
+        /// Processes the waiting window messages once. Returns true when the message pump can no
+        /// longer run (the caller's wait loop should stop), else false.
+        /// </summary>
+        public static bool DoEvents()
+        {
+            try
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(1);
+                return false;
+            }
+            catch (ObjectDisposedException)
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Packs two 16-bit words into a 32-bit value, low word first.
+        /// </summary>
+        public static int MakeDWord(int lowWord, int highWord)
+        {
+            return (lowWord & 0xFFFF) | (highWord << 16);
+        }
+
+        /// <summary>
+        /// Centers the form over its owner, or over the owner's screen when it has none (on the
+        /// form's thread).
+        /// </summary>
+        public static void CenterToOwner(System.Windows.Forms.Form owner, System.Windows.Forms.Form form)
+        {
+            if (form.InvokeRequired)
+            {
+                form.BeginInvoke(new Action(() => CenterToOwner(owner, form)));
+                return;
+            }
+            var area = owner != null && owner.WindowState != System.Windows.Forms.FormWindowState.Minimized
+                ? owner.Bounds
+                : System.Windows.Forms.Screen.FromControl(form).WorkingArea;
+            form.Location = new System.Drawing.Point(area.Left + (area.Width - form.Width) / 2, area.Top + (area.Height - form.Height) / 2);
+        }
+
+        /// <summary>
+        /// The text escaped for XML content: "a&lt;b" gives "a&amp;lt;b".
+        /// </summary>
+        public static string XmlEscape(string unescaped)
+        {
+            var doc = new System.Xml.XmlDocument();
+            var node = doc.CreateElement("root");
+            node.InnerText = unescaped;
+            return node.InnerXml;
+        }
+
+        /// <summary>
+        /// Reverses XmlEscape; throws XmlException when the text isn't a well-formed XML fragment.
+        /// </summary>
+        public static string XmlUnescape(string escaped)
+        {
+            var doc = new System.Xml.XmlDocument();
+            var node = doc.CreateElement("root");
+            node.InnerXml = escaped;
+            return node.InnerText;
+        }
+
+        private static bool IsDebugLabelOn(string label)
+        {
+            string level = CefControl.DebugLevel;
+            if (string.IsNullOrEmpty(level) || level == "1")
+                return true;
+            if (level == "0")
+                return false;
+            foreach (string on in level.Split('|'))
+            {
+                if (on.Trim().Equals(label, StringComparison.OrdinalIgnoreCase))
+                    return true;
+            }
+            return false;
+        }
+    }
+}
