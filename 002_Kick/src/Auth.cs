@@ -230,10 +230,10 @@ namespace Kick {
         /// no longer holds a token. The API revoke is optional for local sign-outs.
         /// </summary>
         internal void DeauthorizeAndSave(bool revokeOnApi = true) {
-            Api.ClearAccessToken();
             if (revokeOnApi) {
                 Api.RemoveAccessToken();
             }
+            Api.ClearAccessToken();
             SaveTokenInfo();
         }
 

@@ -18,6 +18,7 @@ using System.Xml;
 using QuameLix.CommonUtils;
 using QuameLix.CommonUtils.GPU;
 using QuameLix.ControlLibrary.Extensions;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 namespace JalroFen
 {

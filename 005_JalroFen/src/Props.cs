@@ -28,6 +28,8 @@ namespace JalroFen
     using ChannelProps = BriviRa.Quamelix.AddinFramework.ChannelProps;
     using VideoEncodingConfig = QuameLix.ControlLibrary.VideoEncodingConfig;
     using WaitCursor2 = BriviRa.StreamingSdk.WaitCursor;
+    using ChannelPropsForm1 = BriviRa.StreamingSdk.ChannelPropsForm1;
+    using Utils = BriviRa.Quamelix.AddinFramework.Utils;
     using MessageBox = QuameLix.ControlLibrary.frmMessageBox;
 
     using JalroFen.Properties;

@@ -67,7 +67,7 @@ namespace InstUtil
             using (GetEmail g = new GetEmail(appDataFolder))
             {
                 g.ShowDialog();
-                return g.Email.TrimStart(new char[] { '\\' });
+                return g.Email.TrimStart(new char[] { '\\', Path.DirectorySeparatorChar });
             }
         }
     }

@@ -16,6 +16,7 @@ using QuameLix.CommonUtils;
 
 using BriviRa.Quamelix.AddinFramework;
 using BriviRa.Quamelix.AddinFramework.Classes;
+using Process = System.Diagnostics.Process;
 
 namespace InstUtil
 {

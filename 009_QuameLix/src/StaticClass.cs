@@ -10,6 +10,7 @@ using QuameLix.CommonUtils;
 using QuameLix.CommonUtils.App;
 using QuameLix.ControlLibrary;
 using QuameLix.ControlLibrary.Classes;
+using CustomConfig = QuameLix.CommonUtils.App.CustomConfig;
 
 namespace QuameLix
 {

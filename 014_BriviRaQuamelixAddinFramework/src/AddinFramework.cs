@@ -598,5 +598,5 @@ namespace BriviRa.Quamelix.AddinFramework.Classes
     /// NotInstalled is -1, so ordering on the numeric values puts it before Optional and Forced.
     /// </summary>
     public enum UpdateType { NotInstalled = -1, Optional = 0, Forced = 1 }
-    public enum PluginTypes { Source, Broadcast, Extension }
+    public enum PluginTypes { Source, Broadcast, Extension, Normal = Source }
 }

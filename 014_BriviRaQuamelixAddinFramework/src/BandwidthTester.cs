@@ -23,7 +23,17 @@ namespace BriviRa.Quamelix.AddinFramework
             BeginSampling,
             GetRtmp, Sampling, GetBestLocation,
             Streaming, EndSampling,
-            Stopped
+            Stopped,
+            // The names that the setup wizards give the same stages
+            SEARCHING = BeginGetRtmp, INITIALIZING = BeginGetBestLocation,
+            SNIFFIN_DAT_PACKETZ_WHILE_YUH_STILL_CAN = GetBestLocation,
+            SNIFFIN_DAT_PACKETZ_SUCCESS = EndGetBestLocation, SNIFFIN_DAT_PACKETZ_FAILED = BeginStreaming,
+            TESTING_BANDWITDH = Streaming, TESTING_BANDWITDH_SUCCESS = BeginSampling,
+            TESTING_BANDWITDH_RECEIVING = Sampling, TESTING_BANDWITDH_SENDING = EndSampling,
+            Initializing = BeginGetRtmp, TargetServerInfo = BeginGetBestLocation,
+            PacketLossProgress = GetBestLocation, IngestInfo = EndGetBestLocation,
+            BestLocationFound = BeginStreaming, PacketLossTestProgress = Streaming,
+            SpeedTestStart = BeginSampling, SpeedTestProgress = Sampling, TestStart = EndSampling
         };
 
         private TestBandwidthDialogOptions _dialogOptions;

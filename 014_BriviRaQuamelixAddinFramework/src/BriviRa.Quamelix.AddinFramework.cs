@@ -559,7 +559,7 @@ namespace BriviRa.Quamelix.AddinFramework
 		{
 			// Runs on a thread-pool thread through BeginGetRtmp, so the thread culture is set here
 			// before any culture-sensitive work.
-			Localize.SetCurrentThreadCulture(null);
+			QuameLix.Localization.Localize.Localizer.SetCurrentThreadCulture(null);
 			string rtmpUrl;
 			string streamName;
 			rtmpUrl=null;

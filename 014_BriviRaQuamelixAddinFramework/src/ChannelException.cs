@@ -11,5 +11,15 @@ namespace BriviRa.Quamelix.AddinFramework
 		public ChannelException(string message, Exception innerException) : base(message, innerException) { }
 
 		public ExceptionTypes ExceptionType { get; set; } = ExceptionTypes.Error;
+
+		/// <summary>
+		/// Whether the host signs the account out on this error.
+		/// </summary>
+		public bool Deauthorize { get; set; }
+
+		/// <summary>
+		/// Whether the host opens the channel's settings on this error.
+		/// </summary>
+		public bool EditChannel { get; set; }
 	}
 }

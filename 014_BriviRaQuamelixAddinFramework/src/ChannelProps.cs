@@ -2857,8 +2857,8 @@ namespace BriviRa.Quamelix.AddinFramework
 
             var format = kvp.Key;
             var isMono = Regex.IsMatch(kvp.Value, "mono", RegexOptions.IgnoreCase);
-            var stereo = isMono ? format : string.Empty;
-            var mono = isMono ? string.Empty : format;
+            var stereo = isMono ? string.Empty : format;
+            var mono = isMono ? format : string.Empty;
 
             if (!found)
             {

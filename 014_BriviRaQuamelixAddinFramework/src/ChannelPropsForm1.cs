@@ -71,8 +71,10 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         public ChannelPropsForm1(ChannelPropsArgs args)
-            : base(args)
+            : this()
         {
+            if (args != null)
+                isAdding = args.ShowWizardOnLoad;
 
             //Remove Output Entry
             //Strm-24353 Remove QuameLix-Ultra-specific-code for embedded and marketer-only-links from XBC

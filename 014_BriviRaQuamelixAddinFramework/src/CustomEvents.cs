@@ -22,6 +22,22 @@ namespace BriviRa.Quamelix.AddinFramework
     {
         Error,
         Warning,
-        Unspecified
+        Unspecified,
+        /// <summary>
+        /// The stream can't start; the same as Error.
+        /// </summary>
+        Fatal = Error,
+        /// <summary>
+        /// The channel's settings need changing before it can stream.
+        /// </summary>
+        Configuration,
+        /// <summary>
+        /// The service can't be reached now.
+        /// </summary>
+        Unavailable,
+        /// <summary>
+        /// The stream can't go out, but the local recording may go on.
+        /// </summary>
+        RecordingOnly
     }
 }

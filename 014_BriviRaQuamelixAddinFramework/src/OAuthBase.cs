@@ -135,6 +135,11 @@ namespace BriviRa.Quamelix.AddinFramework
 		}
 
 		/// <summary>
+		/// Timeout in milliseconds that a service's requests take (set by the plug-ins' auth classes).
+		/// </summary>
+		public int RequestTimeout { get; set; }
+
+		/// <summary>
 		/// Plain request returning the response body; null on failure.
 		/// </summary>
 		public string WebRequest(Method method, string url, string postData)

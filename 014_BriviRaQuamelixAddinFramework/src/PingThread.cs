@@ -17,6 +17,19 @@ namespace BriviRa.Quamelix.AddinFramework
 {
 	public class PingThread
 	{
+		/// <summary>
+		/// How long (ms) the ingests are pinged before the best one is taken.
+		/// </summary>
+		public const int AutoIngestWaitTime = 5000;
+		/// <summary>
+		/// How long (ms) one ping waits for the connection.
+		/// </summary>
+		public const ushort PingTimeoutDef = 1000;
+		/// <summary>
+		/// Time (ms) between two pings of an ingest.
+		/// </summary>
+		public const ushort PingIntervalDef = 500;
+
 		public static DisplayStore DisplayStore;
 		internal DisplayStore displayStore;
 		private BackgroundWorker bgwThread;

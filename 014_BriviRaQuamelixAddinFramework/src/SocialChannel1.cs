@@ -74,6 +74,16 @@ namespace BriviRa.Quamelix.AddinFramework
         public virtual string Description { get; set; }
 
         /// <summary>
+        /// Saves the channel from the dialog when it holds unsaved changes.
+        /// </summary>
+        /// <returns>Always returns true</returns>
+        public virtual bool UpdateChannel()
+        {
+            if (_changed) Save();
+            return true;
+        }
+
+        /// <summary>
         /// Creates the generic social configuration form. You may inherit SocialConfigForm or create your own GUI to display here.
         /// </summary>
         /// <returns>A Control</returns>

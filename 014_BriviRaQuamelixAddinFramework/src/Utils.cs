@@ -42,6 +42,14 @@ namespace BriviRa.Quamelix.AddinFramework
 			return JsonConvert.SerializeObject(obj);
 		}
 
+		/// <summary>
+		/// obj as JSON, named by its type T.
+		/// </summary>
+		public static string ToJson<T>(T obj)
+		{
+			return JsonConvert.SerializeObject(obj, typeof(T), null);
+		}
+
 		public static T FromJson<T>(this string json)
 		{
 			if (string.IsNullOrEmpty(json)) return default(T);
@@ -143,7 +151,7 @@ namespace BriviRa.Quamelix.AddinFramework
 				LogException(ex, whatHappened, howUserIsAffected, whatUserCanDo);
 				if (showErrorMsgBox)
 				{
-					MessageBox.Show(string.Format("{0}{1}{1}{2}{1}{3}", whatHappened, Environment.NewLine, howUserIsAffected, whatUserCanDo),
+					QuameLix.ControlLibrary.frmMessageBox.Show(string.Format("{0}{1}{1}{2}{1}{3}", whatHappened, Environment.NewLine, howUserIsAffected, whatUserCanDo),
 						CoreAssemblyTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				}
 				return true;
@@ -343,7 +351,12 @@ namespace BriviRa.Quamelix.AddinFramework
 
 		public static void OpenLinkInBrowser(string url)
 		{
-			Process.Start(url);
+			// Mono 6 no longer hands a URL to the desktop's opener itself (mono/mono#19836), so off
+			// Windows xdg-open is started with it.
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				Process.Start(new ProcessStartInfo("xdg-open", "\"" + url + "\"") { UseShellExecute = false });
+			else
+				Process.Start(url);
 		}
 		#endregion
 
@@ -358,6 +371,26 @@ namespace BriviRa.Quamelix.AddinFramework
 			using (var fs = File.OpenRead(filePath))
 			{
 				return BitConverter.ToString(md5.ComputeHash(fs)).Replace("-", "").ToLowerInvariant();
+			}
+		}
+
+		/// <summary>
+		/// Whether the current user may read and write the file; false only when access is denied.
+		/// </summary>
+		public static bool GetHasEnoughRights(FileInfo file)
+		{
+			try
+			{
+				using (file.Open(FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite)) { }
+				return true;
+			}
+			catch (UnauthorizedAccessException)
+			{
+				return false;
+			}
+			catch (IOException)
+			{
+				return true;
 			}
 		}
 

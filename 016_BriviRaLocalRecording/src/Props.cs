@@ -20,12 +20,13 @@ using BriviRa.Quamelix.AddinFramework;
 using BriviRa.Quamelix.AddinFramework.Classes;
 
 using QuameLix.ControlLibrary;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 namespace BriviRa.LocalRecording
 {
     public class Props : ChannelProps
     {
-        public static Guid ServiceId = new Guid("2d66bcb7-6631-4111-bc16-77e3da672e6d");
+        public override Guid ServiceId { get { return new Guid("2d66bcb7-6631-4111-bc16-77e3da672e6d"); } }
         public static string ServiceName = "LocalRecording";
         public static string MenuName = "Local Recording";
 

@@ -27,13 +27,13 @@ namespace QuameLix.ControlLibrary
         /// <summary>
         /// Places and sizes the window; a null position or limit is left as it is.
         /// </summary>
-        public void SetInitSize(int? left, int? top, int clientWidth, int clientHeight, int? minWidth, int? minHeight)
+        public void SetInitSize(int? left, int? top, int width, int height, int? maxWidth, int? maxHeight)
         {
-            SetInitSize(clientWidth, clientHeight);
+            SetInitSize(width, height);
             if (left.HasValue) Left = left.Value;
             if (top.HasValue) Top = top.Value;
-            if (minWidth.HasValue || minHeight.HasValue)
-                MinimumSize = new Size(minWidth ?? MinimumSize.Width, minHeight ?? MinimumSize.Height);
+            if (maxWidth.HasValue || maxHeight.HasValue)
+                MaximumSize = new Size(maxWidth ?? MaximumSize.Width, maxHeight ?? MaximumSize.Height);
         }
 
         /// <summary>

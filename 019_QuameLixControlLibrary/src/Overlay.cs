@@ -20,5 +20,13 @@ namespace QuameLix.ControlLibrary
         public static double ScaleX { get; set; } = 1.0;
 
         public static double ScaleY { get; set; } = 1.0;
+
+        /// <summary>
+        /// Makes the browser view fill its host control after its first load; the stand-in has no
+        /// view to fix.
+        /// </summary>
+        public static void FixWebViewHost(System.Windows.Forms.Control host)
+        {
+        }
     }
 }

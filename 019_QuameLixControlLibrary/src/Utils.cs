@@ -106,6 +106,70 @@ namespace QuameLix.ControlLibrary
             return node.InnerText;
         }
 
+        private static float? dpiScaleX;
+        private static float? dpiScaleY;
+
+        /// <summary>
+        /// Horizontal scale of the screen against 96 dpi (1.5 at 144 dpi); 1 when it can't be read.
+        /// </summary>
+        public static float DpiScaleX
+        {
+            get
+            {
+                if (dpiScaleX == null) ReadDpiScale();
+                return dpiScaleX.Value;
+            }
+        }
+
+        /// <summary>
+        /// Vertical scale of the screen against 96 dpi; 1 when it can't be read.
+        /// </summary>
+        public static float DpiScaleY
+        {
+            get
+            {
+                if (dpiScaleY == null) ReadDpiScale();
+                return dpiScaleY.Value;
+            }
+        }
+
+        private static void ReadDpiScale()
+        {
+            float x = 1f, y = 1f;
+            try
+            {
+                using (var g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+                {
+                    if (g.DpiX > 0) x = g.DpiX / 96f;
+                    if (g.DpiY > 0) y = g.DpiY / 96f;
+                }
+            }
+            catch (Exception)
+            {
+                // no screen to ask: unscaled
+            }
+            dpiScaleX = x;
+            dpiScaleY = y;
+        }
+
+        /// <summary>
+        /// Stand-in for the decoding of the product's encoded UI resource files: such files are not
+        /// decoded in this build, so reading one fails with NotSupportedException (the callers log it
+        /// and go on without the file). Plain files never reach it.
+        /// </summary>
+        public static string DecryptUIResource(string fileName, string content)
+        {
+            throw new NotSupportedException("Encoded UI resource files are not read by this build: " + fileName);
+        }
+
+        /// <summary>
+        /// Turns the control library's developer debugging (CefControl.DevDebug) on or off.
+        /// </summary>
+        public static void SetDevDebug(bool devDebug)
+        {
+            CefControl.DevDebug = devDebug;
+        }
+
         private static bool IsDebugLabelOn(string label)
         {
             string level = CefControl.DebugLevel;

@@ -239,11 +239,12 @@ namespace QuameLix.ControlLibrary
 
         protected override void OnLoad(EventArgs e)
         {
-            base.OnLoad(e);
+            // Filled before the Load handlers run, so they see the values.
             Localizer.LocalizeControls(this, Localizer.ResourceManagers);
             if (_fpsSet)
                 SelectFps();
             InitFields(false);
+            base.OnLoad(e);
         }
 
         private void Default_Click(object sender, EventArgs e)

@@ -19,6 +19,15 @@ namespace QuameLix.ControlLibrary
         [DllImport("user32.dll", EntryPoint = "SendMessage")]
         public static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
 
+        /// <summary>
+        /// Places a window at the top of the Z order (SetWindowPos's hWndInsertAfter).
+        /// </summary>
+        public static readonly IntPtr HWND_TOP = IntPtr.Zero;
+
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
+
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern IntPtr OpenProcess(ProcessAccessFlags processAccess, bool bInheritHandle, int processId);
 

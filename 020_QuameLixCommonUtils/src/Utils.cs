@@ -54,6 +54,38 @@ namespace QuameLix.CommonUtils
             }
         }
         /// <summary>
+        /// Adds "name=value" query strings to url. With escapeValues each value is URI-escaped; with
+        /// replaceExisting a name that the query already holds is replaced, else it is added again.
+        /// Returns the URL in its escaped, well-formed form.
+        /// </summary>
+        public static string AddQueryStrings(string url, bool escapeValues, bool replaceExisting, params string[] queryStrings)
+        {
+            var builder = new UriBuilder(url);
+            var pairs = new System.Collections.Generic.List<string>(builder.Query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries));
+            foreach (string queryString in queryStrings)
+            {
+                string[] nameValue = queryString.Split(new[] { '=' }, 2);
+                string name = nameValue[0];
+                string value = nameValue.Length > 1 ? nameValue[1] : string.Empty;
+                if (escapeValues)
+                    value = Uri.EscapeDataString(value);
+                if (replaceExisting)
+                    pairs.RemoveAll(pair => pair.Split('=')[0] == name);
+                pairs.Add(name + "=" + value);
+            }
+            builder.Query = string.Join("&", pairs);
+            return builder.Uri.AbsoluteUri;
+        }
+
+        /// <summary>
+        /// The object serialized as JSON (Json.NET, default settings).
+        /// </summary>
+        public static string ToJson(object obj)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(obj);
+        }
+
+        /// <summary>
         /// The text as a quoted JavaScript/JSON string literal: quotes, backslashes and control
         /// characters escaped, characters outside ASCII as \uXXXX; null gives "".
         /// </summary>

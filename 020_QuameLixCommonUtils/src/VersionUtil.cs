@@ -14,6 +14,14 @@ namespace QuameLix.CommonUtils
         public static string ClientVersion { get; set; }
 
         /// <summary>
+        /// The operating system's version (major, minor, build, revision) as the runtime reports it.
+        /// </summary>
+        public static System.Version OSVersion2
+        {
+            get { return System.Environment.OSVersion.Version; }
+        }
+
+        /// <summary>
         /// The assembly's informational version (AssemblyInformationalVersionAttribute), falling back to its
         /// file version and then its assembly version.
         /// </summary>

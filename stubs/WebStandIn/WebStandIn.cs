@@ -10,7 +10,11 @@
 //  - hands each request to the handler registered for its host and path (Router); an unknown host
 //    answers 502, a known host's unknown path 404;
 //  - the sign-in stand-in (SignIn): Authorize grants at once and redirects with a code; the product's
-//    sign-in callback page (PLUGINAUTHCBURL) relays code and state to the plug-in's localhost listener.
+//    sign-in callback page (PLUGINAUTHCBURL) relays code and state to the plug-in's localhost listener
+//    (Services/ProductSignInCallback.cs);
+//  - the product backend that the framework calls: the social token lookups (Services/ProductBackend.cs)
+//    and the service API proxy (Services/ProductServiceApiProxy.cs), which hands a proxied token request
+//    on to the service's own handler with the header X-Service-Api-Proxy: <service>.
 //
 // Adding a service (the extension point): put one file per service in Services/ (e.g. Services/Kick.cs)
 // with a class implementing IService; every such class in this assembly is created once per stand-in
@@ -25,6 +29,9 @@
 //             router.Map("api.kick.com", "/", r => Response.Json(404, ...)); // the service's own error shape
 //         }
 //     }
+//
+// A path with a variable part first (e.g. a version) takes a pattern: router.Map(host, "GET",
+// new Regex("^/v[0-9.]+/dialog/oauth$"), handler); patterns are tried before prefixes.
 //
 // Shared helpers for handlers: request.StandIn.SignIn (Authorize, Redeem of the codes it issued, with
 // PKCE), request.StandIn.Tokens (Issue, Find, Refresh, Revoke of access/refresh tokens per service),

@@ -55,3 +55,10 @@ int32_t GetWindowLongW(HWND hWnd, int nIndex)
 {
     return GetWindowLong(hWnd, nIndex);
 }
+
+/* No window manager orders or moves the windows here: succeeds for any window. */
+BOOL SetWindowPos(HWND hWnd, HWND hWndInsertAfter, int X, int Y, int cx, int cy, uint32_t uFlags)
+{
+    (void)hWndInsertAfter; (void)X; (void)Y; (void)cx; (void)cy; (void)uFlags;
+    return hWnd != 0;
+}

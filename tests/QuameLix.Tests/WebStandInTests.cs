@@ -106,6 +106,40 @@ namespace QuameLix.Tests
         }
 
         [Fact]
+        public void FrameworkSocialTokenLookupsReachTheBackendsLinkedAccounts()
+        {
+            // The product's web site links a social account to the app token's product account.
+            var link = (HttpWebRequest)WebRequest.Create("https://www.quamelix.example/api/auth/social");
+            link.Proxy = new WebProxy(standIn.ProxyUrl);
+            link.Method = "POST";
+            link.ContentType = "application/json";
+            link.Headers["Authorization"] = "token app1";
+            byte[] body = Encoding.UTF8.GetBytes("{\"type\":\"twitch\",\"social_account_id\":\"77\",\"access_token\":\"tok77\",\"scopes\":\"user:read,channel:manage\",\"details\":{\"id\":\"77\",\"name\":\"Streamer\"}}");
+            using (Stream s = link.GetRequestStream())
+                s.Write(body, 0, body.Length);
+            link.GetResponse().Close();
+
+            IWebProxy saved = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy(standIn.ProxyUrl);
+            try
+            {
+                var oauth = new BriviRa.Quamelix.AddinFramework.OAuth();
+                var found = oauth.GetTokenDetails3(",app1", "twitch");
+                Assert.Equal("tok77", found.data.access_token);
+                Assert.Equal("Streamer", found.data.detailsObj.name);
+                Assert.Equal("tok77", oauth.GetTokenDetails4("app1", "twitch", "0", "77", true, "user:read").data.access_token);
+                // A scope the token lacks, another app token or another service find nothing.
+                Assert.Null(oauth.GetTokenDetails4("app1", "twitch", "0", "77", true, "user:read,bits:read"));
+                Assert.Null(oauth.GetTokenDetails3("app2", "twitch"));
+                Assert.Null(oauth.GetTokenDetails5("app1", "kick", null, null, false, null));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = saved;
+            }
+        }
+
+        [Fact]
         public void UnknownHostOrPathOrCallbackWithoutPortAnswersAnError()
         {
             standIn.Router.Map("api.standin-test.example", "/v1/known", r => Response.Text(200, "known"));

@@ -1565,7 +1565,7 @@ namespace Twitch
                 this.pictureBox1.Image = null;
             }
             // Both the local and the inherited OAuth references are cleared.
-            this.oauth = this._oAuth = null;
+            this._oAuth = this.oauth = null;
             if (this.cefControl != null)
             {
                 this.cefControl.Dispose();

@@ -85,6 +85,7 @@ namespace BriviRa.Quamelix.AddinFramework.Classes
         private static string temp_MultiVodTrack;
 
         private static string pluginAuthCallbackUrl;
+        private static bool? useExternalBrowserForAuth2;
         private static bool? useConfigFileAsBackend;
         private static string spotifyClientId;
         private static string spotifyClientSecret;
@@ -969,6 +970,21 @@ namespace BriviRa.Quamelix.AddinFramework.Classes
                     pluginAuthCallbackUrl = CheckConfig<string>("PLUGINAUTHCBURL", "pluginauthcburl", "https://shortlink.example/bc/auth");
 
                 return pluginAuthCallbackUrl;
+            }
+        }
+
+        /// <summary>
+        /// Whether sign-in pages open in the system browser (with the sign-in callback listening on
+        /// this machine) instead of an embedded browser window.
+        /// </summary>
+        public static bool UseExternalBrowserForAuth2
+        {
+            get
+            {
+                if (!useExternalBrowserForAuth2.HasValue)
+                    useExternalBrowserForAuth2 = CheckConfig<bool>("USEEXTERNALBROWSERFORAUTH2", "useexternalbrowserforauth2", true);
+
+                return useExternalBrowserForAuth2.Value;
             }
         }
 

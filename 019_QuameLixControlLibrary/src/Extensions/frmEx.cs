@@ -21,6 +21,25 @@ namespace QuameLix.ControlLibrary.Extensions
         }
 
         /// <summary>
+        /// InvokeIfRequired that, with async, queues the action from another thread without
+        /// waiting, and with skipIfDisposed does nothing once the control is disposed.
+        /// </summary>
+        public static void InvokeIfRequired(this Control control, Action action, bool async, bool skipIfDisposed)
+        {
+            if (skipIfDisposed && (control.IsDisposed || control.Disposing))
+                return;
+            if (control.InvokeRequired)
+            {
+                if (async)
+                    control.BeginInvoke(action);
+                else
+                    control.Invoke(action);
+            }
+            else
+                action();
+        }
+
+        /// <summary>
         /// Like InvokeIfRequired, but from another thread it queues the action without waiting.
         /// </summary>
         public static void BeginInvokeIfRequired(this Control control, Action action)

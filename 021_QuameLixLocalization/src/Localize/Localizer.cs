@@ -42,6 +42,14 @@ namespace QuameLix.Localization.Localize
         }
 
         /// <summary>
+        /// The culture's name as the web pages and services take it (e.g. "en-US").
+        /// </summary>
+        public static string CultureJS
+        {
+            get { return Culture; }
+        }
+
+        /// <summary>
         /// Folder that holds the language resources; the program's folder unless set.
         /// </summary>
         public static string LocalizationPath

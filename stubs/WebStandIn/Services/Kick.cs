@@ -66,6 +66,9 @@ namespace WebStandIn.Services
             /// <summary>The account that the sign-in page signs in.</summary>
             public int SignedInUserId = 1001;
 
+            /// <summary>How long the access tokens that it issues last.</summary>
+            public int TokenLifetimeSeconds = 3600;
+
             public readonly List<KickAccount> Accounts = new List<KickAccount>
             {
                 newAccount(1001, "standin_streamer"),
@@ -112,11 +115,11 @@ namespace WebStandIn.Services
                 AuthCode code = r.StandIn.SignIn.Redeem(Service, r.Param("code"), clientId, r.Param("redirect_uri"), r.Param("code_verifier"));
                 if (code == null)
                     return oauthError(400, "invalid_grant", "The authorization code is invalid, expired, or does not match the code verifier");
-                grant = r.StandIn.Tokens.Issue(Service, clientId, code.Subject, code.Scope);
+                grant = r.StandIn.Tokens.Issue(Service, clientId, code.Subject, code.Scope, r.StandIn.State<KickState>().TokenLifetimeSeconds);
             }
             else if (grantType == "refresh_token")
             {
-                grant = r.StandIn.Tokens.Refresh(Service, r.Param("refresh_token"), clientId);
+                grant = r.StandIn.Tokens.Refresh(Service, r.Param("refresh_token"), clientId, r.StandIn.State<KickState>().TokenLifetimeSeconds);
                 if (grant == null)
                     return oauthError(400, "invalid_grant", "The refresh token is invalid or revoked");
             }

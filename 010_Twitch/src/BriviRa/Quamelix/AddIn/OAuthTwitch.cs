@@ -22,6 +22,8 @@ using BriviRa.Quamelix.AddinFramework.Classes;
 using Dictionary = System.Collections.Generic.Dictionary<string, string>;
 using XbcConfigTokenObject = BriviRa.Quamelix.AddinFramework.Classes.XbcConfigTokenObject;
 using JSON = BriviRa.Quamelix.AddinFramework.Utils;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
+using WinApi = QuameLix.ControlLibrary.WinApi;
 using System.Collections.Generic;
 using Twitch;
 using Twitch.Properties;
@@ -1704,7 +1706,7 @@ namespace BriviRa.Quamelix.AddIn
 
       if (tokenResult != null)
       {
-        ret = AfterRequestToken2(result, saveIfValid, false, showApiErrorDialog);
+        ret = AfterRequestToken2(result, saveIfValid, saveIfValid, showApiErrorDialog);
       }
       channelResult = null;
 

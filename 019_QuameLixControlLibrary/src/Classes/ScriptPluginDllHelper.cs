@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Forms;
 
-namespace QuameLix.ControlLibrary
+namespace QuameLix.ControlLibrary.Classes
 {
     public class ScriptPluginDllHelper
     {

@@ -1,0 +1,289 @@
+// Part of the broadcaster core's stand-in (see Program.cs): the host's three jobs on an output
+// plug-in, shared by the window and the command line: add an output (the plug-in's settings
+// dialog), go live (the plug-in's IAuth gives the RTMP URL and stream name), stop (the stream-stop
+// hooks).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using BriviRa.Quamelix.AddinFramework;
+
+namespace BroadcasterHost
+{
+    /// <summary>
+    /// What go-live got from the plug-in.
+    /// </summary>
+    public class GoLiveResult
+    {
+        public Channel Channel { get; set; }
+        public bool Success { get; set; }
+        public string RtmpUrl { get; set; }
+        public string StreamName { get; set; }
+        public Exception Exception { get; set; }
+        public StartStreamArgs Args { get; set; }
+    }
+
+    public class HostActions
+    {
+        private class LiveSession
+        {
+            public ChannelProps Props;
+            public IAuth Auth;
+            public StartStreamArgs Args;
+        }
+
+        private static readonly PropertyInfo OAuthProperty = typeof(ChannelProps).GetProperty("OAuth", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        private readonly Dictionary<string, LiveSession> _sessions = new Dictionary<string, LiveSession>();
+
+        public HostActions(StandInHost host, PluginCatalog catalog)
+        {
+            Host = host;
+            Catalog = catalog;
+        }
+
+        public StandInHost Host { get; private set; }
+        public PluginCatalog Catalog { get; private set; }
+
+        /// <summary>
+        /// The plug-in's settings class, made as the core makes it: with ChannelPropsArgs when it has
+        /// that constructor, else parameterless; then given the host and the channel.
+        /// </summary>
+        public ChannelProps CreateSettings(PluginInfo plugin, Channel channel, bool adding)
+        {
+            var args = new ChannelPropsArgs { AddinHost = Host, Channel = channel, ShowWizardOnLoad = adding };
+            var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            var ctor = plugin.SettingsType.GetConstructor(flags, null, new[] { typeof(ChannelPropsArgs) }, null);
+            ChannelProps props;
+            try
+            {
+                props = ctor != null
+                    ? (ChannelProps)ctor.Invoke(new object[] { args })
+                    : (ChannelProps)Activator.CreateInstance(plugin.SettingsType, true);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException ?? ex;
+            }
+            props.Host = Host;
+            props.Channel = channel;
+            return props;
+        }
+
+        /// <summary>
+        /// The channel's IAuth, from its settings class (ChannelProps.OAuth).
+        /// </summary>
+        public static IAuth GetAuth(ChannelProps props)
+        {
+            try
+            {
+                return (IAuth)OAuthProperty.GetValue(props, null);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException ?? ex;
+            }
+        }
+
+        /// <summary>
+        /// Shows the plug-in's settings dialog for a new output; on OK the channel is kept (named
+        /// after the plug-in's menu name when the dialog left it unnamed) and returned; null when
+        /// the dialog was cancelled. onShown runs once the dialog is up (scripted runs fill and
+        /// accept it there).
+        /// </summary>
+        public Channel AddOutput(PluginInfo plugin, IWin32Window owner, Action<Form> onShown = null)
+        {
+            using (var props = CreateSettings(plugin, null, true))
+            {
+                props.FixChannelSettings(false, true);
+                if (onShown != null)
+                {
+                    // Once the dialog is up and its loop runs.
+                    var timer = new Timer { Interval = 200 };
+                    timer.Tick += (s, e) =>
+                    {
+                        timer.Dispose();
+                        onShown(props);
+                    };
+                    props.Shown += (s, e) => timer.Start();
+                }
+                var result = props.ShowDialog(owner);
+                var channel = props.Channel;
+                if (result != DialogResult.OK || channel == null)
+                {
+                    Host.Record("add output", plugin.ServiceName + ": cancelled");
+                    return null;
+                }
+                if (string.IsNullOrEmpty(channel.ServiceName))
+                    channel.ServiceName = plugin.ServiceName;
+                var baseName = string.IsNullOrEmpty(channel.Name) ? plugin.MenuName : channel.Name;
+                channel.Name = baseName;
+                for (int i = 2; Host.Channels.Any(c => c.Name == channel.Name); i++)
+                    channel.Name = string.Format(CultureInfo.InvariantCulture, "{0} ({1})", baseName, i);
+                if (string.IsNullOrEmpty(channel.DisplayName) || channel.DisplayName == baseName)
+                    channel.DisplayName = channel.Name;
+                Host.Channels.Add(channel);
+                Host.SaveChannels();
+                Host.Record("output added", StandInHost.ChannelText(channel));
+                return channel;
+            }
+        }
+
+        /// <summary>
+        /// Goes live on a saved output: the settings class fixes the channel's settings as for a
+        /// stream start, its IAuth's GetRtmp gives the RTMP URL and stream name, and the broadcast
+        /// is handed to the host (recorded; there is no encoder).
+        /// </summary>
+        public GoLiveResult GoLive(Channel channel)
+        {
+            var plugin = Catalog.FindFor(channel);
+            if (plugin == null)
+                throw new InvalidOperationException("No plug-in for the service " + channel.ServiceName);
+            var props = CreateSettings(plugin, channel, false);
+            var result = new GoLiveResult { Channel = channel };
+            try
+            {
+                props.FixChannelSettings();
+                var auth = GetAuth(props);
+                var args = new StartStreamArgs(channel, false)
+                {
+                    SuppressPrestreamDialog = Host.SuppressPrestreamDialog,
+                    formToBeDisposed = props,
+                };
+                result.Args = args;
+                result.Success = auth.GetRtmp(args) && args.Exception == null;
+                result.RtmpUrl = args.RtmpUrl;
+                result.StreamName = args.StreamName;
+                result.Exception = args.Exception;
+                Host.SaveChannels();
+                if (result.Success)
+                {
+                    Host.StartBroadcast(args);
+                    _sessions[channel.Name] = new LiveSession { Props = props, Auth = auth, Args = args };
+                    props = null;
+                }
+                else
+                {
+                    Host.Record("go live failed", StandInHost.ChannelText(channel) + ": " + (args.Exception != null ? args.Exception.Message : "no RTMP URL"));
+                }
+            }
+            catch (Exception ex)
+            {
+                result.Success = false;
+                result.Exception = ex;
+                Host.Record("go live failed", StandInHost.ChannelText(channel) + ": " + ex.Message);
+            }
+            finally
+            {
+                if (props != null)
+                    props.Dispose();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Stops a live output: the plug-in's stream-stop hooks around the host's stop. An output
+        /// that went live in another run of the host gets fresh settings and arguments.
+        /// </summary>
+        public void Stop(Channel channel)
+        {
+            LiveSession session;
+            if (!_sessions.TryGetValue(channel.Name, out session))
+            {
+                var plugin = Catalog.FindFor(channel);
+                if (plugin == null)
+                    throw new InvalidOperationException("No plug-in for the service " + channel.ServiceName);
+                var props = CreateSettings(plugin, channel, false);
+                session = new LiveSession { Props = props, Auth = GetAuth(props), Args = new StartStreamArgs(channel, false) { formToBeDisposed = props } };
+            }
+            _sessions.Remove(channel.Name);
+            try
+            {
+                session.Auth.OnBeforeStreamStop(session.Args);
+                Host.StopBroadcast(channel.Name);
+                session.Auth.OnAfterStreamStop(session.Args);
+                Host.SaveChannels();
+            }
+            finally
+            {
+                session.Props.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The saved output of the service: the one named, else the first.
+        /// </summary>
+        public Channel FindChannel(PluginInfo plugin, string name)
+        {
+            return Host.Channels.FirstOrDefault(c => string.Equals(c.ServiceName, plugin.ServiceName, StringComparison.OrdinalIgnoreCase)
+                && (string.IsNullOrEmpty(name) || c.Name == name));
+        }
+
+        #region Scripted dialogs
+
+        /// <summary>
+        /// Sets controls of a form by name: a check box takes true/false, a list its item (by
+        /// text), a number box its value, any other control its text.
+        /// </summary>
+        public static void Fill(Form form, IEnumerable<KeyValuePair<string, string>> values)
+        {
+            foreach (var kv in values)
+            {
+                var control = form.Controls.Find(kv.Key, true).FirstOrDefault();
+                if (control == null)
+                    throw new ArgumentException("The dialog has no control named " + kv.Key);
+                var check = control as CheckBox;
+                var combo = control as ComboBox;
+                var number = control as NumericUpDown;
+                if (check != null)
+                    check.Checked = bool.Parse(kv.Value);
+                else if (number != null)
+                    number.Value = decimal.Parse(kv.Value, NumberStyles.Number, NumberFormatInfo.InvariantInfo);
+                else if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
+                {
+                    int index = -1;
+                    for (int i = 0; i < combo.Items.Count && index < 0; i++)
+                        if (string.Equals(combo.GetItemText(combo.Items[i]), kv.Value, StringComparison.OrdinalIgnoreCase))
+                            index = i;
+                    if (index < 0)
+                        throw new ArgumentException(string.Format("{0} has no item {1}", kv.Key, kv.Value));
+                    combo.SelectedIndex = index;
+                }
+                else
+                    control.Text = kv.Value;
+            }
+        }
+
+        /// <summary>
+        /// Presses the form's accept (OK) button.
+        /// </summary>
+        public static void Accept(Form form)
+        {
+            var button = form.AcceptButton ?? form.Controls.Find("btnOK", true).FirstOrDefault() as IButtonControl;
+            if (button == null)
+                throw new InvalidOperationException("The dialog has no OK button");
+            button.PerformClick();
+        }
+
+        /// <summary>
+        /// Closes a dialog that is still open (its OK was refused): its Cancel button, else closing
+        /// it.
+        /// </summary>
+        public static void Cancel(Form form)
+        {
+            // A dialog that took its OK is closing already.
+            if (form.IsDisposed || !form.Visible || form.DialogResult != DialogResult.None)
+                return;
+            if (form.CancelButton != null)
+                form.CancelButton.PerformClick();
+            if (!form.IsDisposed && form.Visible)
+            {
+                form.DialogResult = DialogResult.Cancel;
+                form.Close();
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,171 @@
+// Stand-in for the broadcaster core: the native host program that loads the output plug-ins and
+// implements IAddinHost is not part of this project, so this small WinForms program does the host's
+// part and no more. It loads the built plug-in assemblies of a folder (default: beside it), lists
+// each plug-in by its settings class, and runs the host's three jobs on them, from its window or
+// from the command line:
+//
+//   BroadcasterHost.exe                                   the window
+//   BroadcasterHost.exe list                              plug-ins found and saved outputs
+//   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--ok]
+//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog]
+//   BroadcasterHost.exe <service> stop [--channel <name>]
+//   options: --plugins <folder>  --data <folder> (default: BroadcasterHost.data beside it, or
+//            $BROADCASTERHOST_DATA)
+//
+// From the command line, messages (the host's and the plug-ins' message boxes) are printed and
+// answered with their default button, and the results are printed. Nothing is encoded or sent:
+// broadcasts and bandwidth tests are recorded (data folder, host.log).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace BroadcasterHost
+{
+    internal static class Program
+    {
+        private const string Usage =
+            "usage: BroadcasterHost.exe [list | <service> add-output|go-live|stop] [--set <control>=<value>]... [--ok]\n" +
+            "       [--channel <name>] [--no-prestream-dialog] [--plugins <folder>] [--data <folder>]";
+
+        [STAThread]
+        private static int Main(string[] args)
+        {
+            string pluginDir = AppDomain.CurrentDomain.BaseDirectory;
+            string dataDir = Environment.GetEnvironmentVariable("BROADCASTERHOST_DATA");
+            string channelName = null;
+            bool accept = false, suppressPrestream = false;
+            var sets = new List<KeyValuePair<string, string>>();
+            var positional = new List<string>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                string a = args[i];
+                string next = i + 1 < args.Length ? args[i + 1] : null;
+                switch (a)
+                {
+                    case "--plugins": pluginDir = next; i++; break;
+                    case "--data": dataDir = next; i++; break;
+                    case "--channel": channelName = next; i++; break;
+                    case "--ok": accept = true; break;
+                    case "--no-prestream-dialog": suppressPrestream = true; break;
+                    case "--set":
+                        int eq = next == null ? -1 : next.IndexOf('=');
+                        if (eq <= 0)
+                            return Fail(Usage, 2);
+                        sets.Add(new KeyValuePair<string, string>(next.Substring(0, eq), next.Substring(eq + 1)));
+                        i++;
+                        break;
+                    default:
+                        if (a.StartsWith("--"))
+                            return Fail(Usage, 2);
+                        positional.Add(a);
+                        break;
+                }
+            }
+            if (pluginDir == null)
+                return Fail(Usage, 2);
+            if (string.IsNullOrEmpty(dataDir))
+                dataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BroadcasterHost.data");
+
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            var host = new StandInHost(dataDir) { SuppressPrestreamDialog = suppressPrestream };
+            var catalog = PluginCatalog.Load(pluginDir);
+            var actions = new HostActions(host, catalog);
+
+            if (positional.Count == 0)
+            {
+                Application.Run(new MainForm(actions));
+                return 0;
+            }
+
+            host.Interactive = false;
+            host.Output = Console.Out;
+            // An error inside a window's message (painting and the like) is printed, not shown in
+            // the runtime's error dialog, and the run goes on.
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+            Application.ThreadException += (s, e) => host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
+            foreach (var problem in catalog.Problems)
+                Console.Error.WriteLine("not loaded: " + problem);
+
+            if (positional.Count == 1 && positional[0] == "list")
+            {
+                Console.WriteLine("plug-ins in " + Path.GetFullPath(pluginDir) + ":");
+                foreach (var p in catalog.Plugins)
+                    Console.WriteLine("  {0}\t{1}\t{2}", p.ServiceName, p.MenuName, Path.GetFileName(p.Assembly.Location));
+                Console.WriteLine("outputs:");
+                foreach (var c in host.Channels)
+                    Console.WriteLine("  {0}\t{1}{2}", c.Name, c.ServiceName, host.IsStreaming(c.Name) ? "\tlive" : "");
+                return 0;
+            }
+            if (positional.Count != 2)
+                return Fail(Usage, 2);
+
+            var plugin = catalog.Find(positional[0]);
+            if (plugin == null)
+                return Fail("no plug-in for the service " + positional[0] + " (see: BroadcasterHost.exe list)", 1);
+            host.StartAnsweringMessageBoxes();
+
+            switch (positional[1])
+            {
+                case "add-output":
+                    return AddOutput(actions, plugin, sets, accept);
+                case "go-live":
+                case "stop":
+                    var channel = actions.FindChannel(plugin, channelName);
+                    if (channel == null)
+                        return Fail("no saved output of " + plugin.ServiceName + (channelName == null ? "" : " named " + channelName) + " (add one with add-output)", 1);
+                    if (positional[1] == "stop")
+                    {
+                        actions.Stop(channel);
+                        Console.WriteLine("stopped: " + channel.Name);
+                        return 0;
+                    }
+                    var result = actions.GoLive(channel);
+                    if (!result.Success)
+                        return Fail("go-live failed: " + (result.Exception != null ? result.Exception.Message : "the plug-in gave no RTMP URL"), 1);
+                    Console.WriteLine("live: " + channel.Name);
+                    Console.WriteLine("rtmp url: " + result.RtmpUrl);
+                    Console.WriteLine("stream name: " + result.StreamName);
+                    return 0;
+                default:
+                    return Fail(Usage, 2);
+            }
+        }
+
+        private static int AddOutput(HostActions actions, PluginInfo plugin, List<KeyValuePair<string, string>> sets, bool accept)
+        {
+            string error = null;
+            var channel = actions.AddOutput(plugin, null, form =>
+            {
+                try
+                {
+                    HostActions.Fill(form, sets);
+                    if (accept)
+                        HostActions.Accept(form);
+                }
+                catch (Exception ex)
+                {
+                    error = ex.Message;
+                }
+                // An OK that the dialog refused (or a value that couldn't be set) leaves it open:
+                // a scripted run closes it.
+                if (accept || error != null)
+                    HostActions.Cancel(form);
+            });
+            if (channel == null)
+                return Fail("add-output: no output added" + (error == null ? "" : ": " + error), 1);
+            Console.WriteLine("added: " + channel.Name);
+            Console.WriteLine(channel.ToXml());
+            return 0;
+        }
+
+        private static int Fail(string message, int code)
+        {
+            Console.Error.WriteLine(message);
+            return code;
+        }
+    }
+}

@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Windows.Forms;
+using BriviRa.Quamelix.AddinFramework;
+using BroadcasterHost;
+using Newtonsoft.Json.Linq;
+using QuameLix.Tests.Twitch;
+using WebStandIn;
+using Xunit;
+using TwitchAccount = WebStandIn.Services.Twitch.TwitchAccount;
+using TwitchState = WebStandIn.Services.Twitch.TwitchState;
+
+namespace QuameLix.Tests
+{
+    /// <summary>
+    /// Twitch's jobs as the broadcaster stand-in runs them, against the web stand-in (its Twitch
+    /// handlers) reached through the proxy setting; the system browser is the web stand-in's xdg-open.
+    /// </summary>
+    public class TwitchTests : IDisposable
+    {
+        private const string Frankfurt = "Europe: Frankfurt, DE";
+        private readonly StandIn standIn = new StandIn();
+        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "twitch-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly IWebProxy oldProxy = WebRequest.DefaultWebProxy;
+        private readonly string oldPath = Environment.GetEnvironmentVariable("PATH");
+        private readonly StandInHost host;
+        private readonly HostActions actions;
+        private readonly PluginInfo plugin;
+
+        public TwitchTests()
+        {
+            standIn.Start(0);
+            WebRequest.DefaultWebProxy = new WebProxy(standIn.ProxyUrl);
+            string browser = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "WebStandIn", "browser"));
+            Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + oldPath);
+            Environment.SetEnvironmentVariable("http_proxy", standIn.ProxyUrl);
+            Environment.SetEnvironmentVariable("https_proxy", standIn.ProxyUrl);
+
+            host = new StandInHost(dataDir) { Interactive = false, Output = TextWriter.Null };
+            host.StartAnsweringMessageBoxes();
+            actions = new HostActions(host, PluginCatalog.Load(AppDomain.CurrentDomain.BaseDirectory));
+            plugin = actions.Catalog.Find("Twitch");
+            Assert.True(plugin != null, string.Join("; ", actions.Catalog.Problems) + " | " + string.Join(",", actions.Catalog.Plugins.Select(p => p.ServiceName)) + " | " + AppDomain.CurrentDomain.BaseDirectory);
+        }
+
+        public void Dispose()
+        {
+            WebRequest.DefaultWebProxy = oldProxy;
+            Environment.SetEnvironmentVariable("PATH", oldPath);
+            Environment.SetEnvironmentVariable("http_proxy", null);
+            Environment.SetEnvironmentVariable("https_proxy", null);
+            standIn.Dispose();
+            try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        }
+
+        private TwitchState Twitch => standIn.State<TwitchState>();
+
+        private TwitchAccount Account => Twitch.Account(Twitch.SignedInUserId);
+
+        /// <summary>Add output: the settings dialog, Authorize (sign-in in the browser), the ingest, OK.</summary>
+        private Channel addSignedInOutput(string ingest = null)
+        {
+            Channel channel = actions.AddOutput(plugin, null, form =>
+            {
+                ((Button)form.Controls.Find("btnAuthorize", true).Single()).PerformClick();
+                if (ingest != null)
+                    ((ComboBox)form.Controls.Find("cboIngest", true).Single()).Text = ingest;
+                HostActions.Accept(form);
+                HostActions.Cancel(form);
+            });
+            Assert.NotNull(channel);
+            return channel;
+        }
+
+        /// <summary>
+        /// Plays the pre-stream page once the popup is up: the call that the page makes through the
+        /// browser's bound object (the stand-in renderer runs no page).
+        /// </summary>
+        private static System.Windows.Forms.Timer playPrestreamPage(string param)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == "Twitch.StreamPopup" && f.Visible);
+                if (popup == null)
+                    return;
+                timer.Stop();
+                typeof(QuameLix.ControlLibrary.CefForm).GetMethod("OnExecuteExternal2", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(popup, new object[] { "js_to_c", new object[] { "start-broadcast", "", param } });
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static object call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args.Select(a => a.GetType()).ToArray(), null)
+                .Invoke(target, args);
+        }
+
+        [Fact]
+        public void SignInStoresTheTokenUnderTheAccount()
+        {
+            Channel channel = addSignedInOutput();
+
+            Assert.Equal("standin_streamer", channel.Username);
+            Assert.Equal(Account.StreamKey, channel.StreamName);
+            using (var props = actions.CreateSettings(plugin, channel, false))
+            {
+                var stored = props.GetProfileData<string>(props.ServiceId + channel.Username, "token");
+                Assert.False(string.IsNullOrEmpty(stored), "no token stored for " + channel.Username);
+                TokenGrant grant = standIn.Tokens.Find("twitch", (string)JObject.Parse(stored)["access_token"]);
+                Assert.NotNull(grant);
+                Assert.Equal(Twitch.SignedInUserId, grant.Subject);
+            }
+        }
+
+        [Fact]
+        public void GoLiveUsesTheChosenIngestAndKeyAndSetsTheChannelFromThePrestreamDialog()
+        {
+            Channel channel = addSignedInOutput(Frankfurt);
+
+            using (playPrestreamPage("title=Endgame%20study&categoryId=743&category=Chess&tags=chess,endgames&language=de&ccls=Gambling&brandedContent=1"))
+            {
+                GoLiveResult result = actions.GoLive(channel);
+                Assert.True(result.Success, result.Exception?.ToString());
+                Assert.Equal(Account.StreamKey, result.StreamName);
+            }
+            Assert.Equal("rtmp://fra.contribute.live-video.example/app/", channel.PreferredRtmpUrl);
+            Assert.Equal("Endgame study", Account.Title);
+            Assert.Equal("743", Account.GameId);
+            Assert.Equal("de", Account.Language);
+            Assert.Equal(new[] { "chess", "endgames" }, Account.Tags);
+            Assert.Equal(new[] { "Gambling" }, Account.Labels);
+            Assert.True(Account.BrandedContent);
+        }
+
+        [Fact]
+        public void AnInvalidLocaleInThePatchIsReportedAndEnglishIsUsedOnYes()
+        {
+            Channel channel = addSignedInOutput();
+
+            using (playPrestreamPage("title=Late%20show&categoryId=26936&category=Music&language=zz"))
+                Assert.True(actions.GoLive(channel).Success);
+
+            Assert.Contains(host.Records, r => r.Contains("The specified locale is invalid"));
+            Assert.Equal("en", Account.Language);
+            Assert.Equal("Late show", Account.Title);
+            Assert.Equal("26936", Account.GameId);
+        }
+
+        [Fact]
+        public void EnhancedBroadcastingWritesTheReturnedEncodersAndAudioIntoTheChannel()
+        {
+            Channel channel = addSignedInOutput();
+            channel.SetRtmpConfig("enhbroadcast", "1");
+            channel.SetRtmpConfig("enhbroadcast_maxbitrate", "0");
+
+            using (var props = actions.CreateSettings(plugin, channel, false))
+            {
+                props.Host = HostWithGpu.Wrap(host);
+                var args = new StartStreamArgs(channel, false);
+                using (playPrestreamPage("title=Multitrack&language=en"))
+                    Assert.True(HostActions.GetAuth(props).GetRtmp(args), args.Exception?.ToString());
+
+                // The stand-in's answer for the 1920x1080 canvas at 30 fps on an NVIDIA card.
+                Assert.Equal(Channel.NVENCExtEncoderKey, channel.VCodec);
+                Assert.Equal("3100k", channel.MaxBitrate);
+                Assert.Equal("30", channel.Framerate);
+                Assert.Equal("160000", channel.ABitRate);
+                Assert.Equal(new[] { 720, 480, 360, 160 }, channel.Videos.Select(v => v.VideoHeight).ToArray());
+                Assert.Equal("rtmp://nyc.contribute.live-video.example/app", args.RtmpUrl);
+                Assert.StartsWith(Account.StreamKey + "?obsConfigId=", args.StreamName);
+            }
+        }
+
+        [Fact]
+        public void AdsAreRefusedWithoutALicence()
+        {
+            Channel channel = addSignedInOutput();
+            lock (Twitch.Sync)
+            {
+                Account.IsLive = true;
+                Account.StartedAt = DateTime.UtcNow;
+            }
+
+            using (var props = actions.CreateSettings(plugin, channel, false))
+            {
+                var monitor = (BriviRa.StreamingSdk.StreamMonitor)props.CreateStreamMonitor(channel.Username);
+                Assert.False(HostActions.GetAuth(props).ShowAds(channel, 60, monitor));
+                Assert.Equal("Ad failed: not a licensed user", monitor.GetProperty<string>("PropAdsStatus"));
+            }
+            Assert.Null(Account.LastCommercial);
+        }
+
+        [Fact]
+        public void CategorySearchReturnsTheMatchesAndLookupByIdTheirNames()
+        {
+            Channel channel = addSignedInOutput();
+            using (var props = actions.CreateSettings(plugin, channel, false))
+            {
+                object auth = HostActions.GetAuth(props);
+                call(auth, "LoadToken", false);
+
+                var found = (IDictionary<string, string>)call(auth, "GetCategories", "chess");
+                Assert.Equal(new Dictionary<string, string> { { "743", "Chess" } }, found);
+                var named = (IDictionary<string, string>)call(auth, "GetGamesByIds", (object)new[] { "27471", "33214" });
+                Assert.Equal(new[] { "Minecraft", "Fortnite" }, named.Values.OrderByDescending(v => v).ToArray());
+            }
+        }
+    }
+}
