@@ -7,7 +7,7 @@ using GoogleServicesAPI.YouTube;
 using BriviRa.StreamingSdk;
 using BriviRa.Quamelix.AddinFramework;
 using BriviRa.Quamelix.AddinFramework.Classes;
-using BriviRa.Quamelix.AddinFramework.PingThread;
+using static BriviRa.Quamelix.AddinFramework.PingThread;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -621,8 +621,8 @@ namespace YouTubeLive
 			if (cropHeight > 0) {
 				cdnCropHeight -= cropHeight;
 			}
-			LiveStreamCdnResolution cdnResolution = (Enum.IsDefined(typeof(LiveStreamCdnResolution), cdnCropHeight)) ? (LiveStreamCdnResolution)cdnCropHeight : LiveStreamCdnResolution.LiveStreamCdnResolutionVariable;
-			LiveStreamCdnFrameRate cdnFramerate = (cdnResolution == LiveStreamCdnResolution.LiveStreamCdnResolutionVariable) ? LiveStreamCdnFrameRate.LiveStreamCdnFrameRateVariable : (is60fps ? LiveStreamCdnFrameRate.LiveStreamCdnFrameRate60Fps : LiveStreamCdnFrameRate.LiveStreamCdnFrameRate30Fps);
+			LiveStreamCdnResolution cdnResolution = (Enum.IsDefined(typeof(LiveStreamCdnResolution), cdnCropHeight)) ? (LiveStreamCdnResolution)cdnCropHeight : LiveStreamCdnResolution._variable;
+			LiveStreamCdnFrameRate cdnFramerate = (cdnResolution == LiveStreamCdnResolution._variable) ? LiveStreamCdnFrameRate._variable : (is60fps ? LiveStreamCdnFrameRate._60fps : LiveStreamCdnFrameRate._30fps);
 
 			StringBuilder sbGrowlMessage = new StringBuilder();
 			bool isAver = channel.VCodec.Contains("aver");
@@ -906,40 +906,40 @@ namespace YouTubeLive
 							try {
 								if (!mIsDefaultBroadcast) {
 									switch (liveStream.Cdn.Resolution) {
-										case "240":
+										case "240p":
 											mixerWidth = 426;
 											mixerHeight = cdnCropHeight = 240;
-											cdnResolution = LiveStreamCdnResolution.LiveStreamCdnResolution240p;
+											cdnResolution = LiveStreamCdnResolution._240p;
 											break;
-										case "360":
+										case "360p":
 											mixerWidth = 640;
 											mixerHeight = cdnCropHeight = 360;
-											cdnResolution = LiveStreamCdnResolution.LiveStreamCdnResolution360p;
+											cdnResolution = LiveStreamCdnResolution._360p;
 											break;
-										case "480":
+										case "480p":
 											mixerWidth = 854;
 											mixerHeight = cdnCropHeight = 480;
-											cdnResolution = LiveStreamCdnResolution.LiveStreamCdnResolution480p;
+											cdnResolution = LiveStreamCdnResolution._480p;
 											break;
-										case "720":
+										case "720p":
 											mixerWidth = 1280;
 											mixerHeight = cdnCropHeight = 720;
-											cdnResolution = LiveStreamCdnResolution.LiveStreamCdnResolution720p;
+											cdnResolution = LiveStreamCdnResolution._720p;
 											break;
 										case "1080p":
 											mixerWidth = 1920;
 											mixerHeight = cdnCropHeight = 1080;
-											cdnResolution = LiveStreamCdnResolution.LiveStreamCdnResolution1080p;
+											cdnResolution = LiveStreamCdnResolution._1080p;
 											break;
 										case "1440p":
 											mixerWidth = 2560;
 											mixerHeight = cdnCropHeight = 1440;
-											cdnResolution = LiveStreamCdnResolution.LiveStreamCdnResolution1440p;
+											cdnResolution = LiveStreamCdnResolution._1440p;
 											break;
 										case "2160p":
 											mixerWidth = 3840;
 											mixerHeight = cdnCropHeight = 2160;
-											cdnResolution = LiveStreamCdnResolution.LiveStreamCdnResolution2160p;
+											cdnResolution = LiveStreamCdnResolution._2160p;
 											break;
 									}
 									adjustedResolution = mixerWidth.ToString() + "," + mixerHeight.ToString();

@@ -123,6 +123,23 @@ namespace JalroFen
             }
         }
 
+        private void postInit()
+        {
+            // As Kick's output: the 44.1 KHz formats 0 and 1 are dropped, with their bitrates, so that
+            // 44.1 KHz audio is 17 (stereo) or 18 (mono), the formats that the AAC defaults use. This
+            // walks backwards because entries are removed while indexing by position.
+            for (int i = AudioFormatsEx.Count - 1; i >= 0; i--)
+            {
+                var item = AudioFormatsEx.ElementAt(i);
+
+                if (Regex.IsMatch(item.Key, @"^[01]\|"))
+                    AudioFormatsEx.Remove(item.Key);
+            }
+
+            AudioBitrates.Remove(0);
+            AudioBitrates.Remove(1);
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             if (DesignMode)
@@ -1325,6 +1342,7 @@ namespace JalroFen
             this.btnTestBW.TabIndex = 5;
             this.btnTestBW.Text = "Test bandwidth";
             this.btnTestBW.UseVisualStyleBackColor = false;
+            this.btnTestBW.Click += new System.EventHandler(this.btnTestBW_Click);
 
             this.cboIngestServer.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.cboIngestServer.FlatStyle = System.Windows.Forms.FlatStyle.Flat;

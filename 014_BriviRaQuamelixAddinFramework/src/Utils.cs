@@ -259,8 +259,13 @@ namespace BriviRa.Quamelix.AddinFramework
 				if (!string.IsNullOrEmpty(accept)) request.Accept = accept;
 				if (useIPv4Only)
 				{
+					// a remote address that is not IPv4 is refused here, so the connection skips it
 					request.ServicePoint.BindIPEndPointDelegate = (sp, remote, retry) =>
-						remote.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork ? new IPEndPoint(IPAddress.Any, 0) : null;
+					{
+						if (remote.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork)
+							throw new NotSupportedException("IPv4 only");
+						return new IPEndPoint(IPAddress.Any, 0);
+					};
 				}
 				if (headers != null)
 				{

@@ -546,7 +546,7 @@ namespace GoogleServicesAPI
         private IAuthorizationCodeFlow CreatePrimaryAuthorizationCodeFlow()
         {
             // The primary flow always uses these fixed authorization and token endpoints.
-            var initializer = new GoogleAuthorizationCodeFlow.Initializer(
+            var initializer = new AuthorizationCodeFlowInitializer(
                 "https://accounts.google.com/o/oauth2/auth",
                 "https://accounts.google.com/o/oauth2/token")
             {
@@ -565,7 +565,7 @@ namespace GoogleServicesAPI
             // Requires BackupTokenServerUri to be set, otherwise AbsoluteUri throws;
             // HasSecondaryAuthorizationCodeFlow checks this along with non-blank backup client
             // values.
-            var initializer = new GoogleAuthorizationCodeFlow.Initializer(
+            var initializer = new AuthorizationCodeFlowInitializer(
                 "https://accounts.google.com/o/oauth2/auth",
                 BackupTokenServerUri.AbsoluteUri)
             {
@@ -773,6 +773,18 @@ namespace GoogleServicesAPI
             } while (!string.IsNullOrWhiteSpace(requestRuntimeType.PageToken));
 
             return result;
+        }
+
+        /// <summary>
+        /// The served flow initializer takes the authorization and token endpoints only together with the revoke
+        /// endpoint, in a protected constructor; the revoke endpoint stays Google's own.
+        /// </summary>
+        private class AuthorizationCodeFlowInitializer : GoogleAuthorizationCodeFlow.Initializer
+        {
+            public AuthorizationCodeFlowInitializer(string authorizationServerUrl, string tokenServerUrl)
+                : base(authorizationServerUrl, GoogleAuthConsts.RevokeTokenUrl, tokenServerUrl)
+            {
+            }
         }
 
         /// <summary>

@@ -41,6 +41,8 @@ namespace QuameLix.Tests
 
             host = new StandInHost(dataDir) { Interactive = false, Output = TextWriter.Null };
             host.StartAnsweringMessageBoxes();
+            // As the host program does: an error in a window's message (e.g. Mono painting a list) is recorded.
+            Application.ThreadException += recordThreadException;
             actions = new HostActions(host, PluginCatalog.Load(binDir));
             plugin = actions.Catalog.Find("Kick");
             Assert.NotNull(plugin);
@@ -48,12 +50,18 @@ namespace QuameLix.Tests
 
         public void Dispose()
         {
+            Application.ThreadException -= recordThreadException;
             WebRequest.DefaultWebProxy = oldProxy;
             Environment.SetEnvironmentVariable("PATH", oldPath);
             Environment.SetEnvironmentVariable("http_proxy", null);
             Environment.SetEnvironmentVariable("https_proxy", null);
             standIn.Dispose();
             try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        }
+
+        private void recordThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
         }
 
         private KickState Kick => standIn.State<KickState>();

@@ -30,31 +30,44 @@ namespace QuameLix.Tests
         private readonly StandInHost host;
         private readonly HostActions actions;
         private readonly PluginInfo plugin;
+        // The outputs' folder (the runner's own may be the current domain's base).
+        private static readonly string binDir = Path.GetDirectoryName(typeof(TwitchTests).Assembly.Location);
+
+        private readonly StringWriter log = new StringWriter();
 
         public TwitchTests()
         {
+            standIn.Log = TextWriter.Synchronized(log);
             standIn.Start(0);
             WebRequest.DefaultWebProxy = new WebProxy(standIn.ProxyUrl);
-            string browser = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "WebStandIn", "browser"));
+            string browser = Path.GetFullPath(Path.Combine(binDir, "..", "stubs", "WebStandIn", "browser"));
             Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + oldPath);
             Environment.SetEnvironmentVariable("http_proxy", standIn.ProxyUrl);
             Environment.SetEnvironmentVariable("https_proxy", standIn.ProxyUrl);
 
             host = new StandInHost(dataDir) { Interactive = false, Output = TextWriter.Null };
             host.StartAnsweringMessageBoxes();
-            actions = new HostActions(host, PluginCatalog.Load(AppDomain.CurrentDomain.BaseDirectory));
+            // As the host program does: an error in a window's message (e.g. Mono painting a list) is recorded.
+            Application.ThreadException += recordThreadException;
+            actions = new HostActions(host, PluginCatalog.Load(binDir));
             plugin = actions.Catalog.Find("Twitch");
-            Assert.True(plugin != null, string.Join("; ", actions.Catalog.Problems) + " | " + string.Join(",", actions.Catalog.Plugins.Select(p => p.ServiceName)) + " | " + AppDomain.CurrentDomain.BaseDirectory);
+            Assert.True(plugin != null, string.Join("; ", actions.Catalog.Problems));
         }
 
         public void Dispose()
         {
+            Application.ThreadException -= recordThreadException;
             WebRequest.DefaultWebProxy = oldProxy;
             Environment.SetEnvironmentVariable("PATH", oldPath);
             Environment.SetEnvironmentVariable("http_proxy", null);
             Environment.SetEnvironmentVariable("https_proxy", null);
             standIn.Dispose();
             try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        }
+
+        private void recordThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+        {
+            host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
         }
 
         private TwitchState Twitch => standIn.State<TwitchState>();
@@ -72,7 +85,7 @@ namespace QuameLix.Tests
                 HostActions.Accept(form);
                 HostActions.Cancel(form);
             });
-            Assert.NotNull(channel);
+            Assert.True(channel != null, string.Join(Environment.NewLine, host.Records) + Environment.NewLine + log);
             return channel;
         }
 

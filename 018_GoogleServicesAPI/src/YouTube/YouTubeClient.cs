@@ -38,6 +38,8 @@ namespace GoogleServicesAPI.YouTube
 
             private readonly ResumableUpload<VideoData, VideoData> _uploadRequest;
 
+            private Uri _uploadUri;
+
             private CancellationTokenSource _externalCancellationTokenSource;
             private CancellationTokenSource _internalCancellationTokenSource;
 
@@ -46,6 +48,7 @@ namespace GoogleServicesAPI.YouTube
                 this.FilePath = filePath;
 
                 _uploadRequest = uploadRequest;
+                _uploadRequest.UploadSessionData += sessionData => _uploadUri = sessionData.UploadUri;
 
                 this.ContentLength = this.GetContentLength();
             }
@@ -203,18 +206,14 @@ namespace GoogleServicesAPI.YouTube
 
             private string GetVideoIdFromInitializeUploadResponse()
             {
-                HttpResponseMessage response = _uploadRequest.InitializeUploadResponse;
-                if (response == null)
+                // The served ResumableUpload keeps no initiation response; it hands on the session URI it gave.
+                Uri uploadUri = _uploadUri;
+                if (uploadUri == null)
                 {
                     return null;
                 }
 
-                if (!response.Headers.TryGetValues("X-Goog-Correlation-Id", out IEnumerable<string> headerValues))
-                {
-                    return null;
-                }
-
-                return headerValues.FirstOrDefault();
+                return System.Web.HttpUtility.ParseQueryString(uploadUri.Query)["upload_id"];
             }
 
             #endregion
@@ -352,7 +351,7 @@ namespace GoogleServicesAPI.YouTube
                 request.Mine = true;
                 request.MaxResults = MaxResultsMaxValue;
 
-                return this.GetAllItemsEnumerableFromPagedListRequest(request);
+                return this.GetAllItemsEnumerableFromPagedListRequest<ChannelData>(request);
             });
         }
 
@@ -1302,7 +1301,7 @@ namespace GoogleServicesAPI.YouTube
                     request.Id = id;
                 }
 
-                return this.GetAllItemsEnumerableFromPagedListRequest(request);
+                return this.GetAllItemsEnumerableFromPagedListRequest<PlaylistItem>(request);
             });
         }
 
@@ -1683,7 +1682,7 @@ namespace GoogleServicesAPI.YouTube
                     request.Id = string.Join(",", broadcastIds);
                 }
 
-                return this.GetAllItemsEnumerableFromPagedListRequest(request);
+                return this.GetAllItemsEnumerableFromPagedListRequest<LiveBroadcast>(request);
             });
         }
 
@@ -2321,7 +2320,7 @@ namespace GoogleServicesAPI.YouTube
                     request.Id = string.Join(",", streamIds);
                 }
 
-                return this.GetAllItemsEnumerableFromPagedListRequest(request);
+                return this.GetAllItemsEnumerableFromPagedListRequest<LiveStream>(request);
             });
         }
 

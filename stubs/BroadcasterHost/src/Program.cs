@@ -6,9 +6,10 @@
 //
 //   BroadcasterHost.exe                                   the window
 //   BroadcasterHost.exe list                              plug-ins found and saved outputs
-//   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--ok]
-//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog]
+//   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--click <button>]... [--ok]
+//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]...
 //   BroadcasterHost.exe <service> stop [--channel <name>]
+//   BroadcasterHost.exe <service> viewers [--channel <name>]   the live output's viewer count (its stream monitor)
 //   options: --plugins <folder>  --data <folder> (default: BroadcasterHost.data beside it, or
 //            $BROADCASTERHOST_DATA)
 //
@@ -26,8 +27,8 @@ namespace BroadcasterHost
     internal static class Program
     {
         private const string Usage =
-            "usage: BroadcasterHost.exe [list | <service> add-output|go-live|stop] [--set <control>=<value>]... [--ok]\n" +
-            "       [--channel <name>] [--no-prestream-dialog] [--plugins <folder>] [--data <folder>]";
+            "usage: BroadcasterHost.exe [list | <service> add-output|go-live|stop|viewers] [--set <control>=<value>]... [--click <button>]... [--ok]\n" +
+            "       [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--plugins <folder>] [--data <folder>]";
 
         [STAThread]
         private static int Main(string[] args)
@@ -37,6 +38,10 @@ namespace BroadcasterHost
             string channelName = null;
             bool accept = false, suppressPrestream = false;
             var sets = new List<KeyValuePair<string, string>>();
+            // --click: buttons of the settings dialog pressed after --set (e.g. a sign-in button);
+            // --page: the calls of a plug-in's web dialog's page (see WebDialogPage).
+            var clicks = new List<string>();
+            var pages = new List<string>();
             var positional = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
@@ -49,6 +54,8 @@ namespace BroadcasterHost
                     case "--channel": channelName = next; i++; break;
                     case "--ok": accept = true; break;
                     case "--no-prestream-dialog": suppressPrestream = true; break;
+                    case "--click": clicks.Add(next); i++; break;
+                    case "--page": pages.Add(next); i++; break;
                     case "--set":
                         int eq = next == null ? -1 : next.IndexOf('=');
                         if (eq <= 0)
@@ -72,6 +79,10 @@ namespace BroadcasterHost
             Application.SetCompatibleTextRenderingDefault(false);
 
             var host = new StandInHost(dataDir) { SuppressPrestreamDialog = suppressPrestream };
+            // An error inside a window's message (painting and the like) is recorded (and printed
+            // from the command line) rather than shown in the runtime's error dialog; the run goes on.
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+            Application.ThreadException += (s, e) => host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
             var catalog = PluginCatalog.Load(pluginDir);
             var actions = new HostActions(host, catalog);
 
@@ -83,10 +94,6 @@ namespace BroadcasterHost
 
             host.Interactive = false;
             host.Output = Console.Out;
-            // An error inside a window's message (painting and the like) is printed, not shown in
-            // the runtime's error dialog, and the run goes on.
-            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
-            Application.ThreadException += (s, e) => host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
             foreach (var problem in catalog.Problems)
                 Console.Error.WriteLine("not loaded: " + problem);
 
@@ -111,18 +118,27 @@ namespace BroadcasterHost
             switch (positional[1])
             {
                 case "add-output":
-                    return AddOutput(actions, plugin, sets, accept);
+                    return AddOutput(actions, plugin, sets, clicks, accept);
                 case "go-live":
                 case "stop":
+                case "viewers":
                     var channel = actions.FindChannel(plugin, channelName);
                     if (channel == null)
                         return Fail("no saved output of " + plugin.ServiceName + (channelName == null ? "" : " named " + channelName) + " (add one with add-output)", 1);
+                    if (positional[1] == "viewers")
+                    {
+                        int? viewers = ViewerCount.Read(actions, channel, TimeSpan.FromSeconds(30));
+                        Console.WriteLine("viewers: " + (viewers.HasValue ? viewers.Value.ToString() : "not counted"));
+                        return 0;
+                    }
                     if (positional[1] == "stop")
                     {
                         actions.Stop(channel);
                         Console.WriteLine("stopped: " + channel.Name);
                         return 0;
                     }
+                    if (pages.Count > 0)
+                        WebDialogPage.Play(host, pages);
                     var result = actions.GoLive(channel);
                     if (!result.Success)
                         return Fail("go-live failed: " + (result.Exception != null ? result.Exception.Message : "the plug-in gave no RTMP URL"), 1);
@@ -135,7 +151,7 @@ namespace BroadcasterHost
             }
         }
 
-        private static int AddOutput(HostActions actions, PluginInfo plugin, List<KeyValuePair<string, string>> sets, bool accept)
+        private static int AddOutput(HostActions actions, PluginInfo plugin, List<KeyValuePair<string, string>> sets, List<string> clicks, bool accept)
         {
             string error = null;
             var channel = actions.AddOutput(plugin, null, form =>
@@ -143,6 +159,13 @@ namespace BroadcasterHost
                 try
                 {
                     HostActions.Fill(form, sets);
+                    foreach (var name in clicks)
+                    {
+                        var button = form.Controls.Find(name, true).FirstOrDefault() as IButtonControl;
+                        if (button == null)
+                            throw new ArgumentException("The dialog has no button named " + name);
+                        button.PerformClick();
+                    }
                     if (accept)
                         HostActions.Accept(form);
                 }
