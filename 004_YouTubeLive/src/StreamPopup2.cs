@@ -22,6 +22,7 @@ using static Google.Apis.YouTube.v3.LiveBroadcastsResource.ListRequest;
 using frmMessageBox = QuameLix.ControlLibrary.frmMessageBox;
 using StaticClass = BriviRa.Quamelix.AddinFramework.Classes.StaticClass;
 using Localizer = QuameLix.Localization.Localize.Localizer;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 namespace YouTubeLive
 {

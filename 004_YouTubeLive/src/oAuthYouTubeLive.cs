@@ -27,6 +27,7 @@ using QuameLix.ControlLibrary;
 using YouTubeLive.ApiBase;
 using static GoogleServicesAPI.YouTube.YouTubeClient;
 using Utils = BriviRa.Quamelix.AddinFramework.Utils;
+using Channel = BriviRa.Quamelix.AddinFramework.Channel;
 
 namespace YouTubeLive
 {
@@ -1454,7 +1455,7 @@ namespace YouTubeLive
 				return null;
 			}
 			string result = null;
-			var errors = ((null != gx.RequestError) ? gx.RequestError.Errors : null);
+			var errors = ((null != gx.Error) ? gx.Error.Errors : null);
 			if (null != errors && errors.Count > 0 ) {
 				var error = errors[0];
 				if (null != error) {

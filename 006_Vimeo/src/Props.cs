@@ -33,7 +33,7 @@ namespace Vimeo
             if (this.DesignMode)
                 return;
 
-            _oAuth = auth = new Auth(this);
+            StreamAuth = auth = new Auth(this);
         }
 
         protected override void OnLoad(EventArgs e)
@@ -100,7 +100,7 @@ namespace Vimeo
                     fetchChannels = true;
                     break;
                 case "authorize":
-                    fetchChannels = auth.Authorize();
+                    fetchChannels = !auth.Authorize();
                     this.Channel.Username = auth.Username;
                     break;
             }

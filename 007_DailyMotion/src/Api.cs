@@ -447,7 +447,7 @@ namespace DailyMotion
                     responseString = Utility.GenerateStringFromStream(stream);
                 }
 
-                if (responseString != null || responseString.Trim() != "")
+                if (responseString != null && responseString.Trim() != "")
                 {
                     Utility.WriteToDebugView("WebException response stream: " + responseString);
 

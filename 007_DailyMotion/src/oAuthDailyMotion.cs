@@ -12,6 +12,7 @@ namespace DailyMotion
     using System.Windows.Forms;
     using QuameLix;
     using QuameLix.ControlLibrary;
+    using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
     internal class oAuthDailyMotion : StreamAuth
     {
@@ -427,7 +428,7 @@ namespace DailyMotion
 
                 if (drSetGame == System.Windows.Forms.DialogResult.OK)
                 {
-                    UpdateVideo(VideoId, new Game() { gameId = gameId });
+                    UpdateVideo(VideoId, new Game() { id = gameId });
                 }
             }
         }
@@ -485,7 +486,7 @@ namespace DailyMotion
         {
             bool bAuthenticated;
 
-            using (var extAuth = new BriviRa.Quamelix.AddinFramework.ExternalAuth())
+            using (var extAuth = new ExternalAuth())
             {
                 extAuth.DoAuthProc(this, caller, caller.Host, Api.WebServerAuthUrl, out bAuthenticated);
             }

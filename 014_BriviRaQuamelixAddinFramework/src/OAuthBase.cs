@@ -69,6 +69,15 @@ namespace BriviRa.Quamelix.AddinFramework
 		}
 
 		/// <summary>
+		/// The service API proxy's address for one service (e.g. the token server that a service's
+		/// own OAuth client falls back to).
+		/// </summary>
+		public static string GetServiceAPIAuthUri2(string service)
+		{
+			return string.Format("{0}/?service={1}", GetServiceAPIAuthUri(), HttpUtility.UrlEncode(service));
+		}
+
+		/// <summary>
 		/// The proxy request's parameters as JSON: the target url, its method, headers and form
 		/// fields. The proxy adds the service's secrets and forwards the request.
 		/// </summary>

@@ -111,9 +111,9 @@ namespace BriviRa.Quamelix.AddinFramework
 			WriteToDebugView(message, null);
 		}
 
-		public static void WriteToDebugView(string message, string label)
+		public static void WriteToDebugView(string message, string category)
 		{
-			QuameLix.ControlLibrary.Utils.WriteToDebugView(message, label);
+			QuameLix.ControlLibrary.Utils.WriteToDebugView(message, category);
 		}
 
 		/// <summary>
@@ -134,6 +134,14 @@ namespace BriviRa.Quamelix.AddinFramework
 			catch
 			{
 			}
+		}
+
+		/// <summary>
+		/// LogException that, when showErrorMsgBox is set, also shows the report (as ShowException).
+		/// </summary>
+		public static void LogException(Exception ex, string whatHappened, string howUserIsAffected, string whatUserCanDo, bool showErrorMsgBox)
+		{
+			ShowException(ex, whatHappened, howUserIsAffected, whatUserCanDo, showErrorMsgBox);
 		}
 
 		/// <summary>

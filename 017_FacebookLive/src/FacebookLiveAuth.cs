@@ -10,6 +10,7 @@ using System.Threading;
 using System.Net;
 using System.Text;
 using System.Web;
+using static System.Web.HttpUtility;
 using BriviRa.StreamingSdk;
 using QuameLix.ControlLibrary;
 using System.IO.Compression;
@@ -19,7 +20,7 @@ using FacebookLive.ApiBase;
 
 namespace FacebookLive
 {
-    class FacebookLiveAuth : StreamAuth
+    partial class FacebookLiveAuth : StreamAuth
     {
         public const string QUAMELIX_BROADCASTER_CONTENT_TAG = "6014257998345";
         public const string VIDEO_GAMES_CONTENT_TAG = "6003940339466";

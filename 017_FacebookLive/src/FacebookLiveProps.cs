@@ -15,6 +15,7 @@ using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using QuameLix.CommonUtils.Json;
 using Channel = BriviRa.Quamelix.AddinFramework.Channel;
+using ChannelPropsForm1 = BriviRa.StreamingSdk.ChannelPropsForm1;
 using Utils = QuameLix.ControlLibrary.Utils;
 using System.Globalization;
 using QuameLix.ControlLibrary;
@@ -584,7 +585,7 @@ namespace FacebookLive
                     LiveVideo liveVideo = null;
                     try
                     {
-                        liveVideo = Api.CreateLiveVideo(accessToken, rawPostAs);
+                        liveVideo = Api.CreateLiveVideo(accessToken, rawPostAs, false, null, null, null, null, null, null, null, null, null);
 
                         var splitter = "/rtmp/";
                         // The stream URL is split at "/rtmp/": the server part, keeping the
@@ -1284,7 +1285,7 @@ namespace FacebookLive
         protected override void OnVideoEncodingConfigAfterShowDialog(QuameLix.ControlLibrary.VideoEncodingConfig vec)
         {
             base.OnVideoEncodingConfigAfterShowDialog(vec);
-            GetResolutionValues(vec.cboResolution.SelectedIndex, ref _videoWidth, ref _videoHeight);
+            GetResolutionValues(vec.cboResolution.SelectedIndex, out _videoWidth, out _videoHeight);
             _framerate = vec.GetFps();
             SetBalloonTip();
         }

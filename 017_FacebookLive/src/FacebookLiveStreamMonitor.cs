@@ -13,6 +13,7 @@ using BriviRa.Quamelix.AddinFramework.Classes;
 using QuameLix.CommonUtils.CLRWrapper;
 using QuameLix.CommonUtils.CLRWrapper.ExtDispInterfaceWrapper;
 using QuameLix.ControlLibrary;
+using ChannelPropsForm1 = BriviRa.StreamingSdk.ChannelPropsForm1;
 
 namespace FacebookLive
 {

@@ -16,6 +16,7 @@ using System.Windows.Forms;
 using QuameLix.ControlLibrary;
 using QuameLix.ControlLibrary.Extensions;
 using QuameLix.Localization;
+using Utils = QuameLix.ControlLibrary.Utils;
 
 namespace FacebookLive
 {
@@ -154,7 +155,7 @@ namespace FacebookLive
                 "value={0}", FacebookLiveProps.ShowVideoGameTag ? "1" : "0"));
 
             var appName = "prestream_dialog_chrome";
-            var lang = Localize.Localizer.CultureJS;
+            var lang = QuameLix.Localization.Localize.Localizer.CultureJS;
 
             var text = (string)_parent.Host.CallFunction2("getlanguage", appName, lang);
             ProcessJSCallback("set-language-file", string.Format(
@@ -337,7 +338,7 @@ namespace FacebookLive
                             else if (isLive && !selectedLive.is_manual_mode && !selectedLive.IsLiveButWaiting)
                             {
                                 message = string.Format(((ChannelProps)_parent).GetLocalizedText("msgStartScheduledLiveAnyway"),
-                                    plannedTime.ToLocalizedString(Localize.Localizer, false));
+                                    plannedTime.ToLocalizedString(false));
                             }
                             else
                             {

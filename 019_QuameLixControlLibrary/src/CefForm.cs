@@ -62,6 +62,13 @@ namespace QuameLix.ControlLibrary
         {
         }
 
+        /// <summary>
+        /// Resizes the browser view, with the window too when asked; the stand-in has no view.
+        /// </summary>
+        public void CefResize(int width, int height, bool resizeWindow, bool center)
+        {
+        }
+
         protected virtual void OnLoadEnd(Overlay o, string url)
         {
         }

@@ -8,7 +8,8 @@ namespace QuameLix.ControlLibrary
     /// <summary>
     /// A LinkLabel whose text and links come from RawText, a string holding HTML anchors:
     /// "Name - &lt;a name='switchAccount'&gt;Switch&lt;/a&gt;" shows "Name - Switch" with one link whose
-    /// LinkData is "switchAccount" (the href when there is one, else the name).
+    /// LinkData is "switchAccount" (the href when there is one, else the name) and whose Name is the
+    /// anchor's name.
     /// </summary>
     public class LinkLabelEx : LinkLabel
     {
@@ -47,7 +48,7 @@ namespace QuameLix.ControlLibrary
                     if (a.Groups["name"].Value.ToLowerInvariant() == "href") href = a.Groups["val"].Value;
                     else name = a.Groups["val"].Value;
                 }
-                links.Add(new Link(text.Length, linkText.Length, href ?? name));
+                links.Add(new Link(text.Length, linkText.Length, href ?? name) { Name = name });
                 text.Append(linkText);
                 pos = m.Index + m.Length;
             }

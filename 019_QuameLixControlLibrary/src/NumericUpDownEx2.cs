@@ -71,6 +71,14 @@ namespace QuameLix.ControlLibrary
                 Value = Clamp(_minimum2);
         }
 
+        /// <summary>
+        /// Sets the value from code, brought within Minimum and Maximum so it never throws.
+        /// </summary>
+        public void SetValueSafe(decimal value)
+        {
+            Value = Clamp(value);
+        }
+
         private decimal Clamp(decimal value)
         {
             return value < Minimum ? Minimum : value > Maximum ? Maximum : value;

@@ -21,6 +21,21 @@ namespace QuameLix.ControlLibrary
 
         public static double ScaleY { get; set; } = 1.0;
 
+        private static System.Threading.SynchronizationContext context;
+
+        /// <summary>
+        /// The UI thread's context, to post work to it from elsewhere: the context of the thread
+        /// that first asks (a window's thread), unless one was set.
+        /// </summary>
+        public static System.Threading.SynchronizationContext Context
+        {
+            get
+            {
+                return context ?? (context = System.Threading.SynchronizationContext.Current ?? new System.Windows.Forms.WindowsFormsSynchronizationContext());
+            }
+            set { context = value; }
+        }
+
         /// <summary>
         /// Makes the browser view fill its host control after its first load; the stand-in has no
         /// view to fix.

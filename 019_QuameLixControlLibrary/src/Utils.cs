@@ -60,11 +60,146 @@ namespace QuameLix.ControlLibrary
         }
 
         /// <summary>
+        /// The name=value pairs of a query string (a leading '?' is skipped), unescaped; a later
+        /// repeat of a name wins.
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<string, string> SplitQueryString(string query)
+        {
+            var result = new System.Collections.Generic.Dictionary<string, string>();
+            var pairs = System.Web.HttpUtility.ParseQueryString(query ?? "");
+            foreach (string name in pairs.AllKeys)
+            {
+                if (name != null)
+                    result[name] = pairs[name];
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The name=value pairs of a query string; unescaped as SplitQueryString(string) does when
+        /// unescape is set, else with the names and values as they stand.
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<string, string> SplitQueryString(this string query, bool unescape)
+        {
+            if (unescape)
+                return SplitQueryString(query);
+            var result = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (var pair in (query ?? "").TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                result[eq < 0 ? pair : pair.Substring(0, eq)] = eq < 0 ? "" : pair.Substring(eq + 1);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Uri.UnescapeDataString that gives the text back as it is when it can't be unescaped.
+        /// Null gives null.
+        /// </summary>
+        public static string SafeUnescapeDataString(this string s)
+        {
+            if (s == null) return null;
+            try
+            {
+                return Uri.UnescapeDataString(s);
+            }
+            catch (Exception)
+            {
+                return s;
+            }
+        }
+
+        /// <summary>
+        /// Opens the address in the user's browser (off Windows through xdg-open, which Mono no
+        /// longer calls by itself).
+        /// </summary>
+        public static void OpenLinkInBrowser(string url)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + url + "\"") { UseShellExecute = false });
+            else
+                Process.Start(url);
+        }
+
+        /// <summary>
+        /// Writes an exception with what happened to the debug view ("exception"); never throws.
+        /// </summary>
+        public static void LogException(Exception ex, string whatHappened = "")
+        {
+            try
+            {
+                WriteToDebugView(string.Format("{0}{1}{2}", whatHappened, Environment.NewLine, ex), "exception");
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Logs the exception as LogException does and, with showErrorMsgBox, also shows what
+        /// happened and the error in a message box. False when that fails.
+        /// </summary>
+        public static bool ShowException(Exception ex, string whatHappened = "", bool showErrorMsgBox = false)
+        {
+            LogException(ex, whatHappened);
+            try
+            {
+                if (showErrorMsgBox)
+                    frmMessageBox.Show(string.Format("{0}{1}{1}{2}", whatHappened, Environment.NewLine, ex == null ? "" : ex.Message), "",
+                        System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Puts image on the button, when one is given (null keeps the button as it is).
+        /// </summary>
+        public static void PatchButton(System.Windows.Forms.Button button, System.Drawing.Image image)
+        {
+            if (button != null && image != null)
+                button.Image = image;
+        }
+
+        /// <summary>
+        /// The address of a page to load in a CefControl. The embedded browser's remote debugger
+        /// (which would take the page from a debugging server instead) is not here, so the address
+        /// is given back as it is.
+        /// </summary>
+        public static string HandleRemoteDebugQuameLix(string url)
+        {
+            return url;
+        }
+
+        /// <summary>
         /// Packs two 16-bit words into a 32-bit value, low word first.
         /// </summary>
         public static int MakeDWord(int lowWord, int highWord)
         {
             return (lowWord & 0xFFFF) | (highWord << 16);
+        }
+
+        /// <summary>
+        /// Uri.EscapeDataString over any length: the text is escaped in pieces that the runtime
+        /// takes (a surrogate pair is kept in one piece), so a long value does not throw. Null gives null.
+        /// </summary>
+        public static string SafeEscapeDataString(this string s)
+        {
+            const int chunkSize = 32766;
+            if (s == null) return null;
+            if (s.Length <= chunkSize) return Uri.EscapeDataString(s);
+            var sb = new System.Text.StringBuilder();
+            for (int i = 0; i < s.Length;)
+            {
+                int len = Math.Min(chunkSize, s.Length - i);
+                if (i + len < s.Length && char.IsHighSurrogate(s[i + len - 1])) len--;
+                sb.Append(Uri.EscapeDataString(s.Substring(i, len)));
+                i += len;
+            }
+            return sb.ToString();
         }
 
         /// <summary>

@@ -62,3 +62,18 @@ BOOL SetWindowPos(HWND hWnd, HWND hWndInsertAfter, int X, int Y, int cx, int cy,
     (void)hWndInsertAfter; (void)X; (void)Y; (void)cx; (void)cy; (void)uFlags;
     return hWnd != 0;
 }
+
+/* No window manager to ask which window is active: none is. */
+HWND GetActiveWindow(void)
+{
+    return 0;
+}
+
+/* No window manager holds the titles: every window's text is empty (UTF-16). */
+int GetWindowTextW(HWND hWnd, uint16_t *lpString, int nMaxCount)
+{
+    (void)hWnd;
+    if (lpString && nMaxCount > 0)
+        lpString[0] = 0;
+    return 0;
+}

@@ -187,7 +187,7 @@ namespace QuameLix.Tests
 
             using (var props = actions.CreateSettings(plugin, channel, false))
             {
-                var monitor = (BriviRa.StreamingSdk.StreamMonitor)props.CreateStreamMonitor(channel.Username);
+                var monitor = (BriviRa.StreamingSdk.StreamMonitor)props.CreateStreamMonitor(channel.StreamChannel);
                 Assert.NotNull(monitor);
                 monitor.Interval = 100;
                 monitor.Start();

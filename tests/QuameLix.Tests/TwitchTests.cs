@@ -57,6 +57,9 @@ namespace QuameLix.Tests
         public void Dispose()
         {
             Application.ThreadException -= recordThreadException;
+            // The host's timer that answers message boxes would outlive this test otherwise.
+            var answerTimer = typeof(StandInHost).GetField("_answerTimer", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(host) as System.Windows.Forms.Timer;
+            answerTimer?.Dispose();
             WebRequest.DefaultWebProxy = oldProxy;
             Environment.SetEnvironmentVariable("PATH", oldPath);
             Environment.SetEnvironmentVariable("http_proxy", null);
@@ -109,6 +112,47 @@ namespace QuameLix.Tests
             return timer;
         }
 
+        /// <summary>
+        /// Notes the text of each message box while it is up (whichever host's timer answers it).
+        /// </summary>
+        private static IDisposable watchMessageBoxes(List<string> shown)
+        {
+            var stop = new System.Threading.ManualResetEventSlim();
+            var thread = new System.Threading.Thread(() =>
+            {
+                while (!stop.Wait(2))
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().ToList().Where(f => f is QuameLix.ControlLibrary.frmMessageBox))
+                    {
+                        var text = string.Join(" ", labels(box));
+                        lock (shown)
+                            if (!shown.Contains(text))
+                                shown.Add(text);
+                    }
+                }
+            }) { IsBackground = true };
+            thread.Start();
+            return new Disposer(() => { stop.Set(); thread.Join(); });
+        }
+
+        private static IEnumerable<string> labels(Control control)
+        {
+            foreach (Control c in control.Controls)
+            {
+                if (c is Label && !string.IsNullOrEmpty(c.Text))
+                    yield return c.Text;
+                foreach (var t in labels(c))
+                    yield return t;
+            }
+        }
+
+        private sealed class Disposer : IDisposable
+        {
+            private readonly Action action;
+            public Disposer(Action action) { this.action = action; }
+            public void Dispose() { action(); }
+        }
+
         private static object call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args.Select(a => a.GetType()).ToArray(), null)
@@ -143,7 +187,7 @@ namespace QuameLix.Tests
                 Assert.True(result.Success, result.Exception?.ToString());
                 Assert.Equal(Account.StreamKey, result.StreamName);
             }
-            Assert.Equal("rtmp://fra.contribute.live-video.example/app/", channel.PreferredRtmpUrl);
+            Assert.Equal("rtmp://fra.contribute.live-video.net/app/", channel.PreferredRtmpUrl);
             Assert.Equal("Endgame study", Account.Title);
             Assert.Equal("743", Account.GameId);
             Assert.Equal("de", Account.Language);
@@ -157,10 +201,12 @@ namespace QuameLix.Tests
         {
             Channel channel = addSignedInOutput();
 
+            var shown = new List<string>();
+            using (watchMessageBoxes(shown))
             using (playPrestreamPage("title=Late%20show&categoryId=26936&category=Music&language=zz"))
                 Assert.True(actions.GoLive(channel).Success);
 
-            Assert.Contains(host.Records, r => r.Contains("The specified locale is invalid"));
+            Assert.Contains(shown, m => m.Contains("The specified locale is invalid"));
             Assert.Equal("en", Account.Language);
             Assert.Equal("Late show", Account.Title);
             Assert.Equal("26936", Account.GameId);
@@ -186,7 +232,7 @@ namespace QuameLix.Tests
                 Assert.Equal("30", channel.Framerate);
                 Assert.Equal("160000", channel.ABitRate);
                 Assert.Equal(new[] { 720, 480, 360, 160 }, channel.Videos.Select(v => v.VideoHeight).ToArray());
-                Assert.Equal("rtmp://nyc.contribute.live-video.example/app", args.RtmpUrl);
+                Assert.Equal("rtmp://sfo.contribute.live-video.net/app", args.RtmpUrl);
                 Assert.StartsWith(Account.StreamKey + "?obsConfigId=", args.StreamName);
             }
         }

@@ -84,6 +84,18 @@ namespace Vimeo.ApiBase
                 action();
         }
 
+        /// <summary>
+        /// Runs the action on the control's thread; from another thread it is queued without
+        /// waiting.
+        /// </summary>
+        public static void BeginInvokeIfRequired(this Control control, Action action)
+        {
+            if (control.InvokeRequired)
+                control.BeginInvoke(action);
+            else
+                action();
+        }
+
         public static void WriteToDebugView(string message, string label = null)
         {
             BriviRa.Quamelix.AddinFramework.Utils.WriteToDebugView(message, label);

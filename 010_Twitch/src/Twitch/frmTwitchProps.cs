@@ -156,28 +156,16 @@ namespace Twitch
         private void btnAuthorize_Click(object sender, EventArgs e)
         {
             if (oauth.IsAuthorized)
-                Deauthorize();
-            else
-                Authorize();
-            refreshChannels();
-        }
-
-        /// <summary>
-        /// Signs in through the browser; true when a valid token was stored.
-        /// </summary>
-        internal bool Authorize()
-        {
-            bool authValid = false;
-            if (CheckPort443(true))
             {
+                Deauthorize();
+            }
+            else if (CheckPort443(true))
+            {
+                bool authValid;
                 using (var auth = new ExternalAuth())
                     auth.DoAuthProc(oauth, this, Host, ex => handleWebException(this, ex), out authValid);
             }
-            return authValid;
-        }
 
-        private void refreshChannels()
-        {
             Channel.Username = oauth.Username;
             refreshUIAuthorizedState();
             fetchChannels = oauth.IsAuthorized;
@@ -234,15 +222,11 @@ namespace Twitch
 
         protected override bool OnBeforeValidate()
         {
-            // The output needs a signed-in account: OK without one asks to sign in first.
+            // The output needs a signed-in account.
             if (!oauth.IsAuthorized)
             {
-                if (!Authorize())
-                {
-                    ShowMessageBox(string.Format(GetLocalizedText("lblClickAuthorize", Properties.Resources.lblClickAuthorize), MenuName), Caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
-                    return false;
-                }
-                refreshChannels();
+                ShowMessageBox(string.Format(GetLocalizedText("lblClickAuthorize", Properties.Resources.lblClickAuthorize), MenuName), Caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                return false;
             }
 
             // The account has no password here; the channel keeps the same fixed text that the
@@ -268,9 +252,15 @@ namespace Twitch
 
         public override IStreamStat CreateStreamMonitor(string userName)
         {
-            // One monitor is made per dialog and reused for every later call.
+            // One monitor is made per dialog and reused for every later call; it polls with the
+            // account's stored token.
             if (monitor == null)
             {
+                if (!oauth.IsAuthorized && Channel != null)
+                {
+                    oauth.Username = Channel.Username;
+                    oauth.LoadToken();
+                }
                 monitor = new StreamMonitor(oauth)
                 {
                     Interval = 15000,

@@ -11,6 +11,7 @@ using BriviRa.Quamelix.AddinFramework.Classes;
 using BriviRa.Quamelix.AddinFramework;
 using QuameLix.CommonUtils;
 using Utility = FacebookLive.ApiBase.Utility;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 using System.IO;
 
 namespace FacebookLive.ApiBase

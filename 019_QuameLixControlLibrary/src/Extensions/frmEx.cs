@@ -21,6 +21,14 @@ namespace QuameLix.ControlLibrary.Extensions
         }
 
         /// <summary>
+        /// InvokeIfRequired that, with async, queues the action from another thread without waiting.
+        /// </summary>
+        public static void InvokeIfRequired(this Control control, Action action, bool async)
+        {
+            InvokeIfRequired(control, action, async, false);
+        }
+
+        /// <summary>
         /// InvokeIfRequired that, with async, queues the action from another thread without
         /// waiting, and with skipIfDisposed does nothing once the control is disposed.
         /// </summary>
@@ -37,6 +45,15 @@ namespace QuameLix.ControlLibrary.Extensions
             }
             else
                 action();
+        }
+
+        /// <summary>
+        /// InvokeIfRequired that does nothing once the control is disposed (a dialog closed while
+        /// the call was on its way).
+        /// </summary>
+        public static void InvokeIfRequired2(this Control control, Action action)
+        {
+            InvokeIfRequired(control, action, false, true);
         }
 
         /// <summary>

@@ -67,7 +67,10 @@ namespace BroadcasterHost
                 throw ex.InnerException ?? ex;
             }
             props.Host = Host;
-            props.Channel = channel;
+            // A new output has none to hand over: the channel that the constructor made (e.g. by its
+            // setup wizard) stays.
+            if (channel != null)
+                props.Channel = channel;
             return props;
         }
 
@@ -131,6 +134,37 @@ namespace BroadcasterHost
         }
 
         /// <summary>
+        /// Shows the plug-in's settings dialog for a saved output (as the core does when the user opens
+        /// the output's settings); on OK the changed output is saved and true returned. onShown runs
+        /// once the dialog is up.
+        /// </summary>
+        public bool EditOutput(PluginInfo plugin, Channel channel, IWin32Window owner, Action<Form> onShown = null)
+        {
+            using (var props = CreateSettings(plugin, channel, false))
+            {
+                props.FixChannelSettings(true, false);
+                if (onShown != null)
+                {
+                    var timer = new Timer { Interval = 200 };
+                    timer.Tick += (s, e) =>
+                    {
+                        timer.Dispose();
+                        onShown(props);
+                    };
+                    props.Shown += (s, e) => timer.Start();
+                }
+                if (props.ShowDialog(owner) != DialogResult.OK)
+                {
+                    Host.Record("settings", StandInHost.ChannelText(channel) + ": cancelled");
+                    return false;
+                }
+                Host.SaveChannels();
+                Host.Record("output changed", StandInHost.ChannelText(props.Channel));
+                return true;
+            }
+        }
+
+        /// <summary>
         /// Goes live on a saved output: the settings class fixes the channel's settings as for a
         /// stream start, its IAuth's GetRtmp gives the RTMP URL and stream name, and the broadcast
         /// is handed to the host (recorded; there is no encoder).
@@ -146,6 +180,10 @@ namespace BroadcasterHost
             {
                 props.FixChannelSettings();
                 var auth = GetAuth(props);
+                // As the core does before it asks for the RTMP (PromptLogin): the output's account.
+                auth.Username = channel.Username;
+                auth.Password = channel.Password;
+                auth.StreamChannel = channel.StreamChannel;
                 var args = new StartStreamArgs(channel, false)
                 {
                     SuppressPrestreamDialog = Host.SuppressPrestreamDialog,
@@ -153,6 +191,16 @@ namespace BroadcasterHost
                 };
                 result.Args = args;
                 result.Success = auth.GetRtmp(args) && args.Exception == null;
+                // As the core does: an output that picks its ingest itself (IsAutoSelectLocation) gets
+                // it from GetBestLocationAsync, whose callback hands back the arguments to stream
+                // with (none, or cancelled: the start is abandoned).
+                if (result.Success && auth.IsAutoSelectLocation(args))
+                {
+                    StartStreamArgs best = GetBestLocation(auth, args);
+                    result.Success = best != null && !best.Cancel && best.Exception == null;
+                    if (best != null)
+                        result.Args = args = best;
+                }
                 result.RtmpUrl = args.RtmpUrl;
                 result.StreamName = args.StreamName;
                 result.Exception = args.Exception;
@@ -180,6 +228,24 @@ namespace BroadcasterHost
                     props.Dispose();
             }
             return result;
+        }
+
+        /// <summary>
+        /// The arguments that the plug-in's GetBestLocationAsync hands to its callback, waited for
+        /// (with the window messages running) up to a minute; null when it gave none.
+        /// </summary>
+        private static StartStreamArgs GetBestLocation(IAuth auth, StartStreamArgs args)
+        {
+            StartStreamArgs best = null;
+            bool done = false;
+            auth.GetBestLocationAsync(a => { best = a; done = true; }, args);
+            var until = DateTime.UtcNow.AddMinutes(1);
+            while (!done && DateTime.UtcNow < until)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return best;
         }
 
         /// <summary>
@@ -223,7 +289,7 @@ namespace BroadcasterHost
         #region Scripted dialogs
 
         /// <summary>
-        /// Sets controls of a form by name: a check box takes true/false, a list its item (by
+        /// Sets controls of a form by name: a check box (or radio button) takes true/false, a list its item (by
         /// text), a number box its value, any other control its text.
         /// </summary>
         public static void Fill(Form form, IEnumerable<KeyValuePair<string, string>> values)
@@ -236,8 +302,11 @@ namespace BroadcasterHost
                 var check = control as CheckBox;
                 var combo = control as ComboBox;
                 var number = control as NumericUpDown;
+                var radio = control as RadioButton;
                 if (check != null)
                     check.Checked = bool.Parse(kv.Value);
+                else if (radio != null)
+                    radio.Checked = bool.Parse(kv.Value);
                 else if (number != null)
                     number.Value = decimal.Parse(kv.Value, NumberStyles.Number, NumberFormatInfo.InvariantInfo);
                 else if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
@@ -253,6 +322,38 @@ namespace BroadcasterHost
                 else
                     control.Text = kv.Value;
             }
+        }
+
+        /// <summary>
+        /// Clicks a control of the dialog by name: a button is pressed, another control (e.g. a label
+        /// that acts as a button) gets the user's click (its Click).
+        /// </summary>
+        public static void Click(Form form, string name)
+        {
+            var control = form.Controls.Find(name, true).FirstOrDefault();
+            if (control == null)
+                throw new ArgumentException("The dialog has no control named " + name);
+            var button = control as IButtonControl;
+            if (button != null)
+                button.PerformClick();
+            else
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Clicks the link of a link label named by its Name (else its LinkData), as the user's click
+        /// does (the label's LinkClicked).
+        /// </summary>
+        public static void ClickLink(Form form, string labelName, string linkName)
+        {
+            var label = form.Controls.Find(labelName, true).FirstOrDefault() as LinkLabel;
+            if (label == null)
+                throw new ArgumentException("The dialog has no link label named " + labelName);
+            var link = label.Links.Cast<LinkLabel.Link>().FirstOrDefault(l => l.Name == linkName || Convert.ToString(l.LinkData) == linkName);
+            if (link == null)
+                throw new ArgumentException(string.Format("{0} has no link {1}", labelName, linkName));
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(label, new object[] { new LinkLabelLinkClickedEventArgs(link) });
         }
 
         /// <summary>

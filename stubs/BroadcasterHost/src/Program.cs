@@ -7,9 +7,12 @@
 //   BroadcasterHost.exe                                   the window
 //   BroadcasterHost.exe list                              plug-ins found and saved outputs
 //   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--click <button>]... [--ok]
-//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]...
+//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--stop]
 //   BroadcasterHost.exe <service> stop [--channel <name>]
+//   BroadcasterHost.exe <service> settings [--channel <name>] [--set ...]... [--click ...]... [--ok]   a saved output's settings
 //   BroadcasterHost.exe <service> viewers [--channel <name>]   the live output's viewer count (its stream monitor)
+//   --dialog <form>:<control>[=<value>] | <form>:close   steps in the dialogs the plug-in opens itself
+//            (its setup wizard, a dialog that a button opens), in order (see DialogScript)
 //   options: --plugins <folder>  --data <folder> (default: BroadcasterHost.data beside it, or
 //            $BROADCASTERHOST_DATA)
 //
@@ -27,8 +30,9 @@ namespace BroadcasterHost
     internal static class Program
     {
         private const string Usage =
-            "usage: BroadcasterHost.exe [list | <service> add-output|go-live|stop|viewers] [--set <control>=<value>]... [--click <button>]... [--ok]\n" +
-            "       [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--plugins <folder>] [--data <folder>]";
+            "usage: BroadcasterHost.exe [list | <service> add-output|settings|go-live|stop|viewers] [--set <control>=<value>]... [--click <button>]... [--ok]\n" +
+            "       [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--stop] [--plugins <folder>] [--data <folder>]\n" +
+            "       [--dialog <form>:<control>[=<value>]|<form>:close]...";
 
         [STAThread]
         private static int Main(string[] args)
@@ -37,11 +41,15 @@ namespace BroadcasterHost
             string dataDir = Environment.GetEnvironmentVariable("BROADCASTERHOST_DATA");
             string channelName = null;
             bool accept = false, suppressPrestream = false;
+            // go-live --stop: stops the output again in the same run (a plug-in keeps its live session in memory).
+            bool stopAfter = false;
             var sets = new List<KeyValuePair<string, string>>();
-            // --click: buttons of the settings dialog pressed after --set (e.g. a sign-in button);
+            // --click: buttons (or <label>:<link> links) of the settings dialog, pressed in order among the --set steps;
             // --page: the calls of a plug-in's web dialog's page (see WebDialogPage).
             var clicks = new List<string>();
             var pages = new List<string>();
+            // --dialog: steps in the dialogs that the plug-in opens itself (see DialogScript).
+            var dialogs = new List<string>();
             var positional = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
@@ -54,8 +62,12 @@ namespace BroadcasterHost
                     case "--channel": channelName = next; i++; break;
                     case "--ok": accept = true; break;
                     case "--no-prestream-dialog": suppressPrestream = true; break;
-                    case "--click": clicks.Add(next); i++; break;
+                    case "--stop": stopAfter = true; break;
+                    // A click is kept among the --set steps (with no control value), so that both run in
+                    // the order given (e.g. sign in first, then choose what the sign-in loaded).
+                    case "--click": clicks.Add(next); sets.Add(new KeyValuePair<string, string>(null, next)); i++; break;
                     case "--page": pages.Add(next); i++; break;
+                    case "--dialog": dialogs.Add(next); i++; break;
                     case "--set":
                         int eq = next == null ? -1 : next.IndexOf('=');
                         if (eq <= 0)
@@ -78,6 +90,10 @@ namespace BroadcasterHost
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
+            // The broadcaster's custom settings (XmlSettings2.xml beside it, its "broadcaster" section
+            // first), which the framework and the plug-ins read through CustomConfig.
+            QuameLix.CommonUtils.App.CustomConfig.ClientName = "broadcaster";
+            QuameLix.CommonUtils.App.CustomConfig.LoadCustomSettings(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XmlSettings2.xml"));
             var host = new StandInHost(dataDir) { SuppressPrestreamDialog = suppressPrestream };
             // An error inside a window's message (painting and the like) is recorded (and printed
             // from the command line) rather than shown in the runtime's error dialog; the run goes on.
@@ -114,6 +130,8 @@ namespace BroadcasterHost
             if (plugin == null)
                 return Fail("no plug-in for the service " + positional[0] + " (see: BroadcasterHost.exe list)", 1);
             host.StartAnsweringMessageBoxes();
+            if (dialogs.Count > 0)
+                DialogScript.Play(host, dialogs);
 
             switch (positional[1])
             {
@@ -122,6 +140,7 @@ namespace BroadcasterHost
                 case "go-live":
                 case "stop":
                 case "viewers":
+                case "settings":
                     var channel = actions.FindChannel(plugin, channelName);
                     if (channel == null)
                         return Fail("no saved output of " + plugin.ServiceName + (channelName == null ? "" : " named " + channelName) + " (add one with add-output)", 1);
@@ -131,6 +150,8 @@ namespace BroadcasterHost
                         Console.WriteLine("viewers: " + (viewers.HasValue ? viewers.Value.ToString() : "not counted"));
                         return 0;
                     }
+                    if (positional[1] == "settings")
+                        return Settings(actions, plugin, channel, sets, clicks, accept);
                     if (positional[1] == "stop")
                     {
                         actions.Stop(channel);
@@ -145,6 +166,11 @@ namespace BroadcasterHost
                     Console.WriteLine("live: " + channel.Name);
                     Console.WriteLine("rtmp url: " + result.RtmpUrl);
                     Console.WriteLine("stream name: " + result.StreamName);
+                    if (stopAfter)
+                    {
+                        actions.Stop(channel);
+                        Console.WriteLine("stopped: " + channel.Name);
+                    }
                     return 0;
                 default:
                     return Fail(Usage, 2);
@@ -158,13 +184,29 @@ namespace BroadcasterHost
             {
                 try
                 {
-                    HostActions.Fill(form, sets);
-                    foreach (var name in clicks)
+                    foreach (var step in sets)
                     {
-                        var button = form.Controls.Find(name, true).FirstOrDefault() as IButtonControl;
-                        if (button == null)
+                        if (step.Key != null)
+                        {
+                            HostActions.Fill(form, new[] { step });
+                            continue;
+                        }
+                        var name = step.Value;
+                        // <label>:<link> clicks a link of a link label (e.g. a sign-in link).
+                        if (name.Contains(":"))
+                        {
+                            HostActions.ClickLink(form, name.Substring(0, name.IndexOf(':')), name.Substring(name.IndexOf(':') + 1));
+                            continue;
+                        }
+                        var control = form.Controls.Find(name, true).FirstOrDefault();
+                        if (control == null)
                             throw new ArgumentException("The dialog has no button named " + name);
-                        button.PerformClick();
+                        // A button is pressed; any other control gets its click (e.g. a label used as a button).
+                        if (control is IButtonControl)
+                            ((IButtonControl)control).PerformClick();
+                        else
+                            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                                .Invoke(control, new object[] { EventArgs.Empty });
                     }
                     if (accept)
                         HostActions.Accept(form);
@@ -181,6 +223,41 @@ namespace BroadcasterHost
             if (channel == null)
                 return Fail("add-output: no output added" + (error == null ? "" : ": " + error), 1);
             Console.WriteLine("added: " + channel.Name);
+            Console.WriteLine(channel.ToXml());
+            return 0;
+        }
+
+        /// <summary>
+        /// The settings dialog of a saved output, scripted as add-output's.
+        /// </summary>
+        private static int Settings(HostActions actions, PluginInfo plugin, BriviRa.Quamelix.AddinFramework.Channel channel, List<KeyValuePair<string, string>> sets, List<string> clicks, bool accept)
+        {
+            string error = null;
+            bool saved = actions.EditOutput(plugin, channel, null, form =>
+            {
+                try
+                {
+                    HostActions.Fill(form, sets);
+                    foreach (var name in clicks)
+                    {
+                        if (name.Contains(":"))
+                            HostActions.ClickLink(form, name.Substring(0, name.IndexOf(':')), name.Substring(name.IndexOf(':') + 1));
+                        else
+                            HostActions.Click(form, name);
+                    }
+                    // Without --ok the dialog is shown as it opened, then closed.
+                    if (accept)
+                        HostActions.Accept(form);
+                }
+                catch (Exception ex)
+                {
+                    error = ex.Message;
+                }
+                HostActions.Cancel(form);
+            });
+            if (!saved)
+                return Fail("settings: not saved" + (error == null ? "" : ": " + error), accept || error != null ? 1 : 0);
+            Console.WriteLine("saved: " + channel.Name);
             Console.WriteLine(channel.ToXml());
             return 0;
         }

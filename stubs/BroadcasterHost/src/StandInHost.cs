@@ -33,6 +33,8 @@ namespace BroadcasterHost
             Records = new List<string>();
             Interactive = true;
             AutoSelectNIC = true;
+            // The signed-in user's email, which the channels' per-user files are kept under.
+            ChannelList.UserMail = UserEmail;
             LoadChannels();
             LoadLive();
             // Without a licence the core holds scene presets to the free limit.

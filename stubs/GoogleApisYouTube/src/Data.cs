@@ -326,6 +326,7 @@ namespace Google.Apis.YouTube.v3.Data
         [JsonProperty("backupIngestionAddress")] public virtual string BackupIngestionAddress { get; set; }
         [JsonProperty("rtmpsIngestionAddress")] public virtual string RtmpsIngestionAddress { get; set; }
         [JsonProperty("rtmpsBackupIngestionAddress")] public virtual string RtmpsBackupIngestionAddress { get; set; }
+        [JsonProperty("passphrase")] public virtual string Passphrase { get; set; }
     }
 
     public class LiveStreamStatus

@@ -1,9 +1,10 @@
 // Part of the web stand-in (stubs/WebStandIn): Twitch's sign-in (id.twitch.tv: authorize, token by
 // code or refresh token, validate), its Helix API (api.twitch.tv/helix: users, channels read and
 // patched, streams/key, streams, search/categories, games, channels/commercial, content
-// classification labels), the ingest list (ingest.contribute.live-video.net/api/v2/ingests) and the
-// enhanced broadcasting configuration (ingest.twitch.tv/api/v3/GetClientConfiguration, worked out
-// from the hardware and canvases it is sent). All answers come from the stand-in's own accounts,
+// classification labels) and the enhanced broadcasting configuration
+// (ingest.twitch.tv/api/v3/GetClientConfiguration, worked out from the hardware and canvases it is
+// sent). Twitch's ingest list is the IVS ingest service's (Ivs.cs, ingest.contribute.live-video.net),
+// whose default location the configuration's endpoints name. All answers come from the stand-in's own accounts,
 // channels, categories and labels. A channel is live once its stream is started on the stand-in
 // (what the encoder's push would do): POST http://127.0.0.1:PORT/twitch/live?user_id=N&viewers=M
 // starts it or sets its viewers, DELETE ends it.
@@ -19,7 +20,6 @@ namespace WebStandIn.Services
     {
         private const string Service = "twitch";
         private const string Helix = "/helix";
-        private const string IngestHost = "ingest.contribute.live-video.net";
 
         public void Register(Router router)
         {
@@ -39,7 +39,6 @@ namespace WebStandIn.Services
             router.Map("api.twitch.tv", "GET", Helix + "/content_classification_labels", Labels);
             router.Map("api.twitch.tv", "/", r => error(404, "Not Found", "No such endpoint"));
 
-            router.Map(IngestHost, "GET", "/api/v2/ingests", Ingests);
             router.Map("ingest.twitch.tv", "POST", "/api/v3/GetClientConfiguration", GetClientConfiguration);
 
             router.Map("127.0.0.1", "POST", "/twitch/live", r => SetLive(r, true));
@@ -73,16 +72,7 @@ namespace WebStandIn.Services
             public bool Editable = true;
         }
 
-        public sealed class TwitchIngest
-        {
-            public int Id;
-            public string Name;
-            public string Host;
-            public int Priority;
-            public bool Default;
-        }
-
-        /// <summary>The stand-in's Twitch: accounts with their channels, categories, labels and ingests.</summary>
+        /// <summary>The stand-in's Twitch: accounts with their channels, categories and labels.</summary>
         public sealed class TwitchState
         {
             public readonly object Sync = new object();
@@ -118,16 +108,6 @@ namespace WebStandIn.Services
                 new TwitchLabel { Id = "SexualThemes", Name = "Sexual Themes", Description = "Content that focuses on sexualized physical attributes and activities" },
                 new TwitchLabel { Id = "ViolentGraphic", Name = "Violent and Graphic Depictions", Description = "Simulations and/or depictions of realistic violence, gore, extreme injury, or death" },
                 new TwitchLabel { Id = "MatureGame", Name = "Mature-rated game", Description = "Games that are rated Mature or less suitable for a younger audience", Editable = false },
-            };
-
-            public readonly List<TwitchIngest> Ingests = new List<TwitchIngest>
-            {
-                new TwitchIngest { Id = 1, Name = "US East: New York, NY", Host = "nyc.contribute.live-video.example", Priority = 1, Default = true },
-                new TwitchIngest { Id = 2, Name = "US West: San Francisco, CA", Host = "sfo.contribute.live-video.example", Priority = 2 },
-                new TwitchIngest { Id = 3, Name = "Europe: Frankfurt, DE", Host = "fra.contribute.live-video.example", Priority = 3 },
-                new TwitchIngest { Id = 4, Name = "Europe: London, UK", Host = "lhr.contribute.live-video.example", Priority = 4 },
-                new TwitchIngest { Id = 5, Name = "Asia: Tokyo, JP", Host = "tyo.contribute.live-video.example", Priority = 5 },
-                new TwitchIngest { Id = 6, Name = "South America: Sao Paulo, BR", Host = "gru.contribute.live-video.example", Priority = 6 },
             };
 
             public TwitchAccount Account(string id) => Accounts.FirstOrDefault(a => a.Id == id);
@@ -482,26 +462,7 @@ namespace WebStandIn.Services
 
         #endregion
 
-        #region Ingests and enhanced broadcasting
-
-        private static Response Ingests(Request r)
-        {
-            var state = r.StandIn.State<TwitchState>();
-            var list = new JArray();
-            lock (state.Sync)
-                foreach (var i in state.Ingests)
-                    list.Add(new JObject
-                    {
-                        ["_id"] = i.Id,
-                        ["availability"] = 1.0,
-                        ["default"] = i.Default,
-                        ["name"] = i.Name,
-                        ["url_template"] = "rtmp://" + i.Host + "/app/{stream_key}",
-                        ["url_template_secure"] = "rtmps://" + i.Host + ":443/app/{stream_key}",
-                        ["priority"] = i.Priority,
-                    });
-            return Response.Json(200, new JObject { ["ingests"] = list });
-        }
+        #region Enhanced broadcasting
 
         /// <summary>
         /// The encoder setup for a multi-track stream, from what the client sends: the stream key
@@ -625,7 +586,10 @@ namespace WebStandIn.Services
             if (prefs["vod_track_audio"] != null && (bool)prefs["vod_track_audio"])
                 audio["vod"] = new JArray(new JObject { ["codec"] = "aac", ["track_id"] = trackId + 1, ["channels"] = 2, ["settings"] = new JObject { ["bitrate"] = 128 } });
 
-            string host = state.Ingests.OrderBy(i => i.Priority).First().Host;
+            var ivs = r.StandIn.State<Ivs.IvsState>();
+            string host;
+            lock (ivs.Sync)
+                host = ivs.IngestList.OrderByDescending(i => i.Default).ThenBy(i => i.Priority).First().HostName;
             return Response.Json(200, new JObject
             {
                 ["meta"] = meta(body),

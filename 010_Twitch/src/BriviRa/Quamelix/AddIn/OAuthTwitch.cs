@@ -1706,7 +1706,7 @@ namespace BriviRa.Quamelix.AddIn
 
       if (tokenResult != null)
       {
-        ret = AfterRequestToken2(result, saveIfValid, saveIfValid, showApiErrorDialog);
+        ret = AfterRequestToken2(result, saveIfValid, false, showApiErrorDialog);
       }
       channelResult = null;
 

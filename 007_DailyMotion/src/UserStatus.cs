@@ -1,0 +1,10 @@
+namespace DailyMotion
+{
+    public enum UserStatus
+    {
+        Unknown,
+        Active,
+        Disabled,
+        PendingActivation,
+    }
+}

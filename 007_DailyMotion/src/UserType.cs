@@ -1,0 +1,10 @@
+namespace DailyMotion
+{
+    public enum UserType
+    {
+        Unknown,
+        UGC,
+        MotionMaker,
+        Official,
+    }
+}

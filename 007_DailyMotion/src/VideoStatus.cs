@@ -1,0 +1,14 @@
+namespace DailyMotion
+{
+    public enum VideoStatus
+    {
+        Unknown,
+        Waiting,
+        Processing,
+        Published,
+        Rejected,
+        Ready,
+        Deleted,
+        EncodingError,
+    }
+}

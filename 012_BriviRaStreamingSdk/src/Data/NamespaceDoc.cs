@@ -1,0 +1,8 @@
+// BriviRa.Data: imported by Facebook Live (017), which uses nothing from it. A namespace only reaches
+// the assembly's metadata through a type, so it holds this empty one.
+namespace BriviRa.Data
+{
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,81 @@
+// Part of the broadcaster core's stand-in (see Program.cs): the user's part in the dialogs that a
+// plug-in opens on its own (a setup wizard before its settings dialog, a dialog that a button of the
+// settings opens) for scripted runs. Each step names the dialog by its class and what to do there:
+// "Form:control" clicks the control (a button, or any control's click, e.g. a label used as a link),
+// "Form:control=value" sets it (as --set does; a list box selects the items of that text, "*" all of
+// them), "Form:close" closes the dialog. The steps run in order on the UI thread (modal loops
+// included), each once its dialog is up and its control is visible and enabled.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace BroadcasterHost
+{
+    public static class DialogScript
+    {
+        private static readonly MethodInfo OnClick = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        public static Timer Play(StandInHost host, IEnumerable<string> steps)
+        {
+            var pending = new Queue<string>(steps);
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                if (pending.Count == 0)
+                {
+                    timer.Stop();
+                    timer.Dispose();
+                    return;
+                }
+                string step = pending.Peek();
+                int colon = step.IndexOf(':');
+                string formName = colon < 0 ? step : step.Substring(0, colon);
+                string action = colon < 0 ? "" : step.Substring(colon + 1);
+                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.GetType().Name == formName);
+                if (form == null)
+                    return;
+                if (action == "close")
+                {
+                    pending.Dequeue();
+                    host.Record("dialog", step);
+                    form.Close();
+                    return;
+                }
+                int eq = action.IndexOf('=');
+                string name = eq < 0 ? action : action.Substring(0, eq);
+                var control = form.Controls.Find(name, true).FirstOrDefault();
+                if (control == null || !control.Visible || !control.Enabled)
+                    return;
+                // Taken off first: a click may open a modal dialog whose steps follow.
+                pending.Dequeue();
+                host.Record("dialog", step);
+                if (eq >= 0)
+                    set(form, control, action.Substring(eq + 1));
+                else if (control is IButtonControl)
+                    ((IButtonControl)control).PerformClick();
+                else
+                    OnClick.Invoke(control, new object[] { EventArgs.Empty });
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static void set(Form form, Control control, string value)
+        {
+            var list = control as ListBox;
+            if (list == null)
+            {
+                HostActions.Fill(form, new[] { new KeyValuePair<string, string>(control.Name, value) });
+                return;
+            }
+            list.ClearSelected();
+            for (int i = 0; i < list.Items.Count; i++)
+            {
+                if (value == "*" || string.Equals(list.GetItemText(list.Items[i]), value, StringComparison.OrdinalIgnoreCase))
+                    list.SetSelected(i, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using BriviRa.Quamelix.AddinFramework;
+using BroadcasterHost;
+using QuameLix.CommonUtils.App;
+using WebStandIn;
+using Xunit;
+using FacebookState = WebStandIn.Services.Facebook.FacebookState;
+
+namespace QuameLix.Tests
+{
+    /// <summary>
+    /// Facebook Live's jobs as the broadcaster stand-in runs them, against the web stand-in (its
+    /// Graph API handlers) reached through the proxy setting; the system browser is the web
+    /// stand-in's xdg-open.
+    /// </summary>
+    public class FacebookLiveTests : IDisposable
+    {
+        private readonly StandIn standIn = new StandIn();
+        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "facebook-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly IWebProxy oldProxy = WebRequest.DefaultWebProxy;
+        private readonly string oldPath = Environment.GetEnvironmentVariable("PATH");
+        private readonly StandInHost host;
+        private readonly HostActions actions;
+        private readonly PluginInfo plugin;
+        private static readonly string binDir = Path.GetDirectoryName(typeof(global::FacebookLive.FacebookLiveProps).Assembly.Location);
+
+        public FacebookLiveTests()
+        {
+            standIn.Start(0);
+            WebRequest.DefaultWebProxy = new WebProxy(standIn.ProxyUrl);
+            string browser = Path.GetFullPath(Path.Combine(binDir, "..", "stubs", "WebStandIn", "browser"));
+            Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + oldPath);
+            Environment.SetEnvironmentVariable("http_proxy", standIn.ProxyUrl);
+            Environment.SetEnvironmentVariable("https_proxy", standIn.ProxyUrl);
+            // Groups and events are offered only when the settings say so (the plug-in reads them once).
+            CustomConfig.LoadStartupDic(new Dictionary<string, string> { { "fbhidepostongroup", "0" }, { "fbhidepostonevent", "0" } });
+
+            host = new StandInHost(dataDir) { Interactive = false, Output = TextWriter.Null, SuppressPrestreamDialog = true };
+            host.StartAnsweringMessageBoxes();
+            Application.ThreadException += recordThreadException;
+            actions = new HostActions(host, PluginCatalog.Load(binDir));
+            plugin = actions.Catalog.Find("FacebookLive");
+            Assert.NotNull(plugin);
+        }
+
+        public void Dispose()
+        {
+            Application.ThreadException -= recordThreadException;
+            CustomConfig.LoadStartupDic(null);
+            WebRequest.DefaultWebProxy = oldProxy;
+            Environment.SetEnvironmentVariable("PATH", oldPath);
+            Environment.SetEnvironmentVariable("http_proxy", null);
+            Environment.SetEnvironmentVariable("https_proxy", null);
+            standIn.Dispose();
+            try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        }
+
+        private void recordThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
+        }
+
+        private FacebookState Facebook => standIn.State<FacebookState>();
+
+        /// <summary>
+        /// Add output: the settings dialog, sign-in (its link), where to post (the list's item whose
+        /// text starts so) and the destination, OK.
+        /// </summary>
+        private Channel addOutput(string postOn, string destination, Action<Form> more = null)
+        {
+            Exception error = null;
+            Channel channel = actions.AddOutput(plugin, null, form =>
+            {
+                try
+                {
+                    HostActions.ClickLink(form, "lnkUsername", "authorize");
+                    select(form, "cboLiveVideoPostOn", postOn);
+                    select(form, "cboStreamChannel", destination);
+                    more?.Invoke(form);
+                    HostActions.Accept(form);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+                HostActions.Cancel(form);
+            });
+            Assert.Null(error);
+            Assert.True(channel != null, string.Join(Environment.NewLine, host.Records));
+            return channel;
+        }
+
+        private static ComboBox combo(Form form, string name) => (ComboBox)form.Controls.Find(name, true).Single();
+
+        private static List<string> items(Form form, string name)
+        {
+            var cbo = combo(form, name);
+            return cbo.Items.Cast<object>().Select(cbo.GetItemText).ToList();
+        }
+
+        private static void select(Form form, string name, string textStart)
+        {
+            var all = items(form, name);
+            int index = all.FindIndex(t => t.StartsWith(textStart, StringComparison.Ordinal));
+            Assert.True(index >= 0, name + " has no " + textStart + " among: " + string.Join(" | ", all));
+            combo(form, name).SelectedIndex = index;
+        }
+
+        public void TmpRun(Action<Form> more)
+        {
+            try { addOutput("FACEBOOK PAGE", "Stand-in Gaming Page", more); }
+            finally { Console.WriteLine(string.Join("\n", host.Records)); }
+        }
+
+        private Channel addGroupOutput()
+        {
+            // Groups need a permission that the first sign-in didn't ask for: choosing them asks for it.
+            return addOutput("FACEBOOK GROUP", "Stand-in Streamer - group: Chess Club");
+        }
+
+        [Fact]
+        public void SignInStoresTheTokenAndTheUser()
+        {
+            Channel channel = addOutput("FACEBOOK PAGE", "Stand-in Gaming Page");
+
+            Assert.Equal("Stand-in Streamer", channel.Username);
+            Assert.Equal("10001", channel.GetRtmpConfig("fb-uid"));
+            Assert.Equal("2001|2001|" + (int)global::FacebookLive.PostOnEnum.PAGE_WALL, channel.GetRtmpConfig("live_video_post_as"));
+            using (var props = actions.CreateSettings(plugin, channel, false))
+            {
+                string token = props.GetProfileData<string>(props.ServiceId + "10001", "access_token");
+                TokenGrant grant = standIn.Tokens.Find("facebook", token);
+                Assert.NotNull(grant);
+                Assert.Equal("10001", grant.Subject);
+            }
+        }
+
+        [Fact]
+        public void GoLivePostsTheLiveVideoToThePageAndStopEndsIt()
+        {
+            Channel channel = addOutput("FACEBOOK PAGE", "Stand-in Music Page");
+
+            GoLiveResult result = actions.GoLive(channel);
+
+            Assert.True(result.Success, result.Exception?.ToString());
+            var video = Facebook.LiveVideos.Values.Single();
+            Assert.Equal("2002", video.TargetId);
+            Assert.Equal("LIVE", video.Status);
+            Assert.Equal("rtmp://live-api-s.facebook.com:80/rtmp/", result.RtmpUrl);
+            Assert.Equal(video.StreamKey, result.StreamName);
+
+            actions.Stop(channel);
+            Assert.Equal("VOD", video.Status);
+        }
+
+        [Fact]
+        public void GoLiveToAGroupAsksForTheGroupPermissionThenPostsThere()
+        {
+            Channel channel = addGroupOutput();
+            Assert.Contains("publish_to_groups", Facebook.Users["10001"].Permissions);
+
+            GoLiveResult result = actions.GoLive(channel);
+
+            Assert.True(result.Success, result.Exception?.ToString());
+            var video = Facebook.LiveVideos.Values.Single();
+            Assert.Equal("3002", video.TargetId);
+            Assert.Equal(video.StreamKey, result.StreamName);
+        }
+
+        [Fact]
+        public void AGraphErrorsMessageReachesTheUser()
+        {
+            Channel channel = addGroupOutput();
+            // The user left the group since.
+            lock (Facebook.Sync)
+                Facebook.Users["10001"].GroupIds.Remove("3002");
+
+            GoLiveResult result = actions.GoLive(channel);
+
+            Assert.False(result.Success);
+            Assert.Equal("(#200) The user is not a member of the group.", result.Exception.Message);
+            Assert.Empty(Facebook.LiveVideos);
+        }
+
+        [Fact]
+        public void LoadMoreFetchesTheNextPagesAndGroups()
+        {
+            List<string> pages = null, groups = null;
+            addOutput("FACEBOOK PAGE", "Load more pages", form =>
+            {
+                pages = items(form, "cboStreamChannel");
+                select(form, "cboLiveVideoPostOn", "FACEBOOK GROUP");
+                select(form, "cboStreamChannel", "Load more groups");
+                groups = items(form, "cboStreamChannel");
+                select(form, "cboStreamChannel", "Stand-in Streamer - group: Retro Games");
+            });
+
+            Assert.Equal(new[] { "Stand-in Gaming Page", "Stand-in Music Page", "Stand-in News Page" }, pages);
+            Assert.Equal(new[] { "Speedrunners", "Chess Club", "Retro Games" }, groups.Select(g => g.Substring(g.IndexOf(": ") + 2)));
+        }
+
+        [Fact]
+        public void TheMonitorReadsTheViewersAndWarnsBeforeTheTimeLimit()
+        {
+            Channel channel = addOutput("FACEBOOK PAGE", "Stand-in Gaming Page");
+            Facebook.LiveVideoTimeLimitSeconds = 9 * 60;
+            GoLiveResult result = actions.GoLive(channel);
+            Assert.True(result.Success, result.Exception?.ToString());
+            lock (Facebook.Sync)
+                Facebook.LiveVideos.Values.Single().LiveViews = 42;
+
+            var props = (ChannelProps)result.Args.formToBeDisposed;
+            var monitor = (BriviRa.StreamingSdk.StreamMonitor)props.CreateStreamMonitor(channel.StreamChannel);
+            monitor.Interval = 100;
+            monitor.Start();
+            try
+            {
+                for (int i = 0; i < 100 && monitor.Viewers == 0; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(42, monitor.Viewers);
+            }
+            finally
+            {
+                monitor.Stop();
+            }
+            Assert.Contains(host.Records, r => r.Contains("ends in 10 minute(s)"));
+            actions.Stop(channel);
+        }
+    }
+}
