@@ -65,7 +65,9 @@ namespace BriviRa.Quamelix.AddinFramework
 			{
 				if (_defaultResolutions == null && !IsDesignerHosted)
 				{
-					string codec = Channel != null && !string.IsNullOrEmpty(Channel.VCodec) ? Channel.VCodec : DefaultCodec;
+					// Before a channel is given (a wizard sizing itself while it is built), the
+					// codec of the provider's default channel.
+					string codec = Channel != null && !string.IsNullOrEmpty(Channel.VCodec) ? Channel.VCodec : DefaultCodec ?? (OAuth != null ? ChannelDefaults2.VCodec : null);
 					ResolutionList list = OAuth.GetSupportedResolutions(codec);
 					if ((list == null || list.Count == 0) && Host != null && Host.AllResolutions != null)
 						list = (ResolutionList)Host.AllResolutions.Clone();

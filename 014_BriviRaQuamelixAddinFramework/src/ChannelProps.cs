@@ -1798,7 +1798,8 @@ namespace BriviRa.Quamelix.AddinFramework
                         Type lbltype = lbl1.GetType();
                         var controltype = typeof (Control);
                         var componenttype = typeof (Component);
-                        var eventnames = new[] {"EventClick"};
+                        // The click event's key is Control.EventClick on .NET and Control.ClickEvent on Mono.
+                        var eventnames = new[] {"EventClick", "ClickEvent"};
                         foreach (var eventname in eventnames)
                         {
                             var eventkeyfieldinfo = controltype.GetField(eventname,

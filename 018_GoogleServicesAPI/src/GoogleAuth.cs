@@ -782,7 +782,7 @@ namespace GoogleServicesAPI
         private class AuthorizationCodeFlowInitializer : GoogleAuthorizationCodeFlow.Initializer
         {
             public AuthorizationCodeFlowInitializer(string authorizationServerUrl, string tokenServerUrl)
-                : base(authorizationServerUrl, GoogleAuthConsts.RevokeTokenUrl, tokenServerUrl)
+                : base(authorizationServerUrl, tokenServerUrl, GoogleAuthConsts.RevokeTokenUrl)
             {
             }
         }

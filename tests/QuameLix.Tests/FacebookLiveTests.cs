@@ -112,12 +112,6 @@ namespace QuameLix.Tests
             combo(form, name).SelectedIndex = index;
         }
 
-        public void TmpRun(Action<Form> more)
-        {
-            try { addOutput("FACEBOOK PAGE", "Stand-in Gaming Page", more); }
-            finally { Console.WriteLine(string.Join("\n", host.Records)); }
-        }
-
         private Channel addGroupOutput()
         {
             // Groups need a permission that the first sign-in didn't ask for: choosing them asks for it.

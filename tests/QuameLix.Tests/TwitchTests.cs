@@ -238,6 +238,38 @@ namespace QuameLix.Tests
         }
 
         [Fact]
+        public void TheSetupWizardTestsTheBandwidthThroughTheHostAndSetsTheStageToTheChosenResolution()
+        {
+            Channel channel = addSignedInOutput();
+            using (var props = actions.CreateSettings(plugin, channel, false))
+            {
+                // Next on each page once it is enabled: the sign-in page, then Finish after the test.
+                var next = new System.Windows.Forms.Timer { Interval = 200 };
+                next.Tick += (s, e) =>
+                {
+                    var wizard = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == "Twitch.AutoSetup" && f.Visible);
+                    var button = wizard == null ? null : (Button)wizard.Controls.Find("btnNext", true).Single();
+                    if (button != null && button.Enabled)
+                        button.PerformClick();
+                };
+                props.Shown += (s, e) => props.BeginInvoke(new Action(() =>
+                {
+                    next.Start();
+                    ((Button)props.Controls.Find("btnSetupWizard", true).Single()).PerformClick();
+                    next.Dispose();
+                    props.Close();
+                }));
+                props.ShowDialog();
+
+                // No bandwidth was measured (the host has no encoder), so the smallest resolution is
+                // chosen, at the middle of its data rates.
+                Assert.Contains(host.Records, r => r.Contains("bandwidthtest=true"));
+                Assert.Equal("640,360", host.Settings.Get("resolution"));
+                Assert.Equal("800k", props.Channel.MaxBitrate);
+            }
+        }
+
+        [Fact]
         public void AdsAreRefusedWithoutALicence()
         {
             Channel channel = addSignedInOutput();

@@ -223,6 +223,25 @@ namespace QuameLix.Tests
         }
 
         [Fact]
+        public void TheBandwidthTestsEventIsDeletedAfterTheTest()
+        {
+            Channel channel = addOutput();
+            using (var props = actions.CreateSettings(plugin, channel, false))
+            {
+                // The test's ingest, as the framework's bandwidth tester asks for it.
+                var args = new StartStreamArgs(channel, false) { xsplitbwtest = true };
+                Assert.True(HostActions.GetAuth(props).GetRtmp(args), args.Exception?.ToString());
+                VimeoLiveEvent ev = Vimeo.Events.Single();
+                Assert.StartsWith("QuameLix bandwidth test - ", ev.Title);
+                Assert.Equal(ev.StreamKey, args.StreamName);
+
+                typeof(global::Vimeo.Props).GetMethod("OnAfterTestBandwidth3", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(props, new object[] { new TestBandwidthDialogOptions() });
+                Assert.Empty(Vimeo.Events);
+            }
+        }
+
+        [Fact]
         public void ATeamWithoutLiveCapabilityIsRefusedOnSaveAndBeforeTheBandwidthTest()
         {
             // Saving asks whether to save anyway: No keeps the dialog open.

@@ -36,7 +36,7 @@ namespace Twitch
         private StreamMonitor monitor;
         private System.ComponentModel.IContainer components;
         private Button btnAuthorize;
-        private LinkLabel lnkSetupWizard;
+        private Button btnSetupWizard;
 
         public override Guid _serviceId { get { return serviceId; } }
 
@@ -187,7 +187,7 @@ namespace Twitch
             cboIngest.DataSource = null;
         }
 
-        private void lnkSetupWizard_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void btnSetupWizard_Click(object sender, EventArgs e)
         {
             SetChannelFromUi();
             if (ShowWizardDialog(AutoSetupChannel.Modes.ManualSetup) == DialogResult.OK)
@@ -286,14 +286,14 @@ namespace Twitch
         private void InitializeComponent()
         {
             this.btnAuthorize = new System.Windows.Forms.Button();
-            this.lnkSetupWizard = new System.Windows.Forms.LinkLabel();
+            this.btnSetupWizard = new System.Windows.Forms.Button();
             this.grpChannel.SuspendLayout();
             this.SuspendLayout();
             //
             // grpChannel
             //
             this.grpChannel.Controls.Add(this.btnAuthorize);
-            this.grpChannel.Controls.Add(this.lnkSetupWizard);
+            this.grpChannel.Controls.Add(this.btnSetupWizard);
             //
             // txtUsername
             //
@@ -317,16 +317,17 @@ namespace Twitch
             this.btnAuthorize.UseVisualStyleBackColor = false;
             this.btnAuthorize.Click += new System.EventHandler(this.btnAuthorize_Click);
             //
-            // lnkSetupWizard
+            // btnSetupWizard
             //
-            this.lnkSetupWizard.AutoSize = true;
-            this.lnkSetupWizard.LinkColor = System.Drawing.Color.SteelBlue;
-            this.lnkSetupWizard.Location = new System.Drawing.Point(364, 45);
-            this.lnkSetupWizard.Name = "lnkSetupWizard";
-            this.lnkSetupWizard.TabIndex = 3;
-            this.lnkSetupWizard.TabStop = true;
-            this.lnkSetupWizard.Text = "Setup wizard";
-            this.lnkSetupWizard.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.lnkSetupWizard_LinkClicked);
+            this.btnSetupWizard.BackColor = System.Drawing.SystemColors.ControlDarkDark;
+            this.btnSetupWizard.ForeColor = System.Drawing.Color.White;
+            this.btnSetupWizard.Location = new System.Drawing.Point(364, 45);
+            this.btnSetupWizard.Name = "btnSetupWizard";
+            this.btnSetupWizard.Size = new System.Drawing.Size(91, 23);
+            this.btnSetupWizard.TabIndex = 3;
+            this.btnSetupWizard.Text = "Setup wizard";
+            this.btnSetupWizard.UseVisualStyleBackColor = false;
+            this.btnSetupWizard.Click += new System.EventHandler(this.btnSetupWizard_Click);
             //
             // frmTwitchProps
             //

@@ -2,8 +2,8 @@
 // plug-in opens on its own (a setup wizard before its settings dialog, a dialog that a button of the
 // settings opens) for scripted runs. Each step names the dialog by its class and what to do there:
 // "Form:control" clicks the control (a button, or any control's click, e.g. a label used as a link),
-// "Form:control=value" sets it (as --set does; a list box selects the items of that text, "*" all of
-// them), "Form:close" closes the dialog. The steps run in order on the UI thread (modal loops
+// "Form:control=value" sets it (as --set does; a list box selects the items whose text holds the
+// value, "*" all of them, "" none), "Form:close" closes the dialog. The steps run in order on the UI thread (modal loops
 // included), each once its dialog is up and its control is visible and enabled.
 using System;
 using System.Collections.Generic;
@@ -73,7 +73,7 @@ namespace BroadcasterHost
             list.ClearSelected();
             for (int i = 0; i < list.Items.Count; i++)
             {
-                if (value == "*" || string.Equals(list.GetItemText(list.Items[i]), value, StringComparison.OrdinalIgnoreCase))
+                if (value == "*" || (value.Length > 0 && list.GetItemText(list.Items[i]).IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0))
                     list.SetSelected(i, true);
             }
         }

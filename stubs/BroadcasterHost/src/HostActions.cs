@@ -200,6 +200,9 @@ namespace BroadcasterHost
                     result.Success = best != null && !best.Cancel && best.Exception == null;
                     if (best != null)
                         result.Args = args = best;
+                    // The ingest that the pings chose is where the core streams to.
+                    if (result.Success && !string.IsNullOrEmpty(args.AutoIngestUrl))
+                        args.RtmpUrl = args.AutoIngestUrl;
                 }
                 result.RtmpUrl = args.RtmpUrl;
                 result.StreamName = args.StreamName;

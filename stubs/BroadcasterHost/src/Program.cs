@@ -237,13 +237,15 @@ namespace BroadcasterHost
             {
                 try
                 {
-                    HostActions.Fill(form, sets);
-                    foreach (var name in clicks)
+                    // --set and --click steps in the order given (a click has no control value).
+                    foreach (var step in sets)
                     {
-                        if (name.Contains(":"))
-                            HostActions.ClickLink(form, name.Substring(0, name.IndexOf(':')), name.Substring(name.IndexOf(':') + 1));
+                        if (step.Key != null)
+                            HostActions.Fill(form, new[] { step });
+                        else if (step.Value.Contains(":"))
+                            HostActions.ClickLink(form, step.Value.Substring(0, step.Value.IndexOf(':')), step.Value.Substring(step.Value.IndexOf(':') + 1));
                         else
-                            HostActions.Click(form, name);
+                            HostActions.Click(form, step.Value);
                     }
                     // Without --ok the dialog is shown as it opened, then closed.
                     if (accept)

@@ -92,10 +92,14 @@ namespace WebStandIn.Services
             /// <summary>How long the access tokens that it issues last.</summary>
             public int TokenLifetimeSeconds = 3600;
 
-            /// <summary>Where a live video is published: the ingest servers by name.</summary>
+            /// <summary>
+            /// Where a live video is published: the ingest servers by name. "{self}" stands for the
+            /// stand-in's own address, the one ingest that answers a connection (nothing is streamed),
+            /// so that the pings of the automatic server choice find it.
+            /// </summary>
             public readonly Dictionary<string, string> Ingests = new Dictionary<string, string>
             {
-                { "Paris", "rtmp://publish-eu.dailymotion.example/publish-dm" },
+                { "Paris", "rtmp://{self}/publish-dm" },
                 { "New York", "rtmp://publish-us.dailymotion.example/publish-dm" },
                 { "Singapore", "rtmp://publish-ap.dailymotion.example/publish-dm" },
             };
@@ -479,13 +483,14 @@ namespace WebStandIn.Services
         {
             bool own = c.Grant != null && c.Grant.Subject == v.Owner;
             bool live = v.Mode == "live";
-            string publish = own && live ? c.State.Ingests.Values.First() + "/" + v.Id + "?auth=" + v.StreamKey : null;
+            string self = "127.0.0.1:" + c.Request.StandIn.Port.ToString(CultureInfo.InvariantCulture);
+            string publish = own && live ? c.State.Ingests.Values.First().Replace("{self}", self) + "/" + v.Id + "?auth=" + v.StreamKey : null;
             JObject ingests = null;
             if (live)
             {
                 ingests = new JObject();
                 foreach (var kv in c.State.Ingests)
-                    ingests[kv.Key] = kv.Value;
+                    ingests[kv.Key] = kv.Value.Replace("{self}", self);
             }
             DmAccount owner = c.State.Account(v.Owner);
             return new JObject

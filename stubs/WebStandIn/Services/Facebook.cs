@@ -743,7 +743,10 @@ namespace WebStandIn.Services
             return null;
         }
 
-        /// <summary>The live video if the token may change it: that of the user or page that posted it.</summary>
+        /// <summary>
+        /// The live video if the token may change it: that of the user who posted it, or for a page's
+        /// video the page's token or the token of the user who runs the page.
+        /// </summary>
         private static Response mayChange(FacebookState state, TokenGrant grant, string id, out FbLiveVideo video)
         {
             if (!state.LiveVideos.TryGetValue(id, out video))
@@ -751,7 +754,7 @@ namespace WebStandIn.Services
             FbEvent e;
             string poster = state.Events.TryGetValue(video.TargetId, out e) && e.PageId != null ? e.PageId : video.TargetId;
             var kind = state.Find(poster)?.Kind;
-            bool allowed = kind == "page" ? grant.Subject == poster : state.OwnerOf(video.TargetId)?.Id == grant.Subject;
+            bool allowed = (kind == "page" && grant.Subject == poster) || state.OwnerOf(poster)?.Id == grant.Subject;
             return allowed ? null : graphError(403, "OAuthException", 200, "(#200) Permissions error");
         }
 

@@ -376,7 +376,7 @@ namespace WebStandIn.Services
             Response denied = authorize(r, out account);
             if (denied != null)
                 return denied;
-            var body = r.Json() as JObject;
+            var body = json(r) as JObject;
             var state = r.StandIn.State<GoogleState>();
             lock (state.Sync)
             {
@@ -492,7 +492,7 @@ namespace WebStandIn.Services
                 return denied;
             if (!account.LiveStreamingEnabled)
                 return apiError(403, "liveStreamingNotEnabled", "The user is not enabled for live streaming.", "youtube.liveBroadcast");
-            var body = r.Json() as JObject;
+            var body = json(r) as JObject;
             var snippet = body?["snippet"] as JObject;
             if (snippet == null || string.IsNullOrEmpty((string)snippet["title"]))
                 return apiError(400, "titleRequired", "The live broadcast's title must be specified.", "youtube.liveBroadcast");
@@ -549,7 +549,7 @@ namespace WebStandIn.Services
             Response denied = authorize(r, out account);
             if (denied != null)
                 return denied;
-            var body = r.Json() as JObject;
+            var body = json(r) as JObject;
             var state = r.StandIn.State<GoogleState>();
             lock (state.Sync)
             {
@@ -682,7 +682,7 @@ namespace WebStandIn.Services
                 return denied;
             if (!account.LiveStreamingEnabled)
                 return apiError(403, "liveStreamingNotEnabled", "The user is not enabled for live streaming.", "youtube.liveStream");
-            var body = r.Json() as JObject;
+            var body = json(r) as JObject;
             if (string.IsNullOrEmpty((string)body?["snippet"]?["title"]))
                 return apiError(400, "titleRequired", "The stream's title must be specified.", "youtube.liveStream");
             var cdn = body["cdn"] as JObject;
@@ -756,7 +756,7 @@ namespace WebStandIn.Services
             Response denied = authorize(r, out account);
             if (denied != null)
                 return denied;
-            var body = r.Json() as JObject;
+            var body = json(r) as JObject;
             var state = r.StandIn.State<GoogleState>();
             lock (state.Sync)
             {
@@ -829,7 +829,7 @@ namespace WebStandIn.Services
             Response denied = authorize(r, out account);
             if (denied != null)
                 return denied;
-            var snippet = (r.Json() as JObject)?["snippet"] as JObject;
+            var snippet = (json(r) as JObject)?["snippet"] as JObject;
             string text = (string)snippet?["textMessageDetails"]?["messageText"];
             if (snippet == null || (string)snippet["type"] != "textMessageEvent" || string.IsNullOrEmpty(text))
                 return apiError(400, "messageTextInvalid", "The message text is missing or invalid.", "youtube.liveChat");
@@ -878,7 +878,7 @@ namespace WebStandIn.Services
             var state = r.StandIn.State<GoogleState>();
             lock (state.Sync)
             {
-                var session = new UploadSession { Kind = kind, Owner = account.Subject, Part = r.Param("part"), Metadata = r.Json() as JObject };
+                var session = new UploadSession { Kind = kind, Owner = account.Subject, Part = r.Param("part"), Metadata = json(r) as JObject };
                 if (kind == "thumbnail")
                 {
                     JObject video = state.Video(r.Param("videoId"));
@@ -993,6 +993,23 @@ namespace WebStandIn.Services
         private static Response oauthError(int status, string error, string description)
         {
             return Response.Json(status, new JObject { ["error"] = error, ["error_description"] = description });
+        }
+
+        /// <summary>The JSON body (the client library sends it gzip-compressed), or null.</summary>
+        private static JToken json(Request r)
+        {
+            if (!string.Equals(r.Header("Content-Encoding"), "gzip", StringComparison.OrdinalIgnoreCase))
+                return r.Json();
+            try
+            {
+                using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(r.Body), System.IO.Compression.CompressionMode.Decompress))
+                using (var reader = new StreamReader(zip, System.Text.Encoding.UTF8))
+                    return JToken.Parse(reader.ReadToEnd());
+            }
+            catch (Exception ex) when (ex is InvalidDataException || ex is Newtonsoft.Json.JsonException)
+            {
+                return null;
+            }
         }
 
         private static HashSet<string> partsOf(Request r)

@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using BriviRa.Quamelix.AddinFramework;
+using BroadcasterHost;
+using WebStandIn;
+using Xunit;
+using DmState = WebStandIn.Services.DailyMotion.DailyMotionState;
+using DmVideo = WebStandIn.Services.DailyMotion.DmVideo;
+
+namespace QuameLix.Tests
+{
+    /// <summary>
+    /// Dailymotion's jobs as the broadcaster stand-in runs them, against the web stand-in (its
+    /// Dailymotion handlers and the product's service API proxy) reached through the proxy setting;
+    /// the system browser is the web stand-in's xdg-open.
+    /// </summary>
+    public class DailyMotionTests : IDisposable
+    {
+        private readonly StandIn standIn = new StandIn();
+        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "dm-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly IWebProxy oldProxy = WebRequest.DefaultWebProxy;
+        private readonly string oldPath = Environment.GetEnvironmentVariable("PATH");
+        private readonly StandInHost host;
+        private readonly HostActions actions;
+        private readonly PluginInfo plugin;
+        private static readonly string binDir = Path.GetDirectoryName(typeof(global::DailyMotion.frmDailyMotion).Assembly.Location);
+
+        /// <summary>Add output: the wizard skipped, Authorize in the settings (sign-in in the browser).</summary>
+        private static readonly string[] signIn = { "AutoSetup:btnSkipWizard", "frmDailyMotion:lblAuthorize" };
+
+        public DailyMotionTests()
+        {
+            standIn.Start(0);
+            WebRequest.DefaultWebProxy = new WebProxy(standIn.ProxyUrl);
+            string browser = Path.GetFullPath(Path.Combine(binDir, "..", "stubs", "WebStandIn", "browser"));
+            Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + oldPath);
+            Environment.SetEnvironmentVariable("http_proxy", standIn.ProxyUrl);
+            Environment.SetEnvironmentVariable("https_proxy", standIn.ProxyUrl);
+
+            host = new StandInHost(dataDir) { Interactive = false, Output = TextWriter.Null };
+            host.StartAnsweringMessageBoxes();
+            Application.ThreadException += recordThreadException;
+            actions = new HostActions(host, PluginCatalog.Load(binDir));
+            plugin = actions.Catalog.Find("DailyMotion");
+            Assert.NotNull(plugin);
+        }
+
+        public void Dispose()
+        {
+            Application.ThreadException -= recordThreadException;
+            WebRequest.DefaultWebProxy = oldProxy;
+            Environment.SetEnvironmentVariable("PATH", oldPath);
+            Environment.SetEnvironmentVariable("http_proxy", null);
+            Environment.SetEnvironmentVariable("https_proxy", null);
+            standIn.Dispose();
+            try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        }
+
+        private void recordThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
+        }
+
+        private DmState Dm => standIn.State<DmState>();
+
+        private string records => string.Join(Environment.NewLine, host.Records);
+
+        /// <summary>
+        /// Add output with the dialog steps (then OK, unless the steps end the dialog); onSettings
+        /// runs in the settings dialog once the steps are done.
+        /// </summary>
+        private Channel addOutput(IEnumerable<string> steps, Action<Form> onSettings = null, bool ok = true)
+        {
+            System.Windows.Forms.Timer script = DialogScript.Play(host, steps);
+            Channel channel = actions.AddOutput(plugin, null, form =>
+            {
+                // The steps in this dialog are done once the timer has stopped.
+                var wait = new System.Windows.Forms.Timer { Interval = 100 };
+                wait.Tick += (s, e) =>
+                {
+                    if (script.Enabled)
+                        return;
+                    wait.Dispose();
+                    try
+                    {
+                        onSettings?.Invoke(form);
+                        if (ok)
+                            HostActions.Accept(form);
+                    }
+                    catch (Exception ex)
+                    {
+                        host.Record("test error", ex.ToString());
+                    }
+                    HostActions.Cancel(form);
+                };
+                wait.Start();
+            });
+            return channel;
+        }
+
+        private Channel addSignedInOutput()
+        {
+            Channel channel = addOutput(signIn);
+            Assert.True(channel != null, records);
+            return channel;
+        }
+
+        private string storedToken(Channel channel, string name)
+        {
+            using (var props = actions.CreateSettings(plugin, channel, false))
+                return props.GetProfileData<string>(props.ServiceId.ToString() + channel.Username, name);
+        }
+
+        private DmVideo addLiveVideo(string title)
+        {
+            lock (Dm.Sync)
+            {
+                DmVideo video = Dm.AddVideo(Dm.SignedInUserId);
+                video.Title = title;
+                video.Mode = "live";
+                video.Channel = "videogames";
+                video.Published = true;
+                return video;
+            }
+        }
+
+        [Fact]
+        public void SignInStoresTheTokenOfTheAccount()
+        {
+            Channel channel = addSignedInOutput();
+
+            Assert.Equal("standin_streamer", channel.Username);
+            TokenGrant grant = standIn.Tokens.Find("dailymotion", storedToken(channel, "access_token"));
+            Assert.NotNull(grant);
+            Assert.Equal(Dm.SignedInUserId, grant.Subject);
+            Assert.Equal(Dm.SignedInUserId, storedToken(channel, "uid"));
+        }
+
+        [Fact]
+        public void SavingCreatesTheLiveVideoAndGoLiveReturnsItsRtmpAddressAndStreamName()
+        {
+            Channel channel = addSignedInOutput();
+
+            DmVideo video = Dm.Videos.Single();
+            Assert.Equal("live", video.Mode);
+            Assert.Equal("standin_streamer Live", video.Title);
+            Assert.Equal("videogames", video.Channel);
+            Assert.Equal(video.Id, channel.GetRtmpConfig("videoId"));
+
+            GoLiveResult result = actions.GoLive(channel);
+            Assert.True(result.Success, records);
+            Assert.Equal("rtmp://127.0.0.1:" + standIn.Port + "/publish-dm", result.RtmpUrl);
+            Assert.Equal(video.Id + "?auth=" + video.StreamKey, result.StreamName);
+        }
+
+        [Fact]
+        public void AnExpiredTokenIsRefreshedAndStored()
+        {
+            Dm.TokenLifetimeSeconds = 4;
+            Channel channel = addSignedInOutput();
+            string first = storedToken(channel, "access_token");
+            Dm.TokenLifetimeSeconds = 3600;
+            Thread.Sleep(TimeSpan.FromSeconds(4.5));
+            Assert.Null(standIn.Tokens.Find("dailymotion", first));
+
+            GoLiveResult result = actions.GoLive(channel);
+
+            Assert.True(result.Success, records);
+            string refreshed = storedToken(channel, "access_token");
+            Assert.NotEqual(first, refreshed);
+            Assert.NotNull(standIn.Tokens.Find("dailymotion", refreshed));
+        }
+
+        [Fact]
+        public void TheAudienceOfTheLiveVideoIsTheViewerCount()
+        {
+            Channel channel = addSignedInOutput();
+            DmVideo video = Dm.Videos.Single();
+            lock (Dm.Sync)
+            {
+                video.OnAir = true;
+                video.Audience = 42;
+            }
+
+            using (var props = actions.CreateSettings(plugin, channel, false))
+            {
+                IStreamStat stat = props.CreateStreamMonitor(channel.StreamChannel);
+                Assert.True(stat.SupportViewerCount);
+                stat.Start();
+                try
+                {
+                    var until = DateTime.UtcNow.AddSeconds(30);
+                    while (stat.Viewers == 0 && DateTime.UtcNow < until)
+                        Thread.Sleep(100);
+                    Assert.Equal(42, stat.Viewers);
+                }
+                finally
+                {
+                    stat.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void DeleteVideosRemovesTheChosenVideos()
+        {
+            DmVideo first = addLiveVideo("First");
+            DmVideo second = addLiveVideo("Second");
+            DmVideo kept = addLiveVideo("Kept");
+
+            // The delete button that the start argument showdeletevideosbuttonfordm shows, pressed;
+            // in its dialog two videos are chosen and deleted, then it is closed.
+            string[] steps = signIn.Concat(new[]
+            {
+                "frmDailyMotion:btnDeleteVideos",
+                "DeleteVideos:videos=" + first.Id + " - First",
+                "DeleteVideos:btnDeleteSelected",
+                "DeleteVideos:videos=",
+                "DeleteVideos:close",
+            }).ToArray();
+            var show = new System.Windows.Forms.Timer { Interval = 50 };
+            show.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<global::DailyMotion.frmDailyMotion>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                show.Dispose();
+                form.Controls.Find("btnDeleteVideos", true).Single().Visible = true;
+            };
+            show.Start();
+            addOutput(steps, ok: false);
+
+            Assert.Null(Dm.Video(first.Id));
+            Assert.NotNull(Dm.Video(second.Id));
+            Assert.NotNull(Dm.Video(kept.Id));
+        }
+
+        [Fact]
+        public void AnInvalidSaveShowsTheServicesErrorMessage()
+        {
+            // The category chosen in the dialog is no longer one of the service's.
+            Channel channel = addOutput(signIn, form =>
+            {
+                lock (Dm.Sync)
+                    Dm.Categories.Remove("videogames");
+            });
+
+            Assert.Null(channel);
+            Assert.Contains("The Dailymotion server returned an error: channel: no such channel videogames", records);
+            Assert.Empty(Dm.Videos);
+        }
+    }
+}
