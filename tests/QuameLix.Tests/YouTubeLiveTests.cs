@@ -207,12 +207,11 @@ namespace QuameLix.Tests
         {
             Channel channel = addSignedInOutput();
             Google.SignedIn.LiveStreamingEnabled = false;
-            var sw = new StringWriter(); standIn.Log = sw;
 
             GoLiveResult result = goLive(channel);
 
             Assert.False(result.Success);
-            Assert.True(host.Records.Any(r => r.StartsWith("message:") && r.Contains("liveStreamingNotEnabled")), Log + sw);
+            Assert.True(host.Records.Any(r => r.StartsWith("message:") && r.Contains("liveStreamingNotEnabled")), Log);
             Assert.Empty(Google.Broadcasts);
         }
 

@@ -4,7 +4,8 @@
 // "Form:control" clicks the control (a button, or any control's click, e.g. a label used as a link),
 // "Form:control=value" sets it (as --set does; a list box selects the items whose text holds the
 // value, "*" all of them, "" none), "Form:close" closes the dialog. The steps run in order on the UI thread (modal loops
-// included), each once its dialog is up and its control is visible and enabled.
+// included), each once its dialog is up and its control is visible and enabled; the returned timer
+// stops once all of them are done.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,11 +21,15 @@ namespace BroadcasterHost
         public static Timer Play(StandInHost host, IEnumerable<string> steps)
         {
             var pending = new Queue<string>(steps);
+            // Steps still running (a click that opened a modal dialog returns when it closes).
+            int running = 0;
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 if (pending.Count == 0)
                 {
+                    if (running > 0)
+                        return;
                     timer.Stop();
                     timer.Dispose();
                     return;
@@ -48,15 +53,27 @@ namespace BroadcasterHost
                 var control = form.Controls.Find(name, true).FirstOrDefault();
                 if (control == null || !control.Visible || !control.Enabled)
                     return;
-                // Taken off first: a click may open a modal dialog whose steps follow.
+                // Taken off first, and done from the message loop rather than inside this tick: a
+                // click may open a modal dialog whose steps follow.
                 pending.Dequeue();
                 host.Record("dialog", step);
-                if (eq >= 0)
-                    set(form, control, action.Substring(eq + 1));
-                else if (control is IButtonControl)
-                    ((IButtonControl)control).PerformClick();
-                else
-                    OnClick.Invoke(control, new object[] { EventArgs.Empty });
+                running++;
+                control.BeginInvoke(new Action(() =>
+                {
+                    try
+                    {
+                        if (eq >= 0)
+                            set(form, control, action.Substring(eq + 1));
+                        else if (control is IButtonControl)
+                            ((IButtonControl)control).PerformClick();
+                        else
+                            OnClick.Invoke(control, new object[] { EventArgs.Empty });
+                    }
+                    finally
+                    {
+                        running--;
+                    }
+                }));
             };
             timer.Start();
             return timer;

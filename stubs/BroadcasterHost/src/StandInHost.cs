@@ -554,6 +554,9 @@ namespace BroadcasterHost
 
         private Timer _answerTimer;
 
+        /// <summary>The host that answers the message boxes: the last one that started to (one process may make several).</summary>
+        private static StandInHost _answering;
+
         /// <summary>
         /// For scripted runs: the message boxes that the plug-ins open themselves are printed and
         /// answered with their default button, as the host's own messages are. Runs on the calling
@@ -561,11 +564,14 @@ namespace BroadcasterHost
         /// </summary>
         public void StartAnsweringMessageBoxes()
         {
+            _answering = this;
             if (_answerTimer != null)
                 return;
             _answerTimer = new Timer { Interval = 100 };
             _answerTimer.Tick += (s, e) =>
             {
+                if (_answering != this)
+                    return;
                 foreach (var form in Application.OpenForms.Cast<Form>().ToList())
                 {
                     var typeName = form.GetType().Name;
