@@ -113,26 +113,30 @@ namespace QuameLix.Tests
         }
 
         /// <summary>
-        /// Notes the text of each message box while it is up (whichever host's timer answers it).
+        /// Notes the text of each message box as its first window message arrives, before any
+        /// host's timer can answer it.
         /// </summary>
         private static IDisposable watchMessageBoxes(List<string> shown)
         {
-            var stop = new System.Threading.ManualResetEventSlim();
-            var thread = new System.Threading.Thread(() =>
+            var filter = new MessageBoxWatcher(shown);
+            Application.AddMessageFilter(filter);
+            return new Disposer(() => Application.RemoveMessageFilter(filter));
+        }
+
+        private sealed class MessageBoxWatcher : IMessageFilter
+        {
+            private readonly List<string> shown;
+            private readonly HashSet<Form> seen = new HashSet<Form>();
+
+            public MessageBoxWatcher(List<string> shown) { this.shown = shown; }
+
+            public bool PreFilterMessage(ref Message m)
             {
-                while (!stop.Wait(2))
-                {
-                    foreach (var box in Application.OpenForms.Cast<Form>().ToList().Where(f => f is QuameLix.ControlLibrary.frmMessageBox))
-                    {
-                        var text = string.Join(" ", labels(box));
-                        lock (shown)
-                            if (!shown.Contains(text))
-                                shown.Add(text);
-                    }
-                }
-            }) { IsBackground = true };
-            thread.Start();
-            return new Disposer(() => { stop.Set(); thread.Join(); });
+                var form = Control.FromHandle(m.HWnd)?.FindForm();
+                if (form is QuameLix.ControlLibrary.frmMessageBox && seen.Add(form))
+                    shown.Add(string.Join(" ", labels(form)));
+                return false;
+            }
         }
 
         private static IEnumerable<string> labels(Control control)
@@ -206,7 +210,7 @@ namespace QuameLix.Tests
             using (playPrestreamPage("title=Late%20show&categoryId=26936&category=Music&language=zz"))
                 Assert.True(actions.GoLive(channel).Success);
 
-            Assert.Contains(shown, m => m.Contains("The specified locale is invalid"));
+            Assert.True(shown.Any(m => m.Contains("The specified locale is invalid")), string.Join(Environment.NewLine, host.Records.Concat(shown)) + Environment.NewLine + log);
             Assert.Equal("en", Account.Language);
             Assert.Equal("Late show", Account.Title);
             Assert.Equal("26936", Account.GameId);

@@ -4,7 +4,8 @@
 // "Form:control" clicks the control (a button, or any control's click, e.g. a label used as a link),
 // "Form:control=value" sets it (as --set does; a list box selects the items whose text holds the
 // value, "*" all of them, "" none), "Form:close" closes the dialog. The steps run in order on the UI thread (modal loops
-// included), each once its dialog is up and its control is visible and enabled; the returned timer
+// included), each once its dialog is up, the dialog's step before it is done and its control is visible
+// and enabled; the returned timer
 // stops once all of them are done.
 using System;
 using System.Collections.Generic;
@@ -21,14 +22,15 @@ namespace BroadcasterHost
         public static Timer Play(StandInHost host, IEnumerable<string> steps)
         {
             var pending = new Queue<string>(steps);
-            // Steps still running (a click that opened a modal dialog returns when it closes).
-            int running = 0;
+            // The dialogs whose step is still running (a click that opened a modal dialog returns when
+            // it closes): their next step waits for it, a step in the dialog it opened doesn't.
+            var running = new List<Form>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 if (pending.Count == 0)
                 {
-                    if (running > 0)
+                    if (running.Count > 0)
                         return;
                     timer.Stop();
                     timer.Dispose();
@@ -39,7 +41,7 @@ namespace BroadcasterHost
                 string formName = colon < 0 ? step : step.Substring(0, colon);
                 string action = colon < 0 ? "" : step.Substring(colon + 1);
                 var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.GetType().Name == formName);
-                if (form == null)
+                if (form == null || running.Contains(form))
                     return;
                 if (action == "close")
                 {
@@ -57,7 +59,7 @@ namespace BroadcasterHost
                 // click may open a modal dialog whose steps follow.
                 pending.Dequeue();
                 host.Record("dialog", step);
-                running++;
+                running.Add(form);
                 control.BeginInvoke(new Action(() =>
                 {
                     try
@@ -71,7 +73,7 @@ namespace BroadcasterHost
                     }
                     finally
                     {
-                        running--;
+                        running.Remove(form);
                     }
                 }));
             };
