@@ -24,5 +24,5 @@ if [ "$1" = test ]; then
   packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
   runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
   cd bin
-  xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" QuameLix.Tests.dll -parallel none -noshadow -noappdomain "${@:2}" 2>&1 | tee ../test-output.txt
+  timeout 3000 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" QuameLix.Tests.dll -parallel none -noshadow -noappdomain "${@:2}" 2>&1 | tee ../test-output.txt
 fi
