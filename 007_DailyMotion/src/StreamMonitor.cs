@@ -1,14 +1,14 @@
 namespace DailyMotion
 {
     /// <summary>
-    /// The live video's stream monitor: the settings form polls the audience through its fetch
-    /// handler and hands the count in with SetViewerCount; ShowAds writes the ad status into its
-    /// properties.
+    /// The live video's stream monitor: every 15 seconds (as the other outputs poll) the settings
+    /// form fetches the audience through its fetch handler and hands the count in with
+    /// SetViewerCount; ShowAds writes the ad status into its properties.
     /// </summary>
     public class StreamMonitor : BriviRa.StreamingSdk.StreamMonitor
     {
         public StreamMonitor(bool supportsAds)
-            : base()
+            : base(15000)
         {
             SetProperty<bool>(PropSupportsAds, supportsAds);
         }

@@ -132,7 +132,8 @@ namespace QuameLix.Tests
 
             public bool PreFilterMessage(ref Message m)
             {
-                var form = Control.FromHandle(m.HWnd)?.FindForm();
+                var control = Control.FromChildHandle(m.HWnd);
+                var form = control as Form ?? control?.TopLevelControl as Form;
                 if (form is QuameLix.ControlLibrary.frmMessageBox && seen.Add(form))
                     shown.Add(string.Join(" ", labels(form)));
                 return false;
