@@ -301,7 +301,7 @@ namespace GoogleServicesAPI
                         // Any exception from revocation clears the local tokens before it is
                         // rethrown, and the outer handler then records it in LastException and
                         // returns false.
-                        return await _userCredential.RevokeTokenAsync(CancellationToken.None);
+                        return await _userCredential.RevokeTokenAsync(CancellationToken.None).ConfigureAwait(false);
                     }
                     catch (Exception)
                     {

@@ -52,6 +52,7 @@ namespace QuameLix.Tests
         public void Dispose()
         {
             Application.ThreadException -= recordThreadException;
+            host.StopAnsweringMessageBoxes();
             CustomConfig.LoadStartupDic(null);
             WebRequest.DefaultWebProxy = oldProxy;
             Environment.SetEnvironmentVariable("PATH", oldPath);

@@ -46,7 +46,9 @@ namespace QuameLix.Tests
             Environment.SetEnvironmentVariable("https_proxy", standIn.ProxyUrl);
 
             host = new StandInHost(dataDir) { Interactive = false, Output = TextWriter.Null };
-            // The plug-in's message boxes are answered here: a question with `answer`.
+            // The plug-in's message boxes are answered here, a question with `answer`: no host answers them.
+            host.StartAnsweringMessageBoxes();
+            host.StopAnsweringMessageBoxes();
             messageBoxes = new System.Windows.Forms.Timer { Interval = 100 };
             messageBoxes.Tick += (s, e) =>
             {
@@ -260,7 +262,7 @@ namespace QuameLix.Tests
             messages.Clear();
             addOutput("2002", form => ((ChannelPropsForm1)form).btnTestBW_Click(null, EventArgs.Empty));
             Assert.Empty(messages);
-            Assert.Contains(host.Records, r => r.Contains("bandwidth test"));
+            Assert.Contains(host.Records, r => r.StartsWith("bandwidth test", StringComparison.Ordinal));
         }
     }
 }

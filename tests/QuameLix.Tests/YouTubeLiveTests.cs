@@ -137,12 +137,36 @@ namespace QuameLix.Tests
             Channel channel = addSignedInOutput();
 
             Assert.Equal(Google.SignedIn.Name, channel.Username);
-            var accounts = ServicePropertiesList.Deserialize(host.LoadShareServiceData(new Guid("6CAFFE7A-3C74-4eab-960E-48E944BF5CA8").ToString() + "accounts"));
-            ServiceProperties account = accounts.Single(a => a.GetStringProperty("username") == channel.Username);
+            ServiceProperties account = storedAccount(channel);
             TokenGrant grant = standIn.Tokens.Find("google", account.GetStringProperty("access_token"));
             Assert.NotNull(grant);
             Assert.Equal(Google.SignedInSubject, grant.Subject);
             Assert.Equal(grant.RefreshToken, account.GetStringProperty("refresh_token"));
+        }
+
+        private ServiceProperties storedAccount(Channel channel)
+        {
+            var accounts = ServicePropertiesList.Deserialize(host.LoadShareServiceData(new Guid("6CAFFE7A-3C74-4eab-960E-48E944BF5CA8").ToString() + "accounts"));
+            return accounts.Single(a => a.GetStringProperty("username") == channel.Username);
+        }
+
+        [Fact]
+        public void AnExpiredTokenIsRefreshedSilentlyAndStoredAgain()
+        {
+            Google.TokenLifetimeSeconds = 2;
+            Channel channel = addSignedInOutput();
+            string expired = storedAccount(channel).GetStringProperty("access_token");
+            Thread.Sleep(3000);
+            Assert.Null(standIn.Tokens.Find("google", expired));
+            Google.TokenLifetimeSeconds = 3600;
+            var sw = new StringWriter(); standIn.Log = sw;
+
+            GoLiveResult result = goLive(channel);
+
+            Assert.True(result.Success, Log + sw);
+            string refreshed = storedAccount(channel).GetStringProperty("access_token");
+            Assert.NotEqual(expired, refreshed);
+            Assert.NotNull(standIn.Tokens.Find("google", refreshed));
         }
 
         [Fact]

@@ -50,6 +50,7 @@ namespace BroadcasterHost
             var pages = new List<string>();
             // --dialog: steps in the dialogs that the plug-in opens itself (see DialogScript).
             var dialogs = new List<string>();
+            var startSettings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             var positional = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
@@ -78,6 +79,14 @@ namespace BroadcasterHost
                     default:
                         if (a.StartsWith("--"))
                             return Fail(Usage, 2);
+                        // key:value: a start setting, as the core is started with (the framework's and the
+                        // plug-ins' CheckConfig and command-line checks read it, e.g. showdeletevideosbuttonfordm:1).
+                        if (a.Contains(":"))
+                        {
+                            int colon = a.IndexOf(':');
+                            startSettings[a.Substring(0, colon)] = a.Substring(colon + 1);
+                            break;
+                        }
                         positional.Add(a);
                         break;
                 }
@@ -94,6 +103,7 @@ namespace BroadcasterHost
             // first), which the framework and the plug-ins read through CustomConfig.
             QuameLix.CommonUtils.App.CustomConfig.ClientName = "broadcaster";
             QuameLix.CommonUtils.App.CustomConfig.LoadCustomSettings(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XmlSettings2.xml"));
+            QuameLix.CommonUtils.App.CustomConfig.LoadStartupDic(startSettings);
             var host = new StandInHost(dataDir) { SuppressPrestreamDialog = suppressPrestream };
             // An error inside a window's message (painting and the like) is recorded (and printed
             // from the command line) rather than shown in the runtime's error dialog; the run goes on.

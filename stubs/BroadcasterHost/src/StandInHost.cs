@@ -589,6 +589,16 @@ namespace BroadcasterHost
             _answerTimer.Start();
         }
 
+        /// <summary>
+        /// Stops answering message boxes for this host (a test's host, so that later runs answer
+        /// their own).
+        /// </summary>
+        public void StopAnsweringMessageBoxes()
+        {
+            if (_answering == this)
+                _answering = null;
+        }
+
         private static void CollectTexts(Control control, List<string> texts)
         {
             foreach (Control c in control.Controls)
