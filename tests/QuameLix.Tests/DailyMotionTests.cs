@@ -241,6 +241,34 @@ namespace QuameLix.Tests
         }
 
         [Fact]
+        public void TheWizardTestsTheBandwidthThroughTheHostAndAppliesTheResolutionAndFrameRate()
+        {
+            host.Settings.Set("framerate", "60");
+            // Finish once the bandwidth test is done (Next is enabled again on the test's page).
+            var finish = new System.Windows.Forms.Timer { Interval = 200 };
+            finish.Tick += (s, e) =>
+            {
+                var wizard = Application.OpenForms.OfType<global::DailyMotion.AutoSetup>().FirstOrDefault(f => f.Visible);
+                var next = wizard == null ? null : wizard.Controls.Find("btnNext", true).Single();
+                if (next == null || !next.Enabled || next.Text != "Finish")
+                    return;
+                finish.Dispose();
+                ((Button)next).PerformClick();
+            };
+            finish.Start();
+            Channel channel = addOutput(new[] { "AutoSetup:btnAuthorize" });
+            finish.Dispose();
+
+            Assert.True(channel != null, records);
+            DmVideo test = Dm.Videos.Single(v => v.Title == "QuameLix Bandwidth Test");
+            Assert.True(test.Private);
+            Assert.Contains(host.Records, r => r.Contains("bandwidth test started") && r.Contains(test.Id));
+            Assert.Equal("640,360", host.Settings.Get("resolution"));
+            Assert.Equal("30", host.Settings.Get("framerate"));
+            Assert.Equal("700k", channel.MaxBitrate);
+        }
+
+        [Fact]
         public void AnInvalidSaveShowsTheServicesErrorMessage()
         {
             // The category chosen in the dialog is no longer one of the service's.

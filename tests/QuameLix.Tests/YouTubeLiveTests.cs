@@ -141,7 +141,7 @@ namespace QuameLix.Tests
             TokenGrant grant = standIn.Tokens.Find("google", account.GetStringProperty("access_token"));
             Assert.NotNull(grant);
             Assert.Equal(Google.SignedInSubject, grant.Subject);
-            Assert.Equal(grant.RefreshToken, account.GetStringProperty("refresh_token"));
+            Assert.True(Google.RefreshTokens.ContainsKey(account.GetStringProperty("refresh_token") ?? ""));
         }
 
         private ServiceProperties storedAccount(Channel channel)
@@ -159,11 +159,10 @@ namespace QuameLix.Tests
             Thread.Sleep(3000);
             Assert.Null(standIn.Tokens.Find("google", expired));
             Google.TokenLifetimeSeconds = 3600;
-            var sw = new StringWriter(); standIn.Log = sw;
 
             GoLiveResult result = goLive(channel);
 
-            Assert.True(result.Success, Log + sw);
+            Assert.True(result.Success, Log);
             string refreshed = storedAccount(channel).GetStringProperty("access_token");
             Assert.NotEqual(expired, refreshed);
             Assert.NotNull(standIn.Tokens.Find("google", refreshed));

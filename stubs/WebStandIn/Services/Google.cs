@@ -115,6 +115,12 @@ namespace WebStandIn.Services
             public readonly List<JObject> ChatMessages = new List<JObject>();
             public readonly Dictionary<string, UploadSession> Uploads = new Dictionary<string, UploadSession>();
 
+            /// <summary>
+            /// Google keeps a refresh token valid across refreshes: each refresh token that was handed out,
+            /// with the stand-in's current one of its grant (Tokens renews both on a refresh).
+            /// </summary>
+            public readonly Dictionary<string, string> RefreshTokens = new Dictionary<string, string>();
+
             /// <summary>The video categories of the US region: id, title, assignable.</summary>
             public readonly List<Tuple<string, string, bool>> Categories = new List<Tuple<string, string, bool>>
             {
@@ -174,21 +180,34 @@ namespace WebStandIn.Services
                 if (code == null)
                     return oauthError(400, "invalid_grant", "Malformed auth code.");
                 grant = r.StandIn.Tokens.Issue(Service, clientId, code.Subject, code.Scope, state.TokenLifetimeSeconds);
+                lock (state.Sync)
+                    state.RefreshTokens[grant.RefreshToken] = grant.RefreshToken;
+                return Response.Json(200, new JObject
+                {
+                    ["access_token"] = grant.AccessToken,
+                    ["expires_in"] = grant.ExpiresIn,
+                    ["refresh_token"] = grant.RefreshToken,
+                    ["scope"] = grant.Scope ?? "",
+                    ["token_type"] = "Bearer",
+                });
             }
-            else if (grantType == "refresh_token")
-            {
-                grant = r.StandIn.Tokens.Refresh(Service, r.Param("refresh_token"), clientId, state.TokenLifetimeSeconds);
-                if (grant == null)
-                    return oauthError(400, "invalid_grant", "Token has been expired or revoked.");
-            }
-            else
+            if (grantType != "refresh_token")
                 return oauthError(400, "unsupported_grant_type", "Invalid grant_type: " + grantType);
 
+            // A refresh gives a new access token; the refresh token stays the one the client holds.
+            string refreshToken = r.Param("refresh_token") ?? "";
+            lock (state.Sync)
+            {
+                string current;
+                grant = r.StandIn.Tokens.Refresh(Service, state.RefreshTokens.TryGetValue(refreshToken, out current) ? current : refreshToken, clientId, state.TokenLifetimeSeconds);
+                if (grant == null)
+                    return oauthError(400, "invalid_grant", "Token has been expired or revoked.");
+                state.RefreshTokens[refreshToken] = grant.RefreshToken;
+            }
             return Response.Json(200, new JObject
             {
                 ["access_token"] = grant.AccessToken,
                 ["expires_in"] = grant.ExpiresIn,
-                ["refresh_token"] = grant.RefreshToken,
                 ["scope"] = grant.Scope ?? "",
                 ["token_type"] = "Bearer",
             });
@@ -199,6 +218,11 @@ namespace WebStandIn.Services
             string token = r.Param("token");
             if (string.IsNullOrEmpty(token))
                 return oauthError(400, "invalid_request", "Bad Request");
+            var state = r.StandIn.State<GoogleState>();
+            string current;
+            lock (state.Sync)
+                if (state.RefreshTokens.TryGetValue(token, out current))
+                    token = current;
             return r.StandIn.Tokens.Revoke(Service, token) ? Response.Empty(200) : oauthError(400, "invalid_token", "Token expired or revoked");
         }
 
