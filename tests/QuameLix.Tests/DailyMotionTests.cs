@@ -269,6 +269,26 @@ namespace QuameLix.Tests
         }
 
         [Fact]
+        public void AnAdBreakIsRefusedWithoutALicence()
+        {
+            // A partner's live video on air: only the licence, which the host hasn't, is missing.
+            Channel channel = addSignedInOutput();
+            DmVideo video = Dm.Videos.Single();
+            lock (Dm.Sync)
+            {
+                Dm.Account(Dm.SignedInUserId).Partner = true;
+                video.OnAir = true;
+            }
+            Assert.True(actions.GoLive(channel).Success, records);
+
+            ushort length = 30;
+            Assert.False(actions.ShowAds(channel, ref length));
+
+            Assert.Contains(host.Records, r => r.Contains("ad break") && r.Contains("refused"));
+            Assert.Null(video.AdBreakEnd);
+        }
+
+        [Fact]
         public void AnInvalidSaveShowsTheServicesErrorMessage()
         {
             // The category chosen in the dialog is no longer one of the service's.

@@ -281,6 +281,25 @@ namespace BroadcasterHost
         }
 
         /// <summary>
+        /// An ad break on a live output, as the core asks for one: the plug-in's IAuth.ShowAds with
+        /// the length (seconds) and the output's stream monitor. True when the plug-in started it
+        /// (length: the break's length that it reports); the answer is recorded.
+        /// </summary>
+        public bool ShowAds(Channel channel, ref ushort length)
+        {
+            var plugin = Catalog.FindFor(channel);
+            if (plugin == null)
+                throw new InvalidOperationException("No plug-in for the service " + channel.ServiceName);
+            using (var props = CreateSettings(plugin, channel, false))
+            {
+                IStreamStat monitor = props.CreateStreamMonitor(channel.StreamChannel);
+                bool started = GetAuth(props).ShowAds(channel, ref length, monitor);
+                Host.Record("ad break", StandInHost.ChannelText(channel) + (started ? ": started, " + length + " s" : ": refused"));
+                return started;
+            }
+        }
+
+        /// <summary>
         /// The saved output of the service: the one named, else the first.
         /// </summary>
         public Channel FindChannel(PluginInfo plugin, string name)

@@ -11,6 +11,7 @@
 //   BroadcasterHost.exe <service> stop [--channel <name>]
 //   BroadcasterHost.exe <service> settings [--channel <name>] [--set ...]... [--click ...]... [--ok]   a saved output's settings
 //   BroadcasterHost.exe <service> viewers [--channel <name>]   the live output's viewer count (its stream monitor)
+//   BroadcasterHost.exe <service> ads [--channel <name>]   an ad break of 30 s on the live output (the plug-in's ShowAds)
 //   --dialog <form>:<control>[=<value>] | <form>:close   steps in the dialogs the plug-in opens itself
 //            (its setup wizard, a dialog that a button opens), in order (see DialogScript)
 //   options: --plugins <folder>  --data <folder> (default: BroadcasterHost.data beside it, or
@@ -30,7 +31,7 @@ namespace BroadcasterHost
     internal static class Program
     {
         private const string Usage =
-            "usage: BroadcasterHost.exe [list | <service> add-output|settings|go-live|stop|viewers] [--set <control>=<value>]... [--click <button>]... [--ok]\n" +
+            "usage: BroadcasterHost.exe [list | <service> add-output|settings|go-live|stop|viewers|ads] [--set <control>=<value>]... [--click <button>]... [--ok]\n" +
             "       [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--stop] [--plugins <folder>] [--data <folder>]\n" +
             "       [--dialog <form>:<control>[=<value>]|<form>:close]...";
 
@@ -150,6 +151,7 @@ namespace BroadcasterHost
                 case "go-live":
                 case "stop":
                 case "viewers":
+                case "ads":
                 case "settings":
                     var channel = actions.FindChannel(plugin, channelName);
                     if (channel == null)
@@ -158,6 +160,12 @@ namespace BroadcasterHost
                     {
                         int? viewers = ViewerCount.Read(actions, channel, TimeSpan.FromSeconds(30));
                         Console.WriteLine("viewers: " + (viewers.HasValue ? viewers.Value.ToString() : "not counted"));
+                        return 0;
+                    }
+                    if (positional[1] == "ads")
+                    {
+                        ushort length = 30;
+                        Console.WriteLine(actions.ShowAds(channel, ref length) ? "ad break: " + length + " s" : "ad break: refused");
                         return 0;
                     }
                     if (positional[1] == "settings")
