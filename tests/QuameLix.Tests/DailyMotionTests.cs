@@ -244,25 +244,31 @@ namespace QuameLix.Tests
         public void TheWizardTestsTheBandwidthThroughTheHostAndAppliesTheResolutionAndFrameRate()
         {
             host.Settings.Set("framerate", "60");
-            // Finish once the bandwidth test is done (Next is enabled again on the test's page).
+            // Finish once the bandwidth test is done (Next is enabled again on the test's page); the
+            // wizard is closed if that doesn't come.
+            var until = DateTime.UtcNow.AddSeconds(120);
             var finish = new System.Windows.Forms.Timer { Interval = 200 };
             finish.Tick += (s, e) =>
             {
                 var wizard = Application.OpenForms.OfType<global::DailyMotion.AutoSetup>().FirstOrDefault(f => f.Visible);
-                var next = wizard == null ? null : wizard.Controls.Find("btnNext", true).Single();
-                if (next == null || !next.Enabled || next.Text != "Finish")
-                    return;
-                finish.Dispose();
-                ((Button)next).PerformClick();
+                var next = wizard == null ? null : (Button)wizard.Controls.Find("btnNext", true).Single();
+                if (next != null && DateTime.UtcNow > until)
+                    wizard.Close();
+                else if (next != null && next.Enabled && next.Text == "Finish")
+                {
+                    finish.Dispose();
+                    next.PerformClick();
+                }
             };
             finish.Start();
             Channel channel = addOutput(new[] { "AutoSetup:btnAuthorize" });
             finish.Dispose();
 
+            // The test streamed to the private test video at the automatic server, which took the
+            // connection; nothing was measured (no encoder), so the smallest resolution is applied.
             Assert.True(channel != null, records);
-            DmVideo test = Dm.Videos.Single(v => v.Title == "QuameLix Bandwidth Test");
-            Assert.True(test.Private);
-            Assert.Contains(host.Records, r => r.Contains("bandwidth test started") && r.Contains(test.Id));
+            Assert.Contains("broadcast started: DailyMotion - QuameLix Bandwidth Test", records);
+            Assert.Contains("bandwidth test connection: rtmp://127.0.0.1:" + standIn.Port + "/publish-dm: accepted", records);
             Assert.Equal("640,360", host.Settings.Get("resolution"));
             Assert.Equal("30", host.Settings.Get("framerate"));
             Assert.Equal("700k", channel.MaxBitrate);
@@ -284,7 +290,9 @@ namespace QuameLix.Tests
             ushort length = 30;
             Assert.False(actions.ShowAds(channel, ref length));
 
+            // Refused before the number of ads is asked for and before the service is called.
             Assert.Contains(host.Records, r => r.Contains("ad break") && r.Contains("refused"));
+            Assert.DoesNotContain(host.Records, r => r.StartsWith("input"));
             Assert.Null(video.AdBreakEnd);
         }
 

@@ -37,6 +37,8 @@ namespace BroadcasterHost
             ChannelList.UserMail = UserEmail;
             LoadChannels();
             LoadLive();
+            // The framework's own texts come from the host's language file too.
+            QuameLix.Localization.Localize.Localizer.LocalizationPath = LocalizationPath;
             // Without a licence the core holds scene presets to the free limit.
             int max;
             StaticClass.MaxPresetCount = !HasLicense() && int.TryParse(Settings.Get("maxpresetcount"), NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out max) ? max : 0;
@@ -242,7 +244,7 @@ namespace BroadcasterHost
         /// <summary>
         /// The language files (the culture's .resources) ship beside the host.
         /// </summary>
-        public string LocalizationPath { get { return Settings.Get("localizationpath") ?? AppDomain.CurrentDomain.BaseDirectory; } }
+        public string LocalizationPath { get { return Settings.Get("localizationpath") ?? Path.GetDirectoryName(typeof(StandInHost).Assembly.Location); } }
 
         /// <summary>
         /// The stage's resolutions: the "current stage resolution" entry, then the settings' list.
@@ -457,6 +459,43 @@ namespace BroadcasterHost
                 _live[channel.Name] = DateTime.UtcNow;
                 SaveLive();
             }
+            if (args.xsplitbwtest)
+                AnswerBandwidthTest(args);
+        }
+
+        /// <summary>
+        /// A bandwidth test's broadcast, answered to the tester as the server's address answers: a
+        /// server that takes a TCP connection at the RTMP URL's host and port accepts it and the
+        /// publishing starts, else the connection failed. No encoder sends anything, so no data
+        /// rate is reported (the tester measures 0 kbps).
+        /// </summary>
+        private void AnswerBandwidthTest(StartStreamArgs args)
+        {
+            var onRtmpCmdRecv = TestBwOnRtmpCmdRecv;
+            if (onRtmpCmdRecv == null)
+                return;
+            string name = args.Channel == null ? null : args.Channel.Name;
+            // The server that the test chose (e.g. the automatic one) is the channel's preferred URL.
+            string target = args.Channel != null && !string.IsNullOrEmpty(args.Channel.PreferredRtmpUrl) ? args.Channel.PreferredRtmpUrl : args.RtmpUrl;
+            bool reached = false;
+            Uri url;
+            if (Uri.TryCreate(target, UriKind.Absolute, out url))
+            {
+                try
+                {
+                    using (var client = new TcpClient())
+                        reached = client.ConnectAsync(url.Host, url.Port > 0 ? url.Port : 1935).Wait(2000) && client.Connected;
+                }
+                catch (Exception) { }
+            }
+            Record("bandwidth test connection", target + (reached ? ": accepted" : ": failed"));
+            if (reached)
+            {
+                onRtmpCmdRecv(name, name, "NetConnection.Connect.Success");
+                onRtmpCmdRecv(name, name, "NetStream.Publish.Start");
+            }
+            else
+                onRtmpCmdRecv(name, name, "NetConnection.Connect.Failed");
         }
 
         public void GetStreamDropInfo(string name, out int dropped, out int notdropped)
