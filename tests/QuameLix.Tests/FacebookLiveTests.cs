@@ -227,5 +227,45 @@ namespace QuameLix.Tests
             Assert.Contains(host.Records, r => r.Contains("ends in 10 minute(s)"));
             actions.Stop(channel);
         }
+
+        [Fact]
+        public void AnAdBreakOnAPageWhereAdBreaksAreEnabledReachesTheLiveVideo()
+        {
+            Channel channel = addOutput("FACEBOOK PAGE", "Stand-in Gaming Page");
+            CustomConfig.LoadStartupDic(new Dictionary<string, string> { { "fbhidepostongroup", "0" }, { "fbhidepostonevent", "0" }, { "fbliveadbreakcountdown", "0" }, { "fbliveadbreakpausestream", "0" } });
+            var config = Facebook.AdBreakConfig("2001");
+            config.IsEnabled = false;
+            config.PreparingDurationMs = 1000;
+            config.DefaultAdBreakDurationMs = 1000;
+            GoLiveResult result = actions.GoLive(channel);
+            Assert.True(result.Success, result.Exception?.ToString());
+            var video = Facebook.LiveVideos.Values.Single();
+            var props = (ChannelProps)result.Args.formToBeDisposed;
+            var monitor = (BriviRa.StreamingSdk.StreamMonitor)props.CreateStreamMonitor(channel.StreamChannel);
+            ushort length = 30;
+
+            // Not enabled for the page: refused with the onboarding notice, nothing is posted.
+            actions.ShowAds(channel, ref length);
+            Assert.Contains(host.Records, r => r.Contains("notification") && r.Contains("creatorstudio/monetization"));
+            Assert.False(video.AdBreakIntent);
+
+            // Enabled: the first press prepares (the intent), the second starts the break after the countdown.
+            config.IsEnabled = true;
+            actions.ShowAds(channel, ref length);
+            Assert.True(video.AdBreakIntent);
+            string prepared = props.GetLocalizedText("msgAdBreakPreparedNoHotkey");
+            for (int i = 0; i < 50 && monitor.GetProperty<string>("PropAdsStatus") != prepared; i++)
+                Thread.Sleep(100);
+            actions.ShowAds(channel, ref length);
+            for (int i = 0; i < 50 && video.AdBreakOffsets.Count == 0; i++)
+                Thread.Sleep(100);
+            Assert.Single(video.AdBreakOffsets);
+            Assert.False(video.AdBreakIntent);
+            // The break's own timer ends it (its status cleared) before the output stops.
+            for (int i = 0; i < 50 && monitor.GetProperty<string>("PropAdsStatus") != string.Empty; i++)
+                Thread.Sleep(100);
+            Assert.Equal(string.Empty, monitor.GetProperty<string>("PropAdsStatus"));
+            actions.Stop(channel);
+        }
     }
 }

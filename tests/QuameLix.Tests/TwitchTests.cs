@@ -112,52 +112,6 @@ namespace QuameLix.Tests
             return timer;
         }
 
-        /// <summary>
-        /// Notes the text of each message box as its first window message arrives, before any
-        /// host's timer can answer it.
-        /// </summary>
-        private static IDisposable watchMessageBoxes(List<string> shown)
-        {
-            var filter = new MessageBoxWatcher(shown);
-            Application.AddMessageFilter(filter);
-            return new Disposer(() => Application.RemoveMessageFilter(filter));
-        }
-
-        private sealed class MessageBoxWatcher : IMessageFilter
-        {
-            private readonly List<string> shown;
-            private readonly HashSet<Form> seen = new HashSet<Form>();
-
-            public MessageBoxWatcher(List<string> shown) { this.shown = shown; }
-
-            public bool PreFilterMessage(ref Message m)
-            {
-                var control = Control.FromChildHandle(m.HWnd);
-                var form = control as Form ?? control?.TopLevelControl as Form;
-                if (form is QuameLix.ControlLibrary.frmMessageBox && seen.Add(form))
-                    shown.Add(string.Join(" ", labels(form)));
-                return false;
-            }
-        }
-
-        private static IEnumerable<string> labels(Control control)
-        {
-            foreach (Control c in control.Controls)
-            {
-                if (c is Label && !string.IsNullOrEmpty(c.Text))
-                    yield return c.Text;
-                foreach (var t in labels(c))
-                    yield return t;
-            }
-        }
-
-        private sealed class Disposer : IDisposable
-        {
-            private readonly Action action;
-            public Disposer(Action action) { this.action = action; }
-            public void Dispose() { action(); }
-        }
-
         private static object call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args.Select(a => a.GetType()).ToArray(), null)
@@ -206,12 +160,11 @@ namespace QuameLix.Tests
         {
             Channel channel = addSignedInOutput();
 
-            var shown = new List<string>();
-            using (watchMessageBoxes(shown))
             using (playPrestreamPage("title=Late%20show&categoryId=26936&category=Music&language=zz"))
                 Assert.True(actions.GoLive(channel).Success);
 
-            Assert.True(shown.Any(m => m.Contains("The specified locale is invalid")), string.Join(Environment.NewLine, host.Records.Concat(shown)) + Environment.NewLine + log);
+            // The box as this test's host answered it (the constructor made it the one that answers).
+            Assert.True(host.Records.Any(r => r.StartsWith("message: ") && r.Contains("The specified locale is invalid")), string.Join(Environment.NewLine, host.Records) + Environment.NewLine + log);
             Assert.Equal("en", Account.Language);
             Assert.Equal("Late show", Account.Title);
             Assert.Equal("26936", Account.GameId);

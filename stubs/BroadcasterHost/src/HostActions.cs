@@ -283,19 +283,29 @@ namespace BroadcasterHost
         /// <summary>
         /// An ad break on a live output, as the core asks for one: the plug-in's IAuth.ShowAds with
         /// the length (seconds) and the output's stream monitor. True when the plug-in started it
-        /// (length: the break's length that it reports); the answer is recorded.
+        /// (length: the break's length that it reports); the answer is recorded. An output that went
+        /// live in this run is asked through the settings and auth that went live (which hold the
+        /// live broadcast); others get fresh ones.
         /// </summary>
         public bool ShowAds(Channel channel, ref ushort length)
         {
             var plugin = Catalog.FindFor(channel);
             if (plugin == null)
                 throw new InvalidOperationException("No plug-in for the service " + channel.ServiceName);
-            using (var props = CreateSettings(plugin, channel, false))
+            LiveSession session;
+            _sessions.TryGetValue(channel.Name, out session);
+            var props = session != null ? session.Props : CreateSettings(plugin, channel, false);
+            try
             {
                 IStreamStat monitor = props.CreateStreamMonitor(channel.StreamChannel);
-                bool started = GetAuth(props).ShowAds(channel, ref length, monitor);
+                bool started = (session != null ? session.Auth : GetAuth(props)).ShowAds(channel, ref length, monitor);
                 Host.Record("ad break", StandInHost.ChannelText(channel) + (started ? ": started, " + length + " s" : ": refused"));
                 return started;
+            }
+            finally
+            {
+                if (session == null)
+                    props.Dispose();
             }
         }
 

@@ -7,7 +7,8 @@
 //   BroadcasterHost.exe                                   the window
 //   BroadcasterHost.exe list                              plug-ins found and saved outputs
 //   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--click <button>]... [--ok]
-//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--stop]
+//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--ads <seconds>]... [--stop]
+//            --ads: a press of the ad break (the core's hotkey: the plug-in's ShowAds) on the live output, then a wait
 //   BroadcasterHost.exe <service> stop [--channel <name>]
 //   BroadcasterHost.exe <service> settings [--channel <name>] [--set ...]... [--click ...]... [--ok]   a saved output's settings
 //   BroadcasterHost.exe <service> viewers [--channel <name>]   the live output's viewer count (its stream monitor)
@@ -32,7 +33,7 @@ namespace BroadcasterHost
     {
         private const string Usage =
             "usage: BroadcasterHost.exe [list | <service> add-output|settings|go-live|stop|viewers|ads] [--set <control>=<value>]... [--click <button>]... [--ok]\n" +
-            "       [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--stop] [--plugins <folder>] [--data <folder>]\n" +
+            "       [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--ads <seconds>]... [--stop] [--plugins <folder>] [--data <folder>]\n" +
             "       [--dialog <form>:<control>[=<value>]|<form>:close]...";
 
         [STAThread]
@@ -44,6 +45,8 @@ namespace BroadcasterHost
             bool accept = false, suppressPrestream = false;
             // go-live --stop: stops the output again in the same run (a plug-in keeps its live session in memory).
             bool stopAfter = false;
+            // go-live --ads <seconds>: presses of the ad break in the same run, each followed by a wait.
+            var adPresses = new List<int>();
             var sets = new List<KeyValuePair<string, string>>();
             // --click: buttons (or <label>:<link> links) of the settings dialog, pressed in order among the --set steps;
             // --page: the calls of a plug-in's web dialog's page (see WebDialogPage).
@@ -65,6 +68,13 @@ namespace BroadcasterHost
                     case "--ok": accept = true; break;
                     case "--no-prestream-dialog": suppressPrestream = true; break;
                     case "--stop": stopAfter = true; break;
+                    case "--ads":
+                        int wait;
+                        if (!int.TryParse(next, out wait))
+                            return Fail(Usage, 2);
+                        adPresses.Add(wait);
+                        i++;
+                        break;
                     // A click is kept among the --set steps (with no control value), so that both run in
                     // the order given (e.g. sign in first, then choose what the sign-in loaded).
                     case "--click": clicks.Add(next); sets.Add(new KeyValuePair<string, string>(null, next)); i++; break;
@@ -184,6 +194,13 @@ namespace BroadcasterHost
                     Console.WriteLine("live: " + channel.Name);
                     Console.WriteLine("rtmp url: " + result.RtmpUrl);
                     Console.WriteLine("stream name: " + result.StreamName);
+                    foreach (int wait in adPresses)
+                    {
+                        ushort length = 30;
+                        Console.WriteLine(actions.ShowAds(channel, ref length) ? "ad break: " + length + " s" : "ad break: refused");
+                        for (var until = DateTime.UtcNow.AddSeconds(wait); DateTime.UtcNow < until; System.Threading.Thread.Sleep(50))
+                            Application.DoEvents();
+                    }
                     if (stopAfter)
                     {
                         actions.Stop(channel);

@@ -464,8 +464,8 @@ namespace BroadcasterHost
         }
 
         /// <summary>
-        /// A bandwidth test's broadcast, answered to the tester as the server's address answers: a
-        /// server that takes a TCP connection at the RTMP URL's host and port accepts it and the
+        /// A bandwidth test's broadcast, answered to the tester as the chosen server's address
+        /// answers: a server on this machine that takes a TCP connection at its host and port accepts it and the
         /// publishing starts, else the connection failed. No encoder sends anything, so no data
         /// rate is reported (the tester measures 0 kbps).
         /// </summary>
@@ -479,7 +479,8 @@ namespace BroadcasterHost
             string target = args.Channel != null && !string.IsNullOrEmpty(args.Channel.PreferredRtmpUrl) ? args.Channel.PreferredRtmpUrl : args.RtmpUrl;
             bool reached = false;
             Uri url;
-            if (Uri.TryCreate(target, UriKind.Absolute, out url))
+            // Only servers on this machine are tried: the stand-in reaches no other address.
+            if (Uri.TryCreate(target, UriKind.Absolute, out url) && url.IsLoopback)
             {
                 try
                 {
