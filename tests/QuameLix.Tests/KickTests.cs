@@ -18,50 +18,10 @@ namespace QuameLix.Tests
     /// Kick's jobs as the broadcaster stand-in runs them, against the web stand-in (its Kick handlers)
     /// reached through the proxy setting; the system browser is the web stand-in's xdg-open.
     /// </summary>
-    public class KickTests : IDisposable
+    public class KickTests : PluginHostTestBase
     {
-        private readonly StandIn standIn = new StandIn();
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "kick-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly IWebProxy oldProxy = WebRequest.DefaultWebProxy;
-        private readonly string oldPath = Environment.GetEnvironmentVariable("PATH");
-        private readonly StandInHost host;
-        private readonly HostActions actions;
-        private readonly PluginInfo plugin;
-        private static readonly string binDir = Path.GetDirectoryName(typeof(global::Kick.Props).Assembly.Location);
-
-        public KickTests()
+        public KickTests() : base("Kick", "kick-tests-")
         {
-            standIn.Start(0);
-            WebRequest.DefaultWebProxy = new WebProxy(standIn.ProxyUrl);
-            // The system browser that the sign-in opens: the stand-in's xdg-open, through the proxy.
-            string browser = Path.GetFullPath(Path.Combine(binDir, "..", "stubs", "WebStandIn", "browser"));
-            Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + oldPath);
-            Environment.SetEnvironmentVariable("http_proxy", standIn.ProxyUrl);
-            Environment.SetEnvironmentVariable("https_proxy", standIn.ProxyUrl);
-
-            host = new StandInHost(dataDir) { Interactive = false, Output = TextWriter.Null };
-            host.StartAnsweringMessageBoxes();
-            // As the host program does: an error in a window's message (e.g. Mono painting a list) is recorded.
-            Application.ThreadException += recordThreadException;
-            actions = new HostActions(host, PluginCatalog.Load(binDir));
-            plugin = actions.Catalog.Find("Kick");
-            Assert.NotNull(plugin);
-        }
-
-        public void Dispose()
-        {
-            Application.ThreadException -= recordThreadException;
-            WebRequest.DefaultWebProxy = oldProxy;
-            Environment.SetEnvironmentVariable("PATH", oldPath);
-            Environment.SetEnvironmentVariable("http_proxy", null);
-            Environment.SetEnvironmentVariable("https_proxy", null);
-            standIn.Dispose();
-            try { Directory.Delete(dataDir, true); } catch (IOException) { }
-        }
-
-        private void recordThreadException(object sender, ThreadExceptionEventArgs e)
-        {
-            host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
         }
 
         private KickState Kick => standIn.State<KickState>();

@@ -21,48 +21,10 @@ namespace QuameLix.Tests
     /// the web stand-in (its Google handlers) reached through the proxy setting; the system browser is the
     /// web stand-in's xdg-open.
     /// </summary>
-    public class YouTubeLiveTests : IDisposable
+    public class YouTubeLiveTests : PluginHostTestBase
     {
-        private readonly StandIn standIn = new StandIn();
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "youtube-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly IWebProxy oldProxy = WebRequest.DefaultWebProxy;
-        private readonly string oldPath = Environment.GetEnvironmentVariable("PATH");
-        private readonly StandInHost host;
-        private readonly HostActions actions;
-        private readonly PluginInfo plugin;
-        private static readonly string binDir = Path.GetDirectoryName(typeof(global::YouTubeLive.frmYouTubeLive).Assembly.Location);
-
-        public YouTubeLiveTests()
+        public YouTubeLiveTests() : base("YouTubeLive", "youtube-tests-")
         {
-            standIn.Start(0);
-            WebRequest.DefaultWebProxy = new WebProxy(standIn.ProxyUrl);
-            string browser = Path.GetFullPath(Path.Combine(binDir, "..", "stubs", "WebStandIn", "browser"));
-            Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + oldPath);
-            Environment.SetEnvironmentVariable("http_proxy", standIn.ProxyUrl);
-            Environment.SetEnvironmentVariable("https_proxy", standIn.ProxyUrl);
-
-            host = new StandInHost(dataDir) { Interactive = false, Output = TextWriter.Null };
-            host.StartAnsweringMessageBoxes();
-            Application.ThreadException += recordThreadException;
-            actions = new HostActions(host, PluginCatalog.Load(binDir));
-            plugin = actions.Catalog.Find("YouTubeLive");
-            Assert.NotNull(plugin);
-        }
-
-        public void Dispose()
-        {
-            Application.ThreadException -= recordThreadException;
-            WebRequest.DefaultWebProxy = oldProxy;
-            Environment.SetEnvironmentVariable("PATH", oldPath);
-            Environment.SetEnvironmentVariable("http_proxy", null);
-            Environment.SetEnvironmentVariable("https_proxy", null);
-            standIn.Dispose();
-            try { Directory.Delete(dataDir, true); } catch (IOException) { }
-        }
-
-        private void recordThreadException(object sender, ThreadExceptionEventArgs e)
-        {
-            host.Record("error", e.Exception.GetType().Name + ": " + e.Exception.Message);
         }
 
         private GoogleState Google => standIn.State<GoogleState>();
