@@ -1390,7 +1390,6 @@ namespace BriviRa.Quamelix.AddinFramework
                 e.Graphics.DrawString(itemText, e.Font, brush, e.Bounds.Location);
             }
             e.DrawFocusRectangle();
-            e.Graphics.Dispose();
         }
 
         protected void RebindAudioFormatList(ComboBox comboBox, string codecKey)
@@ -3205,7 +3204,6 @@ namespace BriviRa.Quamelix.AddinFramework
             }
 
             e.DrawFocusRectangle();
-            e.Graphics.Dispose();
         }
 
         protected void PresetComboBox_DropDownClosed(object sender, EventArgs e)
