@@ -21,15 +21,11 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         /// <summary>
-        /// The input is attribute-encoded, then escaped again by InnerXml, so the result is escaped
-        /// twice. For example, "&amp;" becomes "&amp;amp;amp;".
+        /// The input attribute-encoded once. For example, "&amp;" becomes "&amp;amp;".
         /// </summary>
         public static string XmlEncode(string input)
         {
-            var xdoc = new XmlDocument();
-            xdoc.LoadXml("<foo/>");
-            xdoc.DocumentElement.InnerText = System.Web.HttpUtility.HtmlAttributeEncode(input);
-            return xdoc.DocumentElement.InnerXml;
+            return System.Web.HttpUtility.HtmlAttributeEncode(input);
         }
 
         public static string GetXmlValueDef(XmlNode node, string attr, string def)

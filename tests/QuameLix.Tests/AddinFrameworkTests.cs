@@ -47,6 +47,11 @@ namespace QuameLix.Tests
             Assert.Equal("3000k", ch.MaxBitrate);
             Assert.Equal(1280, ch.VideoWidth);
             Assert.Equal(720, ch.VideoHeight);
+            // The default codec ("...&ex:preset:...") reads back as it was, and a save with no change is the same.
+            Assert.Equal(list.DefaultCodec, loaded.DefaultCodec);
+            var again = new ChannelList();
+            again.FromXml(loaded.ToXml2());
+            Assert.Equal(loaded.ToXml2(), again.ToXml2());
         }
 
         [Fact]

@@ -90,6 +90,9 @@ namespace QuameLix.Tests
             Assert.Equal(Account.Name, channel.Username);
             Assert.Equal(Account.IngestUrl, channel.RtmpUrl);
             Assert.Equal(Account.StreamKey, channel.StreamName);
+            // The AAC stereo format with the default bitrate of the provider's list.
+            Assert.Equal("17", channel.AudioFormat);
+            Assert.Equal("128000", channel.ABitRate);
             TokenGrant grant = standIn.Tokens.Find("kick", storedToken(channel, "access_token"));
             Assert.NotNull(grant);
             Assert.Equal(Kick.SignedInUserId.ToString(), grant.Subject);
