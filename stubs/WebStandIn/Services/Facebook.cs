@@ -535,10 +535,8 @@ namespace WebStandIn.Services
                         case "ad_break_config":
                         case "ad_break_failure_reason":
                             var owner = State.Find(v.TargetId);
-                            // Ad breaks are a page's.
-                            if (owner == null || owner.Kind != "page")
-                                break;
-                            var c = State.AdBreakConfig(v.TargetId);
+                            // Ad breaks are a page's: elsewhere (a timeline, a group, an event) they aren't enabled.
+                            var c = owner != null && owner.Kind == "page" ? State.AdBreakConfig(v.TargetId) : new FbAdBreakConfig { IsEnabled = false };
                             if (f.Name == "ad_break_config")
                                 json["ad_break_config"] = new JObject
                                 {
