@@ -222,18 +222,6 @@ namespace YouTubeLive
             return base.OnAfterValidate(isBwTesting);
         }
 
-        /// <summary>
-        /// An output of this dialog streams through its signed-in account: a stream key in it is the one that
-        /// the last stream start put there (the broadcast's), so it goes back to "0" (none of its own) before
-        /// the output is used again.
-        /// </summary>
-        protected override void OnBeforeFixChannelSettings(bool isEditing, bool isAdding)
-        {
-            base.OnBeforeFixChannelSettings(isEditing, isAdding);
-            if (Channel != null && !string.IsNullOrEmpty(Channel.StreamName))
-                Channel.StreamName = "0";
-        }
-
         /// <summary>Checks that the API's host can be reached on port 443, and keeps the result.</summary>
         internal bool CheckPort443Int(bool showPromptIfClosed)
         {

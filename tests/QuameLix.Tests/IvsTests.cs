@@ -125,6 +125,15 @@ namespace QuameLix.Tests
             Assert.Equal(Key, issued.Authentication);
             Assert.Equal("rtmps://sfo.contribute.live-video.net:443/app", result.RtmpUrl);
             Assert.Equal(Key + "?clientConfigId=" + issued.ConfigId.ToString("D"), result.StreamName);
+
+            // Going live again on the same output sends the plain key again: the output kept it.
+            actions.Stop(channel);
+            result = actions.GoLive(channel);
+            Assert.True(result.Success, result.Exception?.ToString());
+            issued = Ivs.Issued.Last();
+            Assert.Equal(Key, issued.Authentication);
+            Assert.Equal(Key + "?clientConfigId=" + issued.ConfigId.ToString("D"), result.StreamName);
+            Assert.Equal(Key, channel.StreamName);
         }
 
         [Fact]

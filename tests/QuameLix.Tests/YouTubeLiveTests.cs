@@ -177,9 +177,6 @@ namespace QuameLix.Tests
             Assert.True(result.Success, Log);
             streamReceives(result.StreamName, 3);
             monitorOf(result).ManageStatus();
-            // The plug-in put the broadcast's key into the output it streamed with; the output itself
-            // keeps its sign-in mode (the key "0"), else the stop takes it for a custom-key output.
-            channel.StreamName = "0";
 
             actions.Stop(channel);
 

@@ -1,7 +1,8 @@
 // Part of the broadcaster core's stand-in (see Program.cs): the host's three jobs on an output
 // plug-in, shared by the window and the command line: add an output (the plug-in's settings
-// dialog), go live (the plug-in's IAuth gives the RTMP URL and stream name), stop (the stream-stop
-// hooks).
+// dialog), go live (on a copy of the saved output: the plug-in's IAuth gives the RTMP URL and stream
+// name, the output's stream monitor runs while it is live), stop (the stream-stop hooks, with the
+// output as saved).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,12 +18,15 @@ namespace BroadcasterHost
     /// </summary>
     public class GoLiveResult
     {
+        /// <summary>The copy of the saved output that streams.</summary>
         public Channel Channel { get; set; }
         public bool Success { get; set; }
         public string RtmpUrl { get; set; }
         public string StreamName { get; set; }
         public Exception Exception { get; set; }
         public StartStreamArgs Args { get; set; }
+        /// <summary>The output's stream monitor, started (null when the plug-in gives none).</summary>
+        public IStreamStat Monitor { get; set; }
     }
 
     public class HostActions
@@ -31,7 +35,7 @@ namespace BroadcasterHost
         {
             public ChannelProps Props;
             public IAuth Auth;
-            public StartStreamArgs Args;
+            public IStreamStat Monitor;
         }
 
         private static readonly PropertyInfo OAuthProperty = typeof(ChannelProps).GetProperty("OAuth", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -165,26 +169,29 @@ namespace BroadcasterHost
         }
 
         /// <summary>
-        /// Goes live on a saved output: the settings class fixes the channel's settings as for a
-        /// stream start, its IAuth's GetRtmp gives the RTMP URL and stream name, and the broadcast
-        /// is handed to the host (recorded; there is no encoder).
+        /// Goes live on a saved output, as the core does, on a copy of it (what the plug-in writes into
+        /// the channel while it goes live is that stream's, not saved): the settings class fixes the
+        /// copy's settings as for a stream start, its IAuth's GetRtmp gives the RTMP URL and stream
+        /// name, the broadcast is handed to the host (recorded; there is no encoder) and the output's
+        /// stream monitor is started.
         /// </summary>
         public GoLiveResult GoLive(Channel channel)
         {
             var plugin = Catalog.FindFor(channel);
             if (plugin == null)
                 throw new InvalidOperationException("No plug-in for the service " + channel.ServiceName);
-            var props = CreateSettings(plugin, channel, false);
-            var result = new GoLiveResult { Channel = channel };
+            var live = channel.Clone();
+            var props = CreateSettings(plugin, live, false);
+            var result = new GoLiveResult { Channel = live };
             try
             {
                 props.FixChannelSettings();
                 var auth = GetAuth(props);
                 // As the core does before it asks for the RTMP (PromptLogin): the output's account.
-                auth.Username = channel.Username;
-                auth.Password = channel.Password;
-                auth.StreamChannel = channel.StreamChannel;
-                var args = new StartStreamArgs(channel, false)
+                auth.Username = live.Username;
+                auth.Password = live.Password;
+                auth.StreamChannel = live.StreamChannel;
+                var args = new StartStreamArgs(live, false)
                 {
                     SuppressPrestreamDialog = Host.SuppressPrestreamDialog,
                     formToBeDisposed = props,
@@ -207,11 +214,11 @@ namespace BroadcasterHost
                 result.RtmpUrl = args.RtmpUrl;
                 result.StreamName = args.StreamName;
                 result.Exception = args.Exception;
-                Host.SaveChannels();
                 if (result.Success)
                 {
                     Host.StartBroadcast(args);
-                    _sessions[channel.Name] = new LiveSession { Props = props, Auth = auth, Args = args };
+                    result.Monitor = StartMonitor(props, live);
+                    _sessions[channel.Name] = new LiveSession { Props = props, Auth = auth, Monitor = result.Monitor };
                     props = null;
                 }
                 else
@@ -252,8 +259,30 @@ namespace BroadcasterHost
         }
 
         /// <summary>
-        /// Stops a live output: the plug-in's stream-stop hooks around the host's stop. An output
-        /// that went live in another run of the host gets fresh settings and arguments.
+        /// The output's stream monitor (the settings class's, for the output's stream channel), started;
+        /// null when the plug-in gives none.
+        /// </summary>
+        private static IStreamStat StartMonitor(ChannelProps props, Channel channel)
+        {
+            IStreamStat monitor = props.CreateStreamMonitor(channel.StreamChannel);
+            if (monitor != null)
+                monitor.Start();
+            return monitor;
+        }
+
+        /// <summary>
+        /// The stream monitor of an output that went live in this run; null otherwise.
+        /// </summary>
+        public IStreamStat LiveMonitor(Channel channel)
+        {
+            LiveSession session;
+            return _sessions.TryGetValue(channel.Name, out session) ? session.Monitor : null;
+        }
+
+        /// <summary>
+        /// Stops a live output: its stream monitor is stopped, and the plug-in's stream-stop hooks run
+        /// around the host's stop with arguments built on the output as saved. An output that went
+        /// live in another run of the host gets fresh settings.
         /// </summary>
         public void Stop(Channel channel)
         {
@@ -264,15 +293,17 @@ namespace BroadcasterHost
                 if (plugin == null)
                     throw new InvalidOperationException("No plug-in for the service " + channel.ServiceName);
                 var props = CreateSettings(plugin, channel, false);
-                session = new LiveSession { Props = props, Auth = GetAuth(props), Args = new StartStreamArgs(channel, false) { formToBeDisposed = props } };
+                session = new LiveSession { Props = props, Auth = GetAuth(props) };
             }
             _sessions.Remove(channel.Name);
+            var args = new StartStreamArgs(channel, false) { formToBeDisposed = session.Props };
             try
             {
-                session.Auth.OnBeforeStreamStop(session.Args);
+                session.Auth.OnBeforeStreamStop(args);
                 Host.StopBroadcast(channel.Name);
-                session.Auth.OnAfterStreamStop(session.Args);
-                Host.SaveChannels();
+                if (session.Monitor != null)
+                    session.Monitor.Stop();
+                session.Auth.OnAfterStreamStop(args);
             }
             finally
             {
@@ -284,8 +315,8 @@ namespace BroadcasterHost
         /// An ad break on a live output, as the core asks for one: the plug-in's IAuth.ShowAds with
         /// the length (seconds) and the output's stream monitor. True when the plug-in started it
         /// (length: the break's length that it reports); the answer is recorded. An output that went
-        /// live in this run is asked through the settings and auth that went live (which hold the
-        /// live broadcast); others get fresh ones.
+        /// live in this run is asked through the settings, auth and monitor that went live (which
+        /// hold the live broadcast); others get fresh ones, their monitor running for the call.
         /// </summary>
         public bool ShowAds(Channel channel, ref ushort length)
         {
@@ -295,9 +326,10 @@ namespace BroadcasterHost
             LiveSession session;
             _sessions.TryGetValue(channel.Name, out session);
             var props = session != null ? session.Props : CreateSettings(plugin, channel, false);
+            IStreamStat monitor = null;
             try
             {
-                IStreamStat monitor = props.CreateStreamMonitor(channel.StreamChannel);
+                monitor = session != null ? session.Monitor : StartMonitor(props, channel);
                 bool started = (session != null ? session.Auth : GetAuth(props)).ShowAds(channel, ref length, monitor);
                 Host.Record("ad break", StandInHost.ChannelText(channel) + (started ? ": started, " + length + " s" : ": refused"));
                 return started;
@@ -305,7 +337,11 @@ namespace BroadcasterHost
             finally
             {
                 if (session == null)
+                {
+                    if (monitor != null)
+                        monitor.Stop();
                     props.Dispose();
+                }
             }
         }
 

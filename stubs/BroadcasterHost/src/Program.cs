@@ -7,8 +7,9 @@
 //   BroadcasterHost.exe                                   the window
 //   BroadcasterHost.exe list                              plug-ins found and saved outputs
 //   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--click <button>]... [--ok]
-//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--ads <seconds>]... [--stop]
+//   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--ads <seconds>]... [--viewers] [--stop]
 //            --ads: a press of the ad break (the core's hotkey: the plug-in's ShowAds) on the live output, then a wait
+//            --viewers: the live output's viewer count from its stream monitor (up to 60 s)
 //   BroadcasterHost.exe <service> stop [--channel <name>]
 //   BroadcasterHost.exe <service> settings [--channel <name>] [--set ...]... [--click ...]... [--ok]   a saved output's settings
 //   BroadcasterHost.exe <service> viewers [--channel <name>]   the live output's viewer count (its stream monitor)
@@ -33,7 +34,7 @@ namespace BroadcasterHost
     {
         private const string Usage =
             "usage: BroadcasterHost.exe [list | <service> add-output|settings|go-live|stop|viewers|ads] [--set <control>=<value>]... [--click <button>]... [--ok]\n" +
-            "       [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--ads <seconds>]... [--stop] [--plugins <folder>] [--data <folder>]\n" +
+            "       [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--ads <seconds>]... [--viewers] [--stop] [--plugins <folder>] [--data <folder>]\n" +
             "       [--dialog <form>:<control>[=<value>]|<form>:close]...";
 
         [STAThread]
@@ -45,6 +46,8 @@ namespace BroadcasterHost
             bool accept = false, suppressPrestream = false;
             // go-live --stop: stops the output again in the same run (a plug-in keeps its live session in memory).
             bool stopAfter = false;
+            // go-live --viewers: the live output's viewer count from its monitor, in the same run.
+            bool viewersAfter = false;
             // go-live --ads <seconds>: presses of the ad break in the same run, each followed by a wait.
             var adPresses = new List<int>();
             var sets = new List<KeyValuePair<string, string>>();
@@ -68,6 +71,7 @@ namespace BroadcasterHost
                     case "--ok": accept = true; break;
                     case "--no-prestream-dialog": suppressPrestream = true; break;
                     case "--stop": stopAfter = true; break;
+                    case "--viewers": viewersAfter = true; break;
                     case "--ads":
                         int wait;
                         if (!int.TryParse(next, out wait))
@@ -168,7 +172,7 @@ namespace BroadcasterHost
                         return Fail("no saved output of " + plugin.ServiceName + (channelName == null ? "" : " named " + channelName) + " (add one with add-output)", 1);
                     if (positional[1] == "viewers")
                     {
-                        int? viewers = ViewerCount.Read(actions, channel, TimeSpan.FromSeconds(30));
+                        int? viewers = ViewerCount.Read(actions, channel, TimeSpan.FromSeconds(60));
                         Console.WriteLine("viewers: " + (viewers.HasValue ? viewers.Value.ToString() : "not counted"));
                         return 0;
                     }
@@ -200,6 +204,11 @@ namespace BroadcasterHost
                         Console.WriteLine(actions.ShowAds(channel, ref length) ? "ad break: " + length + " s" : "ad break: refused");
                         for (var until = DateTime.UtcNow.AddSeconds(wait); DateTime.UtcNow < until; System.Threading.Thread.Sleep(50))
                             Application.DoEvents();
+                    }
+                    if (viewersAfter)
+                    {
+                        int? viewers = ViewerCount.Wait(host, channel, result.Monitor, TimeSpan.FromSeconds(60));
+                        Console.WriteLine("viewers: " + (viewers.HasValue ? viewers.Value.ToString() : "not counted"));
                     }
                     if (stopAfter)
                     {

@@ -35,6 +35,8 @@ namespace BroadcasterHost
             AutoSelectNIC = true;
             // The signed-in user's email, which the channels' per-user files are kept under.
             ChannelList.UserMail = UserEmail;
+            // The user signed in to the core, whom the framework keeps per-user data under (AppDomain data "UserName").
+            AppDomain.CurrentDomain.SetData("UserName", Settings.Get("username"));
             LoadChannels();
             LoadLive();
             // The framework's own texts come from the host's language file too.
