@@ -146,7 +146,7 @@ namespace QuameLix.Tests
             Assert.Equal("ready", (string)broadcast["status"]["lifeCycleStatus"]);
             Assert.Equal((string)stream["cdn"]["ingestionInfo"]["ingestionAddress"], result.RtmpUrl);
             Assert.Equal((string)stream["cdn"]["ingestionInfo"]["streamName"], result.StreamName);
-            Assert.Equal((string)broadcast["id"], channel.GetRtmpConfig("videoId"));
+            Assert.Equal((string)broadcast["id"], result.Channel.GetRtmpConfig("videoId"));
         }
 
         [Fact]

@@ -296,7 +296,7 @@ namespace BroadcasterHost
                 session = new LiveSession { Props = props, Auth = GetAuth(props) };
             }
             _sessions.Remove(channel.Name);
-            var args = new StartStreamArgs(channel, false) { formToBeDisposed = session.Props };
+            var args = new StartStreamArgs(channel, false) { SuppressPrestreamDialog = Host.SuppressPrestreamDialog, formToBeDisposed = session.Props };
             try
             {
                 session.Auth.OnBeforeStreamStop(args);
