@@ -193,7 +193,7 @@ namespace QuameLix.Tests
             Assert.Equal("Part 1", created.StreamTitle);
             Assert.Equal("rtmps://rtmp-global.cloud.vimeo.example:443/live", first.RtmpUrl);
             Assert.Equal(created.StreamKey, first.StreamName);
-            Assert.Equal("https://vimeo.com/" + created.ClipVideoId, channel.Link);
+            Assert.Equal("https://vimeo.com/" + created.ClipVideoId, first.Channel.Link);
 
             // The page offers the event kept from the first start; new titles update it.
             GoLiveResult second = goLive(channel, "id=" + created.Id + "&title=Launch%20party&streamTitle=Part%202&ingestionType=rtmp");

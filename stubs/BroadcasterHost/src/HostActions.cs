@@ -271,15 +271,6 @@ namespace BroadcasterHost
         }
 
         /// <summary>
-        /// The stream monitor of an output that went live in this run; null otherwise.
-        /// </summary>
-        public IStreamStat LiveMonitor(Channel channel)
-        {
-            LiveSession session;
-            return _sessions.TryGetValue(channel.Name, out session) ? session.Monitor : null;
-        }
-
-        /// <summary>
         /// Stops a live output: its stream monitor is stopped, and the plug-in's stream-stop hooks run
         /// around the host's stop with arguments built on the output as saved. An output that went
         /// live in another run of the host gets fresh settings.
