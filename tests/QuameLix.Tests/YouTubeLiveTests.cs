@@ -146,7 +146,7 @@ namespace QuameLix.Tests
             Assert.Equal("ready", (string)broadcast["status"]["lifeCycleStatus"]);
             Assert.Equal((string)stream["cdn"]["ingestionInfo"]["ingestionAddress"], result.RtmpUrl);
             Assert.Equal((string)stream["cdn"]["ingestionInfo"]["streamName"], result.StreamName);
-            Assert.Equal((string)broadcast["id"], channel.GetRtmpConfig("videoId"));
+            Assert.Equal((string)broadcast["id"], result.Channel.GetRtmpConfig("videoId"));
         }
 
         [Fact]
@@ -177,9 +177,6 @@ namespace QuameLix.Tests
             Assert.True(result.Success, Log);
             streamReceives(result.StreamName, 3);
             monitorOf(result).ManageStatus();
-            // The plug-in put the broadcast's key into the output it streamed with; the output itself
-            // keeps its sign-in mode (the key "0"), else the stop takes it for a custom-key output.
-            channel.StreamName = "0";
 
             actions.Stop(channel);
 
