@@ -92,11 +92,12 @@ namespace QuameLix.ControlLibrary
         }
 
         /// <summary>
-        /// Hands a result to the page's callback. The stand-in runs no script, so the call is only
-        /// written to the debug view when asked.
+        /// Hands a result to the page's callback. The stand-in runs no script, so the call goes to
+        /// CefControl.PageCallback and is written to the debug view when asked.
         /// </summary>
         protected virtual void ProcessJSCallback(string callback, string result, bool writeToDebugView = false)
         {
+            CefControl.PageCallback?.Invoke(this, callback, result);
             if (writeToDebugView)
                 Utils.WriteToDebugView(string.Format("JS callback: {0} {1}", callback, result), "devdebug");
         }

@@ -78,7 +78,8 @@ namespace BroadcasterHost
                     // A click is kept among the --set steps (with no control value), so that both run in
                     // the order given (e.g. sign in first, then choose what the sign-in loaded).
                     case "--click": clicks.Add(next); sets.Add(new KeyValuePair<string, string>(null, next)); i++; break;
-                    case "--page": pages.Add(next); i++; break;
+                    // A page call is kept among the --set steps too (add-output and settings play it in order).
+                    case "--page": pages.Add(next); sets.Add(new KeyValuePair<string, string>(WebDialogPage.Step, next)); i++; break;
                     case "--dialog": dialogs.Add(next); i++; break;
                     case "--set":
                         int eq = next == null ? -1 : next.IndexOf('=');
@@ -116,6 +117,7 @@ namespace BroadcasterHost
             QuameLix.CommonUtils.App.CustomConfig.LoadCustomSettings(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XmlSettings2.xml"));
             QuameLix.CommonUtils.App.CustomConfig.LoadStartupDic(startSettings);
             var host = new StandInHost(dataDir) { SuppressPrestreamDialog = suppressPrestream };
+            WebDialogPage.RecordCallbacks(host);
             // An error inside a window's message (painting and the like) is recorded (and printed
             // from the command line) rather than shown in the runtime's error dialog; the run goes on.
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
@@ -219,19 +221,19 @@ namespace BroadcasterHost
             {
                 try
                 {
-                    foreach (var step in sets)
+                    WebDialogPage.RunSteps(actions.Host, sets, step =>
                     {
                         if (step.Key != null)
                         {
                             HostActions.Fill(form, new[] { step });
-                            continue;
+                            return;
                         }
                         var name = step.Value;
                         // <label>:<link> clicks a link of a link label (e.g. a sign-in link).
                         if (name.Contains(":"))
                         {
                             HostActions.ClickLink(form, name.Substring(0, name.IndexOf(':')), name.Substring(name.IndexOf(':') + 1));
-                            continue;
+                            return;
                         }
                         var control = form.Controls.Find(name, true).FirstOrDefault();
                         if (control == null)
@@ -242,7 +244,7 @@ namespace BroadcasterHost
                         else
                             typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                                 .Invoke(control, new object[] { EventArgs.Empty });
-                    }
+                    });
                     if (accept)
                         HostActions.Accept(form);
                 }
@@ -272,8 +274,8 @@ namespace BroadcasterHost
             {
                 try
                 {
-                    // --set and --click steps in the order given (a click has no control value).
-                    foreach (var step in sets)
+                    // --set, --click and --page steps in the order given (a click has no control value).
+                    WebDialogPage.RunSteps(actions.Host, sets, step =>
                     {
                         if (step.Key != null)
                             HostActions.Fill(form, new[] { step });
@@ -281,7 +283,7 @@ namespace BroadcasterHost
                             HostActions.ClickLink(form, step.Value.Substring(0, step.Value.IndexOf(':')), step.Value.Substring(step.Value.IndexOf(':') + 1));
                         else
                             HostActions.Click(form, step.Value);
-                    }
+                    });
                     // Without --ok the dialog is shown as it opened, then closed.
                     if (accept)
                         HostActions.Accept(form);
