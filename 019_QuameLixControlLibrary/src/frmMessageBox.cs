@@ -191,7 +191,7 @@ namespace QuameLix.ControlLibrary
             // The panel fills right to left, so the buttons are added last first to read left to right.
             for (int i = results.Length - 1; i >= 0; i--)
             {
-                var btn = new Button { DialogResult = results[i], Text = ButtonText(results[i]), AutoSize = true, MinimumSize = new Size(75, 23) };
+                var btn = new Button { Name = results[i].ToString(), DialogResult = results[i], Text = ButtonText(results[i]), AutoSize = true, MinimumSize = new Size(75, 23) };
                 created[i] = btn;
                 pnlButtons.Controls.Add(btn);
             }

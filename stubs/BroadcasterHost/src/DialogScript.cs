@@ -18,10 +18,28 @@ namespace BroadcasterHost
     public static class DialogScript
     {
         private static readonly MethodInfo OnClick = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+        // The steps of the scripts still playing.
+        private static readonly List<Queue<string>> Playing = new List<Queue<string>>();
+
+        /// <summary>
+        /// Whether a script's next step is a click in this dialog (e.g. a message box's Yes): the
+        /// host leaves such a message box to it rather than answering it with its default button.
+        /// </summary>
+        public static bool Awaits(Form form)
+        {
+            foreach (var pending in Playing)
+            {
+                string step = pending.Count > 0 ? pending.Peek() : "";
+                if (step.StartsWith(form.GetType().Name + ":", StringComparison.Ordinal) && form.Controls.Find(step.Substring(step.IndexOf(':') + 1).Split('=')[0], true).Length > 0)
+                    return true;
+            }
+            return false;
+        }
 
         public static Timer Play(StandInHost host, IEnumerable<string> steps)
         {
             var pending = new Queue<string>(steps);
+            Playing.Add(pending);
             // The dialogs whose step is still running (a click that opened a modal dialog returns when
             // it closes): their next step waits for it, a step in the dialog it opened doesn't.
             var running = new List<Form>();
@@ -34,6 +52,7 @@ namespace BroadcasterHost
                         return;
                     timer.Stop();
                     timer.Dispose();
+                    Playing.Remove(pending);
                     return;
                 }
                 string step = pending.Peek();

@@ -599,7 +599,8 @@ namespace BroadcasterHost
 
         /// <summary>
         /// For scripted runs: the message boxes that the plug-ins open themselves are printed and
-        /// answered with their default button, as the host's own messages are. Runs on the calling
+        /// answered with their default button, as the host's own messages are (a box that a --dialog
+        /// step clicks, e.g. frmMessageBox:Yes, is left to it: see DialogScript). Runs on the calling
         /// (UI) thread's message loop, modal loops included.
         /// </summary>
         public void StartAnsweringMessageBoxes()
@@ -615,7 +616,7 @@ namespace BroadcasterHost
                 foreach (var form in Application.OpenForms.Cast<Form>().ToList())
                 {
                     var typeName = form.GetType().Name;
-                    if (!form.Visible || !form.Modal || (typeName != "frmMessageBox" && typeName != "MessageBoxForm"))
+                    if (!form.Visible || !form.Modal || (typeName != "frmMessageBox" && typeName != "MessageBoxForm") || DialogScript.Awaits(form))
                         continue;
                     var texts = new List<string>();
                     CollectTexts(form, texts);

@@ -69,15 +69,20 @@ namespace BroadcasterHost
                 string param = q < 0 ? "" : call.Substring(q + 1);
                 host.Record("page call", (page is Form ? page : page.FindForm()).GetType().Name + ": " + call);
                 running.Add(page);
-                try
+                // Made from the message loop rather than inside this tick, so that the timer goes on
+                // ticking while the call runs (e.g. in a web dialog that it opens).
+                page.BeginInvoke(new Action(() =>
                 {
-                    (page is CefForm ? FormCall : ControlCall).Invoke(page, new object[] { "js_to_c", new object[] { method, "", param } });
-                }
-                finally
-                {
-                    running.Remove(page);
-                    waitingSince = DateTime.UtcNow;
-                }
+                    try
+                    {
+                        (page is CefForm ? FormCall : ControlCall).Invoke(page, new object[] { "js_to_c", new object[] { method, "", param } });
+                    }
+                    finally
+                    {
+                        running.Remove(page);
+                        waitingSince = DateTime.UtcNow;
+                    }
+                }));
             };
             timer.Start();
             return () => pending.Count == 0 && running.Count == 0;
@@ -106,12 +111,13 @@ namespace BroadcasterHost
             }
         }
 
-        /// <summary>The web dialog shown last, else the shown web page of the dialog shown last; null when none is.</summary>
+        /// <summary>The plug-in's web dialog shown last, else the shown web page of the dialog shown last; null when none is.</summary>
         private static Control shownPage()
         {
             foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).Reverse())
             {
-                if (form is CefForm)
+                // A plug-in's web dialog (the library's own CefForm is the sign-in wait window, which takes no calls).
+                if (form is CefForm && form.GetType() != typeof(CefForm))
                     return form;
                 var page = findPage(form);
                 if (page != null)
