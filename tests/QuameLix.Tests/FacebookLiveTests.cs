@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BriviRa.Quamelix.AddinFramework;
@@ -198,6 +199,104 @@ namespace QuameLix.Tests
 
             Assert.Equal(new[] { "Stand-in Gaming Page", "Stand-in Music Page", "Stand-in News Page" }, pages);
             Assert.Equal(new[] { "Speedrunners", "Chess Club", "Retro Games" }, groups.Select(g => g.Substring(g.IndexOf(": ") + 2)));
+        }
+
+        /// <summary>
+        /// A call that a web page (the pre-stream dialog, the settings' wizard) makes through the
+        /// browser's bound object: the stand-in renderer runs no page.
+        /// </summary>
+        private static void pageCall(Control page, string method, string param)
+        {
+            (page is Form ? typeof(QuameLix.ControlLibrary.CefForm) : typeof(QuameLix.ControlLibrary.CefControl))
+                .GetMethod("OnExecuteExternal2", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(page, new object[] { "js_to_c", new object[] { method, "", param } });
+        }
+
+        [Fact]
+        public void GoLiveWithThePrestreamDialogPostsTheLiveVideoWithItsTitleDescriptionAndPrivacy()
+        {
+            Channel channel = addOutput("FACEBOOK PAGE", "Stand-in Music Page");
+            host.SuppressPrestreamDialog = false;
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is global::FacebookLive.StreamPopup && f.Visible);
+                if (popup == null)
+                    return;
+                timer.Stop();
+                pageCall(popup, "start-broadcast", "title=Evening%20show&description=Chess%20live&privacy=SELF");
+            };
+            timer.Start();
+
+            GoLiveResult result = actions.GoLive(channel);
+            timer.Dispose();
+
+            Assert.True(result.Success, result.Exception?.ToString());
+            var video = Facebook.LiveVideos.Values.Single();
+            Assert.Equal("2002", video.TargetId);
+            Assert.Equal("Evening show", video.Title);
+            Assert.Equal("Chess live", video.Description);
+            Assert.Equal("SELF", video.Privacy);
+            Assert.Equal("rtmp://live-api-s.facebook.com:80/rtmp/", result.RtmpUrl);
+            Assert.Equal(video.StreamKey, result.StreamName);
+            actions.Stop(channel);
+        }
+
+        [Fact]
+        public void ANewOutputsWizardSignsInTestsAppliesTheRecommendedBitrateAndLeadsToTheSettings()
+        {
+            var requests = new StringWriter();
+            standIn.Log = TextWriter.Synchronized(requests);
+            // The user granted posting to its timeline before (the wizard's test posts there first).
+            lock (Facebook.Sync)
+                Facebook.Users["10001"].Permissions.Add("publish_video");
+            // What the plug-in hands to the wizard's page.
+            var handed = new List<string>();
+            QuameLix.ControlLibrary.CefControl.PageCallback = (page, callback, data) => { lock (handed) handed.Add(callback + " " + data); };
+            Exception error = null;
+            decimal? bitrate = null, recommended = null;
+            Channel channel = actions.AddOutput(plugin, null, form =>
+            {
+                try
+                {
+                    var wizard = form.Controls.Find("cefWizard", true).Single();
+                    Assert.True(wizard.Visible);
+                    // The wizard's start, once its page is loaded: its size, then the sign-in state.
+                    lock (handed)
+                    {
+                        Assert.StartsWith("set-dialog-size ", handed.First());
+                        Assert.Contains(handed, h => h.StartsWith("set-config {\"state\":\"login\"", StringComparison.Ordinal));
+                    }
+                    pageCall(wizard, "login-button-clicked", "");
+                    var props = (ChannelProps)form;
+                    var testResult = new System.Web.Script.Serialization.JavaScriptSerializer()
+                        .Deserialize<Dictionary<string, object>>(props.GetProfileData<string>(props.ServiceId.ToString(), "lastTestResult"));
+                    var numMaxBitrate = form.Controls.Find("numMaxBitrate", true).OfType<QuameLix.ControlLibrary.NumericUpDownEx2>().Single();
+                    recommended = Math.Max(numMaxBitrate.Minimum, Convert.ToDecimal(testResult["recommended_bitrate"]));
+                    bitrate = numMaxBitrate.Value;
+                    pageCall(wizard, "advanced-settings-clicked", "post_to=page&post_as=2001&format=720x30&encoder=libx264ext&bitrate=3000&save_video=0");
+                    Assert.False(wizard.Visible);
+                    HostActions.Accept(form);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+                HostActions.Cancel(form);
+            });
+            QuameLix.ControlLibrary.CefControl.PageCallback = null;
+
+            Assert.Null(error);
+            // The wizard's test: a temporary live video on the timeline for the bandwidth test, deleted after it.
+            string log = requests.ToString();
+            Assert.Contains("POST https://graph.facebook.com/v3.3/10001/live_videos", log);
+            Assert.Contains("DELETE https://graph.facebook.com/v3.3/9", log);
+            Assert.Empty(Facebook.LiveVideos);
+            Assert.Contains(host.Records, r => r.StartsWith("bandwidth test started", StringComparison.Ordinal));
+            Assert.Equal(recommended, bitrate);
+            Assert.True(channel != null, string.Join(Environment.NewLine, host.Records));
+            Assert.Equal("2001|2001|" + (int)global::FacebookLive.PostOnEnum.PAGE_WALL, channel.GetRtmpConfig("live_video_post_as"));
+            Assert.Equal("3000k", channel.MaxBitrate);
         }
 
         [Fact]
