@@ -6,11 +6,11 @@
 //
 //   BroadcasterHost.exe                                   the window
 //   BroadcasterHost.exe list                              plug-ins found and saved outputs
-//   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--click <button>]... [--ok]
+//   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--click <button>]... [--page <method>[?<params>]]... [--ok]
 //   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--ads <seconds>]... [--stop]
 //            --ads: a press of the ad break (the core's hotkey: the plug-in's ShowAds) on the live output, then a wait
 //   BroadcasterHost.exe <service> stop [--channel <name>]
-//   BroadcasterHost.exe <service> settings [--channel <name>] [--set ...]... [--click ...]... [--ok]   a saved output's settings
+//   BroadcasterHost.exe <service> settings [--channel <name>] [--set ...]... [--click ...]... [--page ...]... [--ok]   a saved output's settings
 //   BroadcasterHost.exe <service> viewers [--channel <name>]   the live output's viewer count (its stream monitor)
 //   BroadcasterHost.exe <service> ads [--channel <name>]   an ad break of 30 s on the live output (the plug-in's ShowAds)
 //   --dialog <form>:<control>[=<value>] | <form>:close   steps in the dialogs the plug-in opens itself
