@@ -6,12 +6,12 @@
 //
 //   BroadcasterHost.exe                                   the window
 //   BroadcasterHost.exe list                              plug-ins found and saved outputs
-//   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--click <button>]... [--ok]
+//   BroadcasterHost.exe <service> add-output [--set <control>=<value>]... [--click <button>]... [--page <method>[?<params>]]... [--ok]
 //   BroadcasterHost.exe <service> go-live [--channel <name>] [--no-prestream-dialog] [--page <method>[?<params>]]... [--ads <seconds>]... [--viewers] [--stop]
 //            --ads: a press of the ad break (the core's hotkey: the plug-in's ShowAds) on the live output, then a wait
 //            --viewers: the live output's viewer count from its stream monitor (up to 60 s)
 //   BroadcasterHost.exe <service> stop [--channel <name>]
-//   BroadcasterHost.exe <service> settings [--channel <name>] [--set ...]... [--click ...]... [--ok]   a saved output's settings
+//   BroadcasterHost.exe <service> settings [--channel <name>] [--set ...]... [--click ...]... [--page ...]... [--ok]   a saved output's settings
 //   BroadcasterHost.exe <service> viewers [--channel <name>]   the live output's viewer count (its stream monitor)
 //   BroadcasterHost.exe <service> ads [--channel <name>]   an ad break of 30 s on the live output (the plug-in's ShowAds)
 //   --dialog <form>:<control>[=<value>] | <form>:close   steps in the dialogs the plug-in opens itself
@@ -82,7 +82,8 @@ namespace BroadcasterHost
                     // A click is kept among the --set steps (with no control value), so that both run in
                     // the order given (e.g. sign in first, then choose what the sign-in loaded).
                     case "--click": clicks.Add(next); sets.Add(new KeyValuePair<string, string>(null, next)); i++; break;
-                    case "--page": pages.Add(next); i++; break;
+                    // A page call is kept among the --set steps too (add-output and settings play it in order).
+                    case "--page": pages.Add(next); sets.Add(new KeyValuePair<string, string>(WebDialogPage.Step, next)); i++; break;
                     case "--dialog": dialogs.Add(next); i++; break;
                     case "--set":
                         int eq = next == null ? -1 : next.IndexOf('=');
@@ -120,6 +121,7 @@ namespace BroadcasterHost
             QuameLix.CommonUtils.App.CustomConfig.LoadCustomSettings(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XmlSettings2.xml"));
             QuameLix.CommonUtils.App.CustomConfig.LoadStartupDic(startSettings);
             var host = new StandInHost(dataDir) { SuppressPrestreamDialog = suppressPrestream };
+            WebDialogPage.RecordCallbacks(host);
             // An error inside a window's message (painting and the like) is recorded (and printed
             // from the command line) rather than shown in the runtime's error dialog; the run goes on.
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
@@ -228,19 +230,19 @@ namespace BroadcasterHost
             {
                 try
                 {
-                    foreach (var step in sets)
+                    WebDialogPage.RunSteps(actions.Host, sets, step =>
                     {
                         if (step.Key != null)
                         {
                             HostActions.Fill(form, new[] { step });
-                            continue;
+                            return;
                         }
                         var name = step.Value;
                         // <label>:<link> clicks a link of a link label (e.g. a sign-in link).
                         if (name.Contains(":"))
                         {
                             HostActions.ClickLink(form, name.Substring(0, name.IndexOf(':')), name.Substring(name.IndexOf(':') + 1));
-                            continue;
+                            return;
                         }
                         var control = form.Controls.Find(name, true).FirstOrDefault();
                         if (control == null)
@@ -251,7 +253,7 @@ namespace BroadcasterHost
                         else
                             typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                                 .Invoke(control, new object[] { EventArgs.Empty });
-                    }
+                    });
                     if (accept)
                         HostActions.Accept(form);
                 }
@@ -281,8 +283,8 @@ namespace BroadcasterHost
             {
                 try
                 {
-                    // --set and --click steps in the order given (a click has no control value).
-                    foreach (var step in sets)
+                    // --set, --click and --page steps in the order given (a click has no control value).
+                    WebDialogPage.RunSteps(actions.Host, sets, step =>
                     {
                         if (step.Key != null)
                             HostActions.Fill(form, new[] { step });
@@ -290,7 +292,7 @@ namespace BroadcasterHost
                             HostActions.ClickLink(form, step.Value.Substring(0, step.Value.IndexOf(':')), step.Value.Substring(step.Value.IndexOf(':') + 1));
                         else
                             HostActions.Click(form, step.Value);
-                    }
+                    });
                     // Without --ok the dialog is shown as it opened, then closed.
                     if (accept)
                         HostActions.Accept(form);
