@@ -104,17 +104,7 @@ namespace BroadcasterHost
             using (var props = CreateSettings(plugin, null, true))
             {
                 props.FixChannelSettings(false, true);
-                if (onShown != null)
-                {
-                    // Once the dialog is up and its loop runs.
-                    var timer = new Timer { Interval = 200 };
-                    timer.Tick += (s, e) =>
-                    {
-                        timer.Dispose();
-                        onShown(props);
-                    };
-                    props.Shown += (s, e) => timer.Start();
-                }
+                WhenShown(props, onShown);
                 var result = props.ShowDialog(owner);
                 var channel = props.Channel;
                 if (result != DialogResult.OK || channel == null)
@@ -147,16 +137,7 @@ namespace BroadcasterHost
             using (var props = CreateSettings(plugin, channel, false))
             {
                 props.FixChannelSettings(true, false);
-                if (onShown != null)
-                {
-                    var timer = new Timer { Interval = 200 };
-                    timer.Tick += (s, e) =>
-                    {
-                        timer.Dispose();
-                        onShown(props);
-                    };
-                    props.Shown += (s, e) => timer.Start();
-                }
+                WhenShown(props, onShown);
                 if (props.ShowDialog(owner) != DialogResult.OK)
                 {
                     Host.Record("settings", StandInHost.ChannelText(channel) + ": cancelled");
@@ -166,6 +147,22 @@ namespace BroadcasterHost
                 Host.Record("output changed", StandInHost.ChannelText(props.Channel));
                 return true;
             }
+        }
+
+        /// <summary>
+        /// Runs onShown (when given) once the dialog is up and its loop runs.
+        /// </summary>
+        private static void WhenShown(Form dialog, Action<Form> onShown)
+        {
+            if (onShown == null)
+                return;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                timer.Dispose();
+                onShown(dialog);
+            };
+            dialog.Shown += (s, e) => timer.Start();
         }
 
         /// <summary>
@@ -381,6 +378,20 @@ namespace BroadcasterHost
                 else
                     control.Text = kv.Value;
             }
+        }
+
+        /// <summary>
+        /// One --set or --click step of a scripted dialog: a control's value (Fill), else a link of a link
+        /// label ("<label>:<link>", e.g. a sign-in link), else a click (Click).
+        /// </summary>
+        public static void RunStep(Form form, KeyValuePair<string, string> step)
+        {
+            if (step.Key != null)
+                Fill(form, new[] { step });
+            else if (step.Value.Contains(":"))
+                ClickLink(form, step.Value.Substring(0, step.Value.IndexOf(':')), step.Value.Substring(step.Value.IndexOf(':') + 1));
+            else
+                Click(form, step.Value);
         }
 
         /// <summary>

@@ -53,7 +53,6 @@ namespace BroadcasterHost
             var sets = new List<KeyValuePair<string, string>>();
             // --click: buttons (or <label>:<link> links) of the settings dialog, pressed in order among the --set steps;
             // --page: the calls of a plug-in's web dialog's page (see WebDialogPage).
-            var clicks = new List<string>();
             var pages = new List<string>();
             // --dialog: steps in the dialogs that the plug-in opens itself (see DialogScript).
             var dialogs = new List<string>();
@@ -81,7 +80,7 @@ namespace BroadcasterHost
                         break;
                     // A click is kept among the --set steps (with no control value), so that both run in
                     // the order given (e.g. sign in first, then choose what the sign-in loaded).
-                    case "--click": clicks.Add(next); sets.Add(new KeyValuePair<string, string>(null, next)); i++; break;
+                    case "--click": sets.Add(new KeyValuePair<string, string>(null, next)); i++; break;
                     // A page call is kept among the --set steps too (add-output and settings play it in order).
                     case "--page": pages.Add(next); sets.Add(new KeyValuePair<string, string>(WebDialogPage.Step, next)); i++; break;
                     case "--dialog": dialogs.Add(next); i++; break;
@@ -163,7 +162,7 @@ namespace BroadcasterHost
             switch (positional[1])
             {
                 case "add-output":
-                    return AddOutput(actions, plugin, sets, clicks, accept);
+                    return AddOutput(actions, plugin, sets, accept);
                 case "go-live":
                 case "stop":
                 case "viewers":
@@ -185,7 +184,7 @@ namespace BroadcasterHost
                         return 0;
                     }
                     if (positional[1] == "settings")
-                        return Settings(actions, plugin, channel, sets, clicks, accept);
+                        return Settings(actions, plugin, channel, sets, accept);
                     if (positional[1] == "stop")
                     {
                         actions.Stop(channel);
@@ -223,37 +222,14 @@ namespace BroadcasterHost
             }
         }
 
-        private static int AddOutput(HostActions actions, PluginInfo plugin, List<KeyValuePair<string, string>> sets, List<string> clicks, bool accept)
+        private static int AddOutput(HostActions actions, PluginInfo plugin, List<KeyValuePair<string, string>> sets, bool accept)
         {
             string error = null;
             var channel = actions.AddOutput(plugin, null, form =>
             {
                 try
                 {
-                    WebDialogPage.RunSteps(actions.Host, sets, step =>
-                    {
-                        if (step.Key != null)
-                        {
-                            HostActions.Fill(form, new[] { step });
-                            return;
-                        }
-                        var name = step.Value;
-                        // <label>:<link> clicks a link of a link label (e.g. a sign-in link).
-                        if (name.Contains(":"))
-                        {
-                            HostActions.ClickLink(form, name.Substring(0, name.IndexOf(':')), name.Substring(name.IndexOf(':') + 1));
-                            return;
-                        }
-                        var control = form.Controls.Find(name, true).FirstOrDefault();
-                        if (control == null)
-                            throw new ArgumentException("The dialog has no button named " + name);
-                        // A button is pressed; any other control gets its click (e.g. a label used as a button).
-                        if (control is IButtonControl)
-                            ((IButtonControl)control).PerformClick();
-                        else
-                            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                                .Invoke(control, new object[] { EventArgs.Empty });
-                    });
+                    WebDialogPage.RunSteps(actions.Host, sets, step => HostActions.RunStep(form, step));
                     if (accept)
                         HostActions.Accept(form);
                 }
@@ -276,7 +252,7 @@ namespace BroadcasterHost
         /// <summary>
         /// The settings dialog of a saved output, scripted as add-output's.
         /// </summary>
-        private static int Settings(HostActions actions, PluginInfo plugin, BriviRa.Quamelix.AddinFramework.Channel channel, List<KeyValuePair<string, string>> sets, List<string> clicks, bool accept)
+        private static int Settings(HostActions actions, PluginInfo plugin, BriviRa.Quamelix.AddinFramework.Channel channel, List<KeyValuePair<string, string>> sets, bool accept)
         {
             string error = null;
             bool saved = actions.EditOutput(plugin, channel, null, form =>
@@ -284,15 +260,7 @@ namespace BroadcasterHost
                 try
                 {
                     // --set, --click and --page steps in the order given (a click has no control value).
-                    WebDialogPage.RunSteps(actions.Host, sets, step =>
-                    {
-                        if (step.Key != null)
-                            HostActions.Fill(form, new[] { step });
-                        else if (step.Value.Contains(":"))
-                            HostActions.ClickLink(form, step.Value.Substring(0, step.Value.IndexOf(':')), step.Value.Substring(step.Value.IndexOf(':') + 1));
-                        else
-                            HostActions.Click(form, step.Value);
-                    });
+                    WebDialogPage.RunSteps(actions.Host, sets, step => HostActions.RunStep(form, step));
                     // Without --ok the dialog is shown as it opened, then closed.
                     if (accept)
                         HostActions.Accept(form);
