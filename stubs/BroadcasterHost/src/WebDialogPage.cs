@@ -37,9 +37,10 @@ namespace BroadcasterHost
         /// page shown last: a web dialog, else the web page of a dialog. A call waits while the
         /// page's call before it is still running (a call that opens a web dialog runs until it
         /// closes: the calls in between go to that dialog). Gives up on a call that no page is
-        /// shown for within 30 s. The result tells when all of them are done.
+        /// shown for within 30 s. The result tells when all of them are done. A page given as
+        /// skip (the one shown before a click) takes none of them: they wait for the next one.
         /// </summary>
-        public static Func<bool> Play(StandInHost host, IList<string> calls)
+        public static Func<bool> Play(StandInHost host, IList<string> calls, Control skip = null)
         {
             var pending = new Queue<string>(calls);
             var running = new List<Control>();
@@ -57,6 +58,8 @@ namespace BroadcasterHost
                     return;
                 }
                 var page = shownPage();
+                if (page == skip)
+                    page = null;
                 if (page == null || running.Contains(page))
                 {
                     if (page == null && DateTime.UtcNow - waitingSince > TimeSpan.FromSeconds(30))
@@ -91,7 +94,7 @@ namespace BroadcasterHost
         /// <summary>
         /// The steps of a settings dialog's script (add-output, settings) in order: --page steps
         /// among the others. The page calls that follow a step are played from before it on (a
-        /// click may open the web dialog that they are for), and the next step waits for them.
+        /// click may open the web dialog that they are for: they wait for it), and the next step waits for them.
         /// </summary>
         public static void RunSteps(StandInHost host, IList<KeyValuePair<string, string>> steps, Action<KeyValuePair<string, string>> run)
         {
@@ -99,7 +102,7 @@ namespace BroadcasterHost
             {
                 bool isPage = steps[i].Key == Step;
                 var calls = steps.Skip(isPage ? i : i + 1).TakeWhile(s => s.Key == Step).Select(s => s.Value).ToList();
-                var done = calls.Count > 0 ? Play(host, calls) : null;
+                var done = calls.Count > 0 ? Play(host, calls, steps[i].Key == null ? shownPage() : null) : null;
                 if (!isPage)
                     run(steps[i]);
                 i += isPage ? calls.Count - 1 : calls.Count;
