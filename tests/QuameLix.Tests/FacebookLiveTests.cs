@@ -205,6 +205,12 @@ namespace QuameLix.Tests
         /// A call that a web page (the pre-stream dialog, the settings' wizard) makes through the
         /// browser's bound object: the stand-in renderer runs no page.
         /// </summary>
+        private static int handedCount(List<string> handed)
+        {
+            lock (handed)
+                return handed.Count;
+        }
+
         private static void pageCall(Control page, string method, string param)
         {
             (page is Form ? typeof(QuameLix.ControlLibrary.CefForm) : typeof(QuameLix.ControlLibrary.CefControl))
@@ -268,6 +274,14 @@ namespace QuameLix.Tests
                         Assert.Contains(handed, h => h.StartsWith("set-config {\"state\":\"login\"", StringComparison.Ordinal));
                     }
                     pageCall(wizard, "login-button-clicked", "");
+                    // The test's progress updates rewrite the wizard's config from the thread pool (each ends in a
+                    // set-config): the next click waits until they are done (no callback for 1 s), as a user's would.
+                    for (int seen = -1; seen != handedCount(handed); )
+                    {
+                        seen = handedCount(handed);
+                        for (var until = DateTime.UtcNow.AddSeconds(1); DateTime.UtcNow < until; Thread.Sleep(20))
+                            Application.DoEvents();
+                    }
                     var props = (ChannelProps)form;
                     var testResult = new System.Web.Script.Serialization.JavaScriptSerializer()
                         .Deserialize<Dictionary<string, object>>(props.GetProfileData<string>(props.ServiceId.ToString(), "lastTestResult"));
