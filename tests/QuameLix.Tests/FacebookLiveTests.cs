@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BriviRa.Quamelix.AddinFramework;
@@ -201,21 +200,10 @@ namespace QuameLix.Tests
             Assert.Equal(new[] { "Speedrunners", "Chess Club", "Retro Games" }, groups.Select(g => g.Substring(g.IndexOf(": ") + 2)));
         }
 
-        /// <summary>
-        /// A call that a web page (the pre-stream dialog, the settings' wizard) makes through the
-        /// browser's bound object: the stand-in renderer runs no page.
-        /// </summary>
         private static int handedCount(List<string> handed)
         {
             lock (handed)
                 return handed.Count;
-        }
-
-        private static void pageCall(Control page, string method, string param)
-        {
-            (page is Form ? typeof(QuameLix.ControlLibrary.CefForm) : typeof(QuameLix.ControlLibrary.CefControl))
-                .GetMethod("OnExecuteExternal2", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(page, new object[] { "js_to_c", new object[] { method, "", param } });
         }
 
         [Fact]
@@ -223,19 +211,9 @@ namespace QuameLix.Tests
         {
             Channel channel = addOutput("FACEBOOK PAGE", "Stand-in Music Page");
             host.SuppressPrestreamDialog = false;
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                var popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is global::FacebookLive.StreamPopup && f.Visible);
-                if (popup == null)
-                    return;
-                timer.Stop();
-                pageCall(popup, "start-broadcast", "title=Evening%20show&description=Chess%20live&privacy=SELF");
-            };
-            timer.Start();
-
-            GoLiveResult result = actions.GoLive(channel);
-            timer.Dispose();
+            GoLiveResult result;
+            using (PluginHostTestBase.PlayPageWhenShown("FacebookLive.StreamPopup", "start-broadcast", "title=Evening%20show&description=Chess%20live&privacy=SELF"))
+                result = actions.GoLive(channel);
 
             Assert.True(result.Success, result.Exception?.ToString());
             var video = Facebook.LiveVideos.Values.Single();
@@ -273,7 +251,7 @@ namespace QuameLix.Tests
                         Assert.StartsWith("set-dialog-size ", handed.First());
                         Assert.Contains(handed, h => h.StartsWith("set-config {\"state\":\"login\"", StringComparison.Ordinal));
                     }
-                    pageCall(wizard, "login-button-clicked", "");
+                    PluginHostTestBase.PageCall(wizard, "login-button-clicked", "");
                     // The test's progress updates rewrite the wizard's config from the thread pool (each ends in a
                     // set-config): the next click waits until they are done (no callback for 1 s), as a user's would.
                     for (int seen = -1; seen != handedCount(handed); )
@@ -288,7 +266,7 @@ namespace QuameLix.Tests
                     var numMaxBitrate = form.Controls.Find("numMaxBitrate", true).OfType<QuameLix.ControlLibrary.NumericUpDownEx2>().Single();
                     recommended = Math.Max(numMaxBitrate.Minimum, Convert.ToDecimal(testResult["recommended_bitrate"]));
                     bitrate = numMaxBitrate.Value;
-                    pageCall(wizard, "advanced-settings-clicked", "post_to=page&post_as=2001&format=720x30&encoder=libx264ext&bitrate=3000&save_video=0");
+                    PluginHostTestBase.PageCall(wizard, "advanced-settings-clicked", "post_to=page&post_as=2001&format=720x30&encoder=libx264ext&bitrate=3000&save_video=0");
                     Assert.False(wizard.Visible);
                     HostActions.Accept(form);
                 }

@@ -62,26 +62,6 @@ namespace QuameLix.Tests
                 return props.GetProfileData<string>(props.ProfileId2, name);
         }
 
-        /// <summary>
-        /// Plays the pre-stream page once the popup is up: the call that the page makes through the
-        /// browser's bound object (the stand-in renderer runs no page).
-        /// </summary>
-        private static System.Windows.Forms.Timer playPrestreamPage(string method, string param)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                var popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == "Kick.StreamPopup" && f.Visible);
-                if (popup == null)
-                    return;
-                timer.Stop();
-                typeof(QuameLix.ControlLibrary.CefForm).GetMethod("OnExecuteExternal2", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(popup, new object[] { "js_to_c", new object[] { method, "", param } });
-            };
-            timer.Start();
-            return timer;
-        }
-
         [Fact]
         public void SignInStoresTheTokenAndTheUserAndLoadsTheChannel()
         {
@@ -103,7 +83,7 @@ namespace QuameLix.Tests
         {
             Channel channel = addSignedInOutput();
 
-            using (playPrestreamPage("start-broadcast", "title=Endgame%20study&categoryId=45"))
+            using (PlayPageWhenShown("Kick.StreamPopup", "start-broadcast", "title=Endgame%20study&categoryId=45"))
             {
                 GoLiveResult result = actions.GoLive(channel);
                 Assert.True(result.Success, result.Exception?.ToString());

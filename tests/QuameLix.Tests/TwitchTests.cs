@@ -92,26 +92,6 @@ namespace QuameLix.Tests
             return channel;
         }
 
-        /// <summary>
-        /// Plays the pre-stream page once the popup is up: the call that the page makes through the
-        /// browser's bound object (the stand-in renderer runs no page).
-        /// </summary>
-        private static System.Windows.Forms.Timer playPrestreamPage(string param)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                var popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == "Twitch.StreamPopup" && f.Visible);
-                if (popup == null)
-                    return;
-                timer.Stop();
-                typeof(QuameLix.ControlLibrary.CefForm).GetMethod("OnExecuteExternal2", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(popup, new object[] { "js_to_c", new object[] { "start-broadcast", "", param } });
-            };
-            timer.Start();
-            return timer;
-        }
-
         private static object call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args.Select(a => a.GetType()).ToArray(), null)
@@ -140,7 +120,7 @@ namespace QuameLix.Tests
         {
             Channel channel = addSignedInOutput(Frankfurt);
 
-            using (playPrestreamPage("title=Endgame%20study&categoryId=743&category=Chess&tags=chess,endgames&language=de&ccls=Gambling&brandedContent=1"))
+            using (PluginHostTestBase.PlayPageWhenShown("Twitch.StreamPopup", "start-broadcast", "title=Endgame%20study&categoryId=743&category=Chess&tags=chess,endgames&language=de&ccls=Gambling&brandedContent=1"))
             {
                 GoLiveResult result = actions.GoLive(channel);
                 Assert.True(result.Success, result.Exception?.ToString());
@@ -160,7 +140,7 @@ namespace QuameLix.Tests
         {
             Channel channel = addSignedInOutput();
 
-            using (playPrestreamPage("title=Late%20show&categoryId=26936&category=Music&language=zz"))
+            using (PluginHostTestBase.PlayPageWhenShown("Twitch.StreamPopup", "start-broadcast", "title=Late%20show&categoryId=26936&category=Music&language=zz"))
                 Assert.True(actions.GoLive(channel).Success);
 
             // The box as this test's host answered it (the constructor made it the one that answers).
@@ -181,7 +161,7 @@ namespace QuameLix.Tests
             {
                 props.Host = HostWithGpu.Wrap(host);
                 var args = new StartStreamArgs(channel, false);
-                using (playPrestreamPage("title=Multitrack&language=en"))
+                using (PluginHostTestBase.PlayPageWhenShown("Twitch.StreamPopup", "start-broadcast", "title=Multitrack&language=en"))
                     Assert.True(HostActions.GetAuth(props).GetRtmp(args), args.Exception?.ToString());
 
                 // The stand-in's answer for the 1920x1080 canvas at 30 fps on an NVIDIA card.

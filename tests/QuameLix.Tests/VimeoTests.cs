@@ -132,18 +132,7 @@ namespace QuameLix.Tests
         /// <summary>Go live with the pre-stream page's "start-broadcast" call (the stand-in renderer runs no page).</summary>
         private GoLiveResult goLive(Channel channel, string startBroadcast)
         {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                var popup = Application.OpenForms.OfType<CefForm>().FirstOrDefault(f => f.GetType().FullName == "Vimeo.StreamPopup" && f.Visible);
-                if (popup == null)
-                    return;
-                timer.Stop();
-                typeof(CefForm).GetMethod("OnExecuteExternal2", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(popup, new object[] { "js_to_c", new object[] { "start-broadcast", "", startBroadcast } });
-            };
-            timer.Start();
-            using (timer)
+            using (PluginHostTestBase.PlayPageWhenShown("Vimeo.StreamPopup", "start-broadcast", startBroadcast))
             {
                 GoLiveResult result = actions.GoLive(channel);
                 Assert.True(result.Success, result.Exception?.ToString() + string.Join(Environment.NewLine, host.Records));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BriviRa.Quamelix.AddinFramework;
@@ -53,26 +52,9 @@ namespace QuameLix.Tests
             return channel;
         }
 
-        /// <summary>The pre-stream page's call once the popup is up (the stand-in renderer runs no page).</summary>
-        private static System.Windows.Forms.Timer playPrestreamPage(string param)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                var popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == "YouTubeLive.StreamPopup2" && f.Visible);
-                if (popup == null)
-                    return;
-                timer.Stop();
-                typeof(QuameLix.ControlLibrary.CefForm).GetMethod("OnExecuteExternal2", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(popup, new object[] { "js_to_c", new object[] { "start-broadcast", "", param } });
-            };
-            timer.Start();
-            return timer;
-        }
-
         private GoLiveResult goLive(Channel channel, string param = "title=Endgame%20study&privacy=unlisted&endStreamEvent=true")
         {
-            using (playPrestreamPage(param))
+            using (PlayPageWhenShown("YouTubeLive.StreamPopup2", "start-broadcast", param))
                 return actions.GoLive(channel);
         }
 
