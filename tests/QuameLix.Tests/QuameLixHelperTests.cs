@@ -28,6 +28,9 @@ namespace QuameLix.Tests
         {
             MethodInfo main = typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
             Exception error = null;
+            // Mono's WinForms posts (WindowsFormsSynchronizationContext) all go to the thread that made its first
+            // control: made here, that is the test thread, which the other tests pump, not Main's that ends.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
             var thread = new Thread(() =>
             {
                 try { main.Invoke(null, new object[] { args }); }
