@@ -251,7 +251,7 @@ namespace QuameLix.Tests
                         Assert.StartsWith("set-dialog-size ", handed.First());
                         Assert.Contains(handed, h => h.StartsWith("set-config {\"state\":\"login\"", StringComparison.Ordinal));
                     }
-                    PluginHostTestBase.PageCall(wizard, "login-button-clicked", "");
+                    WebDialogPage.Call(wizard, "login-button-clicked", "");
                     // The test's progress updates rewrite the wizard's config from the thread pool (each ends in a
                     // set-config): the next click waits until they are done (no callback for 1 s), as a user's would.
                     for (int seen = -1; seen != handedCount(handed); )
@@ -266,7 +266,7 @@ namespace QuameLix.Tests
                     var numMaxBitrate = form.Controls.Find("numMaxBitrate", true).OfType<QuameLix.ControlLibrary.NumericUpDownEx2>().Single();
                     recommended = Math.Max(numMaxBitrate.Minimum, Convert.ToDecimal(testResult["recommended_bitrate"]));
                     bitrate = numMaxBitrate.Value;
-                    PluginHostTestBase.PageCall(wizard, "advanced-settings-clicked", "post_to=page&post_as=2001&format=720x30&encoder=libx264ext&bitrate=3000&save_video=0");
+                    WebDialogPage.Call(wizard, "advanced-settings-clicked", "post_to=page&post_as=2001&format=720x30&encoder=libx264ext&bitrate=3000&save_video=0");
                     Assert.False(wizard.Visible);
                     HostActions.Accept(form);
                 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BroadcasterHost;
@@ -63,17 +62,9 @@ namespace QuameLix.Tests
         }
 
         /// <summary>
-        /// A call that a web page (a pre-stream dialog, a settings wizard) makes through the browser's
-        /// bound object: the stand-in renderer runs no page.
+        /// Makes the page's call (the stand-in renderer runs no page) once a visible form of the named class (a
+        /// pre-stream popup) is up.
         /// </summary>
-        internal static void PageCall(Control page, string method, string param)
-        {
-            (page is Form ? typeof(QuameLix.ControlLibrary.CefForm) : typeof(QuameLix.ControlLibrary.CefControl))
-                .GetMethod("OnExecuteExternal2", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(page, new object[] { "js_to_c", new object[] { method, "", param } });
-        }
-
-        /// <summary>Makes the page's call once a visible form of the named class (a pre-stream popup) is up.</summary>
         internal static System.Windows.Forms.Timer PlayPageWhenShown(string formClass, string method, string param)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -83,7 +74,7 @@ namespace QuameLix.Tests
                 if (popup == null)
                     return;
                 timer.Stop();
-                PageCall(popup, method, param);
+                WebDialogPage.Call(popup, method, param);
             };
             timer.Start();
             return timer;

@@ -13,7 +13,7 @@ using QuameLix.ControlLibrary;
 
 namespace BroadcasterHost
 {
-    internal static class WebDialogPage
+    public static class WebDialogPage
     {
         /// <summary>The key of a --page step among the --set and --click steps of add-output and settings.</summary>
         public const string Step = "--page";
@@ -78,7 +78,7 @@ namespace BroadcasterHost
                 {
                     try
                     {
-                        (page is CefForm ? FormCall : ControlCall).Invoke(page, new object[] { "js_to_c", new object[] { method, "", param } });
+                        Call(page, method, param);
                     }
                     finally
                     {
@@ -89,6 +89,14 @@ namespace BroadcasterHost
             };
             timer.Start();
             return () => pending.Count == 0 && running.Count == 0;
+        }
+
+        /// <summary>
+        /// A call that a web page (a web dialog, or a CefControl's page) makes through the browser's bound object.
+        /// </summary>
+        public static void Call(Control page, string method, string param)
+        {
+            (page is CefForm ? FormCall : ControlCall).Invoke(page, new object[] { "js_to_c", new object[] { method, "", param } });
         }
 
         /// <summary>
