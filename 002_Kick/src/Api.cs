@@ -507,10 +507,13 @@ namespace Kick
                     {
                         dict = new Dictionary<int, CategoryList>();
                     }
-                    // The response is stored whether or not it reports success, and later
-                    // identical calls return it without a request.
-                    dict[page ?? 1] = x;
-                    searchStringByPage[searchString] = dict;
+                    // Only a successful response is stored, and later identical calls return it
+                    // without a request.
+                    if (x.IsSuccessful)
+                    {
+                        dict[page ?? 1] = x;
+                        searchStringByPage[searchString] = dict;
+                    }
                     return x;
                 }
                 catch (ArgumentException e)
@@ -616,7 +619,7 @@ namespace Kick
             /// <summary>
             /// Returns true if the difference between <see cref="Expiry"/> and now is smaller or equal to 0, otherwise false.
             /// </summary>
-            internal bool IsExpired { get { return (Expiry - DateTime.Now).TotalSeconds <= 0; } }
+            internal bool IsExpired { get { return (Expiry - DateTime.UtcNow).TotalSeconds <= 0; } }
 
             /// <summary>
             /// An OAuth error field marks the token as failed even when message is empty.
