@@ -58,6 +58,7 @@ namespace Kick
         public bool DoAuthProc(Auth oauthInst, Form authWindowForm, IAddinHost host, string authUrl, out bool authComplete)
         {
             authComplete = false;
+            this.authComplete = false;
             this.oauthInst = oauthInst;
 
             if (mainHandle == IntPtr.Zero)
@@ -88,7 +89,7 @@ namespace Kick
                 this.cefExternalAuth.StartPosition = FormStartPosition.CenterParent;
                 this.cefExternalAuth.MakeSimpleInstance("externalBrowserLoginLoader.html", serviceName);
                 // This blocks until the callback closes the dialog or the user dismisses it. In
-                // the second case, authComplete keeps its prior value.
+                // the second case, authComplete stays false.
                 this.cefExternalAuth.ShowDialog(authWindowForm);
                 // The value is copied only after the dialog closes, because the callback sets it.
                 authComplete = this.authComplete;
