@@ -201,7 +201,7 @@ namespace YouTubeLive
             // The scheduled end is read as UTC when it carries no zone.
             var tryParse = DateTime.TryParse(curSnippet.ScheduledEndTimeRaw, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.AssumeUniversal, out DateTime dtEnd);
             string str_dtEnd = tryParse ? dtEnd.ToString("yyyy/MM/dd HH:mm:ss") : null;
-            _ = curDetails.RecordFromStart.Value;
+            _ = curDetails.RecordFromStart.GetValueOrDefault();
             // Manual transition is offered only when the monitor stream is on and the broadcast is
             // not already live.
             bool manualTransition = !isDefault && curDetails.MonitorStream.EnableMonitorStream == true && curStatus.LifeCycleStatus != "live";
@@ -341,13 +341,20 @@ namespace YouTubeLive
                         // 365 days, a broadcast published 400 days ago whose stream was published
                         // 10 days ago is kept, with the stream's date used as its start.
                         if ((curDateTime - parsedEventDate).TotalDays > LiveAgeDays) { //published event is too old, then continue
-                            // This call sits outside any try block, so an exception from it leaves
-                            // this method.
-                            var streamInfo = _auth.YTClient.GetLiveStreams(new[] { curBroadcast.ContentDetails.BoundStreamId });
-                            if (streamInfo == null) continue;
-                            var curStream = streamInfo.ElementAtOrDefault(0);
-                            if (curStream == null || !DateTime.TryParse(curStream.Snippet.PublishedAtRaw, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.AssumeUniversal, out parsedEventDate))
+                            // An exception from this call is logged and the event is left out.
+                            try
+                            {
+                                var streamInfo = _auth.YTClient.GetLiveStreams(new[] { curBroadcast.ContentDetails.BoundStreamId });
+                                if (streamInfo == null) continue;
+                                var curStream = streamInfo.ElementAtOrDefault(0);
+                                if (curStream == null || !DateTime.TryParse(curStream.Snippet.PublishedAtRaw, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.AssumeUniversal, out parsedEventDate))
+                                    continue;
+                            }
+                            catch (Exception e)
+                            {
+                                Utils.LogException(e, "", "", "retry later");
                                 continue;
+                            }
 
                             if ((curDateTime - parsedEventDate).TotalDays > LiveAgeDays)
                                 continue;
