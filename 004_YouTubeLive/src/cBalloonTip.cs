@@ -169,11 +169,11 @@ namespace YouTubeLive
                     int h;
                     // A missing, unparsable or unchanged value falls back to the current size, so
                     // a page may send only one dimension.
-                    if (!queryParams.ContainsKey("height") || !int.TryParse(queryParams["height"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out h) || ClientSize.Height == h)
-                        h = ClientSize.Height;
+                    if (!queryParams.ContainsKey("height") || !int.TryParse(queryParams["height"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out h) || (int)Math.Round(ClientSize.Height / Utils.DpiScaleY) == h)
+                        h = (int)Math.Round(ClientSize.Height / Utils.DpiScaleY);
                     int w;
-                    if (!queryParams.ContainsKey("width") || !int.TryParse(queryParams["width"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out w) || ClientSize.Width == w)
-                        w = ClientSize.Width;
+                    if (!queryParams.ContainsKey("width") || !int.TryParse(queryParams["width"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out w) || (int)Math.Round(ClientSize.Width / Utils.DpiScaleX) == w)
+                        w = (int)Math.Round(ClientSize.Width / Utils.DpiScaleX);
 
                     // The page reports sizes in unscaled pixels, so they are scaled by DPI before
                     // being compared to ClientSize.
