@@ -522,7 +522,8 @@ namespace JalroFen
                     var endpoint = endpoints.Find(e => e.protocol == (useRtmps ? "RTMPS" : "RTMP"));
                     // The endpoint template is turned into a server URL by dropping the key
                     // placeholder, because the stream key is sent apart from the URL.
-                    Channel.PreferredRtmpUrl = Channel.RtmpUrl = endpoint.url_template.Replace("/{stream_key}", "");
+                    if (endpoint != null)
+                        Channel.PreferredRtmpUrl = Channel.RtmpUrl = endpoint.url_template.Replace("/{stream_key}", "");
                 }
 
                 // Keeps the user's MaxBitrate so OnAfterTestBandwidth3 can put it back after the
@@ -763,12 +764,14 @@ namespace JalroFen
         }
 
         private bool cboAudioCodecCanBeEnabled;
+        private bool cboAudioCodecDisabledByMultitrack;
 
         private void chkMultitrackVideo_CheckedChanged(object sender, EventArgs e)
         {
             // Captures whether the base form allowed the audio codec combo, so it is only switched
             // back on when the base had it enabled.
-            cboAudioCodecCanBeEnabled = cboAudioCodec.Enabled;
+            if (!cboAudioCodecDisabledByMultitrack)
+                cboAudioCodecCanBeEnabled = cboAudioCodec.Enabled;
 
             var chk = chkMultitrackVideo.Checked;
 
@@ -796,7 +799,10 @@ namespace JalroFen
                 cboAudioFormat.Enabled = !chk;
 
             if (cboAudioCodecCanBeEnabled)
+            {
                 cboAudioCodec.Enabled = !chk;
+                cboAudioCodecDisabledByMultitrack = chk;
+            }
         }
 
         private void chkMaximumBitrateAuto_CheckedChanged(object sender, EventArgs e)
