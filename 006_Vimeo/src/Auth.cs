@@ -533,7 +533,7 @@ namespace Vimeo {
                 }
                 // Live creation rights come from team membership only: there must be a team entry
                 // for this owner id whose role allows creating live events.
-                canCreateLive = GetTeamMembership().Exists(t => t.team_data.owner_id.ToString() == ownerId && t.CanCreateLive);
+                canCreateLive = GetTeamMembership()?.Exists(t => t.team_data.owner_id.ToString() == ownerId && t.CanCreateLive);
             }
             return ok;
         }
