@@ -260,7 +260,7 @@ namespace Vimeo
                     return false;
                 }
 
-                valid = has_lvxp_secondsTemp ? true : has_lvpx_minutes;
+                valid = has_lvxp_secondsTemp;
                 if (!valid)
                 {
                     ShowError(GetLocalizedText("UserHasNoLiveSubscription"));
@@ -283,7 +283,7 @@ namespace Vimeo
                     return result == DialogResult.Yes;
                 }
 
-                valid = has_lvxp_secondsTemp ? true : has_lvpx_minutes;
+                valid = has_lvxp_secondsTemp;
                 if (!valid)
                 {
                     var result = ShowError(this, GetLocalizedText("UserHasNoLiveSubscription1"), Text, MessageBoxButtons.YesNo, null, MessageBoxIcon.Exclamation);
