@@ -225,6 +225,11 @@ namespace DailyMotion
                     return false;
 
                 }
+                if (video == null)
+                {
+                    ParentProps.ShowError(this, "There was an error trying to create or access your live video.", Text);
+                    return false;
+                }
                 // These names are built from the test video, so they follow its title and channel.
                 this.Channel.Name = ServiceName + " - " + video.title;
                 this.Channel.DisplayName = MenuName + " - " + this.Channel.Username + " - " + video.channel + " - " + video.title;
@@ -285,9 +290,10 @@ namespace DailyMotion
                     video = null;
                     if (devDebug) Utility.WriteException(ex);
                     BriviRa.Quamelix.AddinFramework.Utils.LogException(ex, "Error in getting bandwidth test video", "", "");
+                    if (ex is DailyMotion.ApiBase.ApiException) throw;
                 }
             }
-            oauth.BandwidthTestVideoId = video.id;
+            if (video != null) oauth.BandwidthTestVideoId = video.id;
             return video;
         }
         #endregion
