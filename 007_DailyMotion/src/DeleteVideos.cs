@@ -60,8 +60,13 @@ namespace DailyMotion
 
         private void DeleteSelected()
         {
+            var selected = new List<object>();
             this.InvokeIfRequired(() =>
             {
+                foreach (var item in videos.SelectedItems)
+                {
+                    selected.Add(item);
+                }
                 btnDeleteSelected.Hide();
                 btnStopDeleting.Show();
                 videos.Enabled = false;
@@ -70,7 +75,7 @@ namespace DailyMotion
 
             // Reset so a stop from an earlier run does not end this run at once.
             bStopDeleting = false;
-            var count = videos.SelectedItems.Count;
+            var count = selected.Count;
             for (int i = 0; i < count; i++)
             {
                 this.InvokeIfRequired(() =>
@@ -85,7 +90,7 @@ namespace DailyMotion
                 KeyValuePair<string, string> keyValuePair = new KeyValuePair<string, string>();
                 try
                 {
-                    keyValuePair = (KeyValuePair<string, string>)videos.SelectedItems[i];
+                    keyValuePair = (KeyValuePair<string, string>)selected[i];
                 }
                 catch
                 {
@@ -106,9 +111,9 @@ namespace DailyMotion
                     break;
                 }
             }
-            SetData(videoList);
             this.InvokeIfRequired(() =>
                                       {
+                                          SetData(videoList);
                                           btnDeleteSelected.Show();
                                           btnStopDeleting.Hide();
                                           lblProgress.Text = "";
