@@ -77,6 +77,7 @@ namespace DailyMotion
         public bool DoAuthProc(oAuthDailyMotion oauthInst, Form authWindowForm, IAddinHost host, string authUrl, out bool authComplete)
         {
             authComplete = false;
+            this.authComplete = false;
 
             this.oauthInst = oauthInst;
 
