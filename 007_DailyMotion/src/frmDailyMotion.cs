@@ -384,7 +384,7 @@ namespace DailyMotion
                 cboCodec.DisplayMember = "Value";
                 cboCodec.EndUpdate();
 
-                cboCodec.SelectedValue = Channel.VCodec;
+                cboCodec.SelectedValue = Channel != null ? Channel.VCodec : DefaultCodec;
 
                 // When the channel's codec is not among the filtered entries, the default key is
                 // shown as text instead of leaving the box blank.
@@ -636,9 +636,12 @@ namespace DailyMotion
                 list[indexItem] = new KeyValuePair<string, string>(newTitle, video.url);
             }
 
-            // The entry goes right after the create-new label. If that label is absent, FindIndex
-            // gives -1, so the entry lands at index 0.
-            list.Insert(list.FindIndex(kvp => CreateNewVideoLabel.Equals(kvp.Key)) + 1, new KeyValuePair<string, string>(newTitle, video.url));
+            // An entry not found above goes right after the create-new label. If that label is
+            // absent, FindIndex gives -1, so the entry lands at index 0.
+            if (indexItem < 0)
+            {
+                list.Insert(list.FindIndex(kvp => CreateNewVideoLabel.Equals(kvp.Key)) + 1, new KeyValuePair<string, string>(newTitle, video.url));
+            }
             var bindingSource = new BindingSource { DataSource = list };
 
             cboStreamChannel.BeginUpdate();
