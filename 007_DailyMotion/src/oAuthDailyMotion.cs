@@ -388,6 +388,8 @@ namespace DailyMotion
 
             if (frmDailyMotion.AskForGameName && activeVideo.channel == "videogames")
             {
+                drSetGame = System.Windows.Forms.DialogResult.None;
+                gameId = null;
                 AskToSetGameName();
             }
             else
@@ -875,7 +877,7 @@ namespace DailyMotion
 
         public override string ExchangeOAuthCodeToToken(string code)
         {
-            AccessTokenJson = null;
+            AccessTokenJson = new AuthToken();
 
             if (!string.IsNullOrEmpty(code) && getAccessToken(code))
             {
@@ -959,14 +961,14 @@ namespace DailyMotion
             if (!string.IsNullOrEmpty(errorMessage))
             {
                 Parent.ShowError(errorMessage, null, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                AccessTokenJson = null;
+                AccessTokenJson = new AuthToken();
                 return;
             }
 
             if (!user.can_create_live.GetValueOrDefault(false))
             {
                 Parent.ShowError(this.Parent.GetLocalizedText("msgNotAllowedToCreateLiveStreams", "You are not allowed to create live streams."), null, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                AccessTokenJson = null;
+                AccessTokenJson = new AuthToken();
                 return;
             }
 
