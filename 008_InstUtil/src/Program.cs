@@ -82,7 +82,7 @@ namespace InstUtil
                 }
                 else if (Regex.IsMatch(s, @"^(-url:)?(https?|ftp):.+?\.zip$", RegexOptions.IgnoreCase))
                 {
-                    _url = s.Split(new[] { ':' }, 2)[1];
+                    _url = Regex.Replace(s, @"^-url:", "", RegexOptions.IgnoreCase);
                 }
                 else if (s.StartsWith("-md5:", StringComparison.OrdinalIgnoreCase))
                 {
@@ -714,6 +714,7 @@ namespace InstUtil
 
         private static void wcw_DownloadError(object sender, AsyncCompletedEventArgs e)
         {
+            _exitCode = ExitCodes.InstallFailed;
             BriviRa.Quamelix.AddinFramework.Utils.LogException(e.Error);
             Utils.WriteToDebugView(string.Format("Download failed.\r{0}", e.Error));
             if (_console)
@@ -882,7 +883,8 @@ namespace InstUtil
             }
             foreach (var fi in _reposFiles)
             {
-                if (fi.Name.StartsWith(al.Name, StringComparison.InvariantCultureIgnoreCase))
+                if (fi.Name.Equals(al.Name, StringComparison.InvariantCultureIgnoreCase) ||
+                    Path.GetFileNameWithoutExtension(fi.Name).Equals(al.Name, StringComparison.InvariantCultureIgnoreCase))
                 {
                     reposContainsAddin = true;
                     try
@@ -1038,6 +1040,7 @@ namespace InstUtil
             }
             catch
             {
+                _exitCode = ExitCodes.InstallFailed;
                 try
                 {
                     Directory.Delete(dirTemp, true);
