@@ -36,7 +36,7 @@ namespace InstUtil
                     if (hasData)
                     {
                         //Specific Users
-                        country = (int)reader["Country"];
+                        country = Convert.ToInt32(reader["Country"]);
                         DateTime date;
                         // A value that fails the "yyyy-MM-dd HH:mm:ss" pattern leaves date as
                         // DateTime.MinValue rather than throwing. The same applies to every
@@ -48,9 +48,8 @@ namespace InstUtil
                         email = (string)reader["Email"];
                         fullname = (string)reader["Fullname"];
                         gender = (bool)reader["Gender"];
-                        // Casts the raw column straight to Image, whereas GetUserProfile decodes a
-                        // byte array through Image.FromStream.
-                        image = (Image)reader["Image"];
+                        // Decodes the byte array through Image.FromStream, as GetUserProfile does.
+                        image = reader["Image"] == DBNull.Value ? null : Image.FromStream(new MemoryStream((byte[])reader["Image"]));
                         DateTime.TryParseExact(reader.GetString(reader.GetOrdinal("Password_date")), DateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
                         passwordDate = date;
                         username = (string)reader["UserName"];
@@ -297,8 +296,9 @@ namespace InstUtil
                 query.Append(" Email, XMLSettings, Autologin, DefaultUser )");
                 query.Append("Values( ");
                 query.Append("@ID, @Username,  ");
-                // @XMLSettings has no matching parameter added below.
+                // @XMLSettings is bound below to the encrypted settings, or NULL when there are none.
                 query.Append("@Email, @XMLSettings, @Autologin, @DefaultUser )");
+                da.ParameterCollection.Add(new SQLiteParameter("@XMLSettings", this.XMLSettings == null ? (object)DBNull.Value : Utils.XMLEncrypt(this.XMLSettings)));
                 da.ParameterCollection.Add(new SQLiteParameter("@ID", this.Id));
                 da.ParameterCollection.Add(new SQLiteParameter("@Username", this.UserName));
                 da.ParameterCollection.Add(new SQLiteParameter("@Email", this.Email));
@@ -552,7 +552,7 @@ namespace InstUtil
                         }
                         // Runs even when XMLSettings was NULL, so XMLDecrypt may receive null.
                         userprofile.xmlSettings = Utils.XMLDecrypt(userprofile.xmlSettings);
-                        userprofile.AccountApproved = (Boolean)reader["AccountApproved"];
+                        userprofile.AccountApproved = reader["AccountApproved"] != DBNull.Value && (Boolean)reader["AccountApproved"];
                         // Auth result & date
                         try
                         {
