@@ -250,9 +250,8 @@ namespace InstUtil
             {
                 string srcSubDir = Path.GetFileName(subdir);
                 string dstSubDir = Path.Combine(newDir, srcSubDir);
-                // Subfolders are copied without version logic. Under SkipNewer, CopyFolder keeps
-                // existing files there.
-                CopyFolder(subdir, dstSubDir, options);
+                // Subfolders follow the same overwrite decision as the root files.
+                CopyFolder(subdir, dstSubDir, flOverwrite ? CopyFolderOptions.Overwrite : options);
             }
         }
 
