@@ -139,7 +139,7 @@ namespace QuameLix
                 {
                     // "p:name=val" splits into "", "name" and "val", and is stored as "p:name"
                     // with the value "val".
-                    parts = arg.Split(new[] { "p:", "=" }, count, StringSplitOptions.None);
+                    parts = ("p:" + arg.Substring(2)).Split(new[] { "p:", "=" }, count, StringSplitOptions.None);
                     // The caller's dict1 receives the bare name without "p:"; existing keys are
                     // kept, and the first occurrence wins.
                     if (dict1 != null && parts.Length > 1 && !string.IsNullOrEmpty(parts[1]) && !dict1.ContainsKey(parts[1]))
@@ -220,8 +220,9 @@ namespace QuameLix
                     {
                         process.Start();
                         process.BeginOutputReadLine();
+                        process.BeginErrorReadLine();
                         // Waiting after BeginOutputReadLine avoids a deadlock on a full stdout
-                        // pipe. Stderr is redirected but never read.
+                        // pipe. Stderr is redirected, read and discarded.
                         process.WaitForExit();
                     }
                     catch
