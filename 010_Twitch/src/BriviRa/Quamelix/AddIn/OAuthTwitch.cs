@@ -691,7 +691,7 @@ namespace BriviRa.Quamelix.AddIn
             // "id:0" so PatchChannel turns it off.
             newCCLs = popup.StreamContentClassificationLabels.Except(oldCCLs).ToList();
 
-            foreach (var ccl in oldCCLs.Except(newCCLs))
+            foreach (var ccl in oldCCLs.Except(popup.StreamContentClassificationLabels).ToList())
               newCCLs.Add(ccl + ":0");
 
             isRerun = popup.StreamRerun;
@@ -1604,13 +1604,14 @@ namespace BriviRa.Quamelix.AddIn
         else
           if (tokenResult != null && !string.IsNullOrEmpty(tokenResult.message))
         {
+          var tokenMessage = tokenResult.message;
           if (tokenResult.status == "401")
           {
             tokenResult = null;
             authedUserId = authedUsername = "";
             SaveToken();
           }
-          ShowMesage(tokenResult.message);
+          ShowMesage(tokenMessage);
         }
       }
 
@@ -1877,7 +1878,7 @@ namespace BriviRa.Quamelix.AddIn
         string[] scopes = this.scopes.Split(new char[] { '+' }, StringSplitOptions.RemoveEmptyEntries);
         if (tvResult != null && tvResult != null)
         {
-          if (string.IsNullOrEmpty(username) || tvResult.login == username)
+          if (string.IsNullOrEmpty(username) || string.Equals(tvResult.login, username, StringComparison.InvariantCultureIgnoreCase))
           {
             if (tvResult.scopes != null)
             {
