@@ -544,7 +544,7 @@ namespace ConfigStorage
                 {
                     if (deferredDirectoryEntries.Count > 0)
                     {
-                        foreach (string entry in (deferredDirectoryEntries))
+                        foreach (string entry in (Enumerable.Reverse(deferredDirectoryEntries)))
                         {
                             TryUndoEntry(entry, true);
                         }
@@ -554,7 +554,7 @@ namespace ConfigStorage
                 {
                     if (deferredKeyEntries.Count > 0)
                     {
-                        foreach (string entry in (deferredKeyEntries))
+                        foreach (string entry in (Enumerable.Reverse(deferredKeyEntries)))
                         {
                             TryUndoEntry(entry, true);
                         }
