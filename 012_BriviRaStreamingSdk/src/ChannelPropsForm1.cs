@@ -95,7 +95,7 @@ namespace BriviRa.StreamingSdk
 
         [Category("Channel Properties")]
         [Description("Gets/sets flag that allows selection of Flash User Agent.")]
-        [DefaultValue(false)]
+        [DefaultValue(true)]
         public bool SelectFlashUserAgent
         {
             get { return _selectFlashUserAgent; } set // show/hide useragent fields if true/false
@@ -264,10 +264,10 @@ namespace BriviRa.StreamingSdk
         protected override void Dispose(bool disposing)
         {
             _oAuth = StreamAuth = null;
-            // The image is disposed and detached so the picture box no longer holds it.
+            // The image is detached so the picture box no longer holds it; the shared service icon is not disposed.
             if (pictureBox1.Image != null)
             {
-                pictureBox1.Image.Dispose();
+                if (pictureBox1.Image != ServiceIcon) pictureBox1.Image.Dispose();
                 pictureBox1.Image = null;
             }
             grpChannelCustom.Paint -= PaintBorderlessGroupBox;
