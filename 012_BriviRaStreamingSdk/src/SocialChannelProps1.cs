@@ -56,7 +56,7 @@ namespace BriviRa.StreamingSdk
 			get { return _requiresLogin ? lblFlashUserAgent.Visible : lblFlashUserAgent2.Visible; }
 		}
 
-		[CategoryAttribute("Channel Properties"), DescriptionAttribute("Gets/sets flag that allows selection of Flash User Agent."), DefaultValueAttribute(false)]
+		[CategoryAttribute("Channel Properties"), DescriptionAttribute("Gets/sets flag that allows selection of Flash User Agent."), DefaultValueAttribute(true)]
 		public bool SelectFlashUserAgent
 		{
 			get { return _selectFlashUserAgent; }
@@ -233,7 +233,7 @@ namespace BriviRa.StreamingSdk
 			}
 		}
 
-		protected void ReloadProperties()
+		protected override void ReloadProperties()
 		{
 			if (Channel == null)
 				base.ReloadProperties();
@@ -294,7 +294,8 @@ namespace BriviRa.StreamingSdk
 
 			if (!(pictureBox1.Image == null))
 			{
-				pictureBox1.Image.Dispose();
+				if (pictureBox1.Image != ServiceIcon)
+					pictureBox1.Image.Dispose();
 				this.pictureBox1.Image = (System.Drawing.Image)null;
 			}
 			if ((disposing && (components != null)) == true)
@@ -415,6 +416,10 @@ namespace BriviRa.StreamingSdk
 			this.cboIngest.Name = "cboIngest";
 			this.cboIngest.Size = new System.Drawing.Size(511, 21);
 			this.cboIngest.TabIndex = 7;
+			this.grpChannel.Controls.Add(this.lblIngest);
+			this.grpChannel.Controls.Add(this.cboIngest);
+			this.grpChannel.Controls.Add(this.lblFlashUserAgent);
+			this.grpChannel.Controls.Add(this.cboFlashUserAgent);
 			// 
 			// grpChannelCustom
 			// 
