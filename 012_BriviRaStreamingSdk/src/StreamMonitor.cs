@@ -131,13 +131,13 @@ namespace BriviRa.StreamingSdk
 		{
 			get
 			{
-				// A derived class may declare its own private "viewers" field; the count only ever
-				// rises to that value, never falls back to it.
+				// A derived class may declare its own private "viewers" field; the count follows
+				// that value as it rises and falls.
 				var viewersField = this.GetType().GetField("viewers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 				if (viewersField != null)
 				{
 					var viewers = (int)viewersField.GetValue(this);
-					if (viewers > this._viewers)
+					if (viewers != this._viewers)
 					{
 						this._viewers = viewers;
 					}
