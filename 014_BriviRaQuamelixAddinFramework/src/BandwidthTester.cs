@@ -565,6 +565,15 @@ namespace BriviRa.Quamelix.AddinFramework
             if (useNewBWTest && !isCustomAuth)
             {
                 bool start = StartBWTest(args);
+                if (!start)
+                {
+                    if (!_isClosing)
+                    {
+                        FireOnBwFailure(new TestBandwidthEventArgs());
+                        Stop();
+                    }
+                    return;
+                }
             }
             else
                 _host.StartBroadcast(args);
@@ -726,6 +735,7 @@ namespace BriviRa.Quamelix.AddinFramework
                                 : Localizer.GetLocalizedText("BwTester_InitFailed1", "Unable to connect to server.")
                             );
                             FireOnBwFailure(new TestBandwidthEventArgs());
+                            Stop();
                             return;
                         }
 
