@@ -426,6 +426,8 @@ namespace BriviRa.Quamelix.AddinFramework
 		/// <returns>true = All's well</returns>
 		public virtual bool CheckRtmp(StartStreamArgs streamArgs)
 		{
+			if (null == streamArgs)
+				return this.CheckRtmp();
 			Channel channel = streamArgs.Channel;
 			channel.FlashUserAgent = streamArgs.FlashUserAgent;
 			// Livestream services keep an empty user agent; the others get
