@@ -1688,11 +1688,13 @@ namespace BriviRa.Quamelix.AddinFramework {
                 if (!String.IsNullOrEmpty(KeyInt) && Single.TryParse(KeyInt, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out flt2)) {
                     Xml.SetAttribute(xd, nodeVideo, "keyint", KeyInt);
                     var length = Math.Round(flt * flt2).ToString(NumberFormatInfo.InvariantInfo);
-                    if (isVCEAv1 || isVCEHevc) kvpD[$"ex:{streamType}GOPSize"] = length;
-                    else if (isVCE2) kvpD["ex:IDRPeriod"] = length;
-                    else {
-                        kvpD["ex:gopLength"] = length;
-                        kvpD["ex:idrPeriod"] = length;
+                    if (flt > 0) {
+                        if (isVCEAv1 || isVCEHevc) kvpD[$"ex:{streamType}GOPSize"] = length;
+                        else if (isVCE2) kvpD["ex:IDRPeriod"] = length;
+                        else {
+                            kvpD["ex:gopLength"] = length;
+                            kvpD["ex:idrPeriod"] = length;
+                        }
                     }
                 }
                 Xml.SetAttribute(xd, nodeVideo, "adaptivebr", AdaptiveBR ? "1" : "0");
@@ -1737,7 +1739,7 @@ namespace BriviRa.Quamelix.AddinFramework {
 
             public static Video FromXmlNode(XmlNode xnV) { //convert from Channel Video node to Video object
                 var video = new Video();
-                video.NVENCPresets = new[] { Xml.GetXmlValueDef(xnV, "nvencPresets", null) };
+                video.NVENCPresets = Xml.GetXmlValueDef(xnV, "nvencPresets", null) is String nvencPresetsValue ? new[] { nvencPresetsValue } : null;
 
                 String vcVceKey;
                 var kvpD = Utils.ParseEncoderParams(Xml.GetXmlValueDef(xnV, "codec", null), out vcVceKey);
@@ -1763,9 +1765,8 @@ namespace BriviRa.Quamelix.AddinFramework {
                     } else {
                         video.CBR = "0";
                         vcVceKey = Xml.GetXmlValueDef(xnV, "quality", "");
-                        if (String.IsNullOrEmpty(vcVceKey) && kvpD.TryGetValue("ex:crf", out vcVceKey)) {
-                            video.Quality = vcVceKey;
-                        }
+                        if (String.IsNullOrEmpty(vcVceKey)) kvpD.TryGetValue("ex:crf", out vcVceKey);
+                        video.Quality = vcVceKey;
                     }
                 }
                 video.BufferTime = Xml.GetXmlValueDef(xnV, "bufferTime", "");
