@@ -17,7 +17,7 @@ namespace BriviRa.Quamelix.AddinFramework.Classes {
 					int offset = 0;
 					var inputBlockSize = toBase.InputBlockSize;
 					while (data.Length - offset > inputBlockSize) {
-						toBase.TransformBlock(data, offset, data.Length - offset, outputBytes, 0);
+						toBase.TransformBlock(data, offset, inputBlockSize, outputBytes, 0);
 						offset += inputBlockSize;
 						swriter.Write(System.Text.Encoding.UTF8.GetString(outputBytes));
 					}
@@ -117,10 +117,10 @@ namespace BriviRa.Quamelix.AddinFramework.Classes {
 			// Convert Base64 String to byte[]
 			var imageBytes = Convert.FromBase64String(base64String);
 			Image image;
-			using (var ms = new System.IO.MemoryStream(imageBytes, 0, imageBytes.Length)) {
-				// Convert byte[] to Image
-				image = Image.FromStream(ms, true);
-			}
+			// The image keeps reading from this stream, so it must stay open for the image's lifetime
+			var ms = new System.IO.MemoryStream(imageBytes, 0, imageBytes.Length);
+			// Convert byte[] to Image
+			image = Image.FromStream(ms, true);
 			return image;
 		}
 	}
