@@ -137,6 +137,7 @@ namespace BriviRa.Quamelix.AddinFramework.Classes {
 			if (collection == null) return null;
 			Dictionary<string, string> dic = new Dictionary<string, string>();
 			foreach (string k in collection.AllKeys) {
+				if (k == null) continue;
 				dic.Add(k, collection[k]);
 			}
 			return dic;
