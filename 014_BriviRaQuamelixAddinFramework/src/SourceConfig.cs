@@ -104,10 +104,13 @@ namespace BriviRa.Quamelix.AddinFramework
                 {
                     xml = File.ReadAllText(filename);
                     config = LoadConfigXml(xml);
-                    config.BaseFileName = baseFile;
-                    config.CfgFilename = filename;
-                    if (String.IsNullOrEmpty(config.Name)) config.Name = System.IO.Path.GetFileNameWithoutExtension(baseFile);
-                    if (String.IsNullOrEmpty(config.ProperName)) config.ProperName = config.Name;
+                    if (config != null)
+                    {
+                        config.BaseFileName = baseFile;
+                        config.CfgFilename = filename;
+                        if (String.IsNullOrEmpty(config.Name)) config.Name = System.IO.Path.GetFileNameWithoutExtension(baseFile);
+                        if (String.IsNullOrEmpty(config.ProperName)) config.ProperName = config.Name;
+                    }
                 }
                 else
                     if (filename.EndsWith("plg.xml"))
