@@ -236,7 +236,8 @@ namespace FacebookLive.ApiBase
 			try
 			{
 				// Appends the Graph debug flag from configuration to every request when it is set.
-				if (!String.IsNullOrEmpty(DebugMode))
+				bool debugInQueryString = requestType.Equals(HttpRequestType.GET) && queries != null;
+				if (!String.IsNullOrEmpty(DebugMode) && !debugInQueryString)
 				{
 					//https://developers.facebook.com/docs/apps/debugging#quickstart
 					request += (request.Contains("?") ? "&" : "?") + "debug=" + DebugMode;
@@ -260,6 +261,10 @@ namespace FacebookLive.ApiBase
 						if (queries != null)
 						{
 							client.QueryString = queries.ToNameValueCollection();
+							if (!String.IsNullOrEmpty(DebugMode))
+							{
+								client.QueryString.Add("debug", DebugMode);
+							}
 						}
 						responseString = client.DownloadString(request);
 					}
