@@ -63,6 +63,7 @@ namespace FacebookLive
         public bool DoAuthProc(FacebookLiveAuth oauthInst, Form authWindowForm, IAddinHost host, string authUrl,out bool authComplete)
         {
             authComplete = false;
+            this.authComplete = false;
             this.oauthInst = oauthInst;
 
             // Only the first form's handle is remembered; later calls keep it.
