@@ -46,9 +46,10 @@ namespace FacebookLive
 				if (!IsSuccessful)
 				{
 					if (!string.IsNullOrEmpty(error_description)) { return error_description; }
-					// Falls back to the base error object when no description string came back;
-					// this assumes that object is set whenever the strings are empty.
-					return base.error.Message;
+					// Falls back to the error string, then to the base error object, when no
+					// description string came back.
+					if (!string.IsNullOrEmpty(error)) { return error; }
+					return base.error != null ? base.error.Message : null;
 				}
 				return null;
 			}
