@@ -532,6 +532,7 @@ namespace FacebookLive
                     {
                         tags.Add(QUAMELIX_BROADCASTER_CONTENT_TAG);
                     }
+                    pbparams.tags = string.Join(",", tags.ToArray());
 
                     string place = values["checkin"] ?? string.Empty;
                     pbparams.checkin = place;
@@ -1050,7 +1051,7 @@ namespace FacebookLive
                     if (liveVideosObj == null)
                     {
                         cachedLiveVideos[postAs2] = liveVideosObj = new LiveVideos() { data = new List<LiveVideo>() { liveVideo } };
-                        cachedLiveVideoList[postAs2 + pbparams.mode] = liveVideosObj.data;
+                        cachedLiveVideoList[postAs2 + pbparams.mode] = new List<LiveVideo>(liveVideosObj.data);
                     }
                     else
                     {
@@ -1111,7 +1112,7 @@ namespace FacebookLive
                     if (liveVideosObj == null)
                     {
                         cachedLiveVideos[postAs2] = liveVideosObj = new LiveVideos() { data = new List<LiveVideo>() { liveVideo } };
-                        cachedLiveVideoList[postAs2 + pbparams.mode] = liveVideosObj.data;
+                        cachedLiveVideoList[postAs2 + pbparams.mode] = new List<LiveVideo>(liveVideosObj.data);
                     }
                     else
                     {
