@@ -1329,6 +1329,8 @@ namespace FacebookLive
         private string _framerateMixer;
         private void SetVideoBitrateLimits(string sAudioRate)
         {
+            _kbitAudioRate = null;
+            _kbitAudioRateRounded = null;
             var maxBitrateMaximum = ResList.Max(r => r[4]);
             int min = 300;
             if (Allow60FpsForFacebookLive)
@@ -2918,6 +2920,7 @@ namespace FacebookLive
         private void setWizardConfig(string state = "form")
         {
             #region Form
+            string serializedConfig;
             lock (cfgLock)
             {
                 cfg = this.WizardConfig;
@@ -2997,10 +3000,9 @@ namespace FacebookLive
                 if (LastTestResult != null)
                 {
                     // The threshold is the measured video budget, never below the minimum bitrate.
-                    // getRecommendedBitrate(int) also overwrites the stored resfpsindex as a side
-                    // effect.
+                    // The stored resfpsindex is left as the test set it.
                     cfg.bitrate_threshold = Math.Max(LastTestResult.bitrate - (int)kbitAudioRate, cfg.min_bitrate);
-                    cfg.recommended_bitrate = getRecommendedBitrate(cfg.bitrate_threshold);
+                    cfg.recommended_bitrate = getRecommendedBitrate(cfg.bitrate_threshold, out _);
                     var a = ResList_Adjusted[LastTestResult.resfpsindex];
                     var v = a[2];
                     cfg.format_threshold = $"{v}x{ResListByFps[a[0]]:0.##}";
@@ -3104,10 +3106,11 @@ namespace FacebookLive
                     if (!HidePostOnEvent)
                         cfg.eventlist.Add("null", "");
                 }
+
+                // Serialized inside the lock; cfg is the shared WizardConfig instance.
+                serializedConfig = JsonSerializer.Serialize(cfg);
             }
 
-            // Serialized outside the lock; cfg is the shared WizardConfig instance.
-            var serializedConfig = JsonSerializer.Serialize(cfg);
             cefWizard.cTrigger("set-config", serializedConfig, devDebug);
             #endregion
         }
