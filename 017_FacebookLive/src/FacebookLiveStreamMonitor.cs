@@ -98,16 +98,16 @@ namespace FacebookLive
         {
             _viewers = viewers;
 
-            // Int32.MaxValue means no time limit was reported; the viewer count is stored but peak
-            // and total are not updated for this poll.
+            // Int32.MaxValue means no time limit was reported; the time limit checks are skipped
+            // but peak and total are still updated for this poll.
             if (secondsLeft == Int32.MaxValue)
-                return;
-
+            {
+            }
             // When the test limit is set, secondsLeft is shortened by the difference between the
             // real and test limits, so the stream ends as if the limit were the test value.
             // Example: with a limit of 14400 and a test value of 600, 13800 is subtracted, so the
             // stream stops once 13800 seconds or fewer remain.
-            if (secondsLeft - (this.FacebookLiveTimeLimitTest > 0 ? this.FacebookLiveTimeLimit - this.FacebookLiveTimeLimitTest : 0) <= 0)
+            else if (secondsLeft - (this.FacebookLiveTimeLimitTest > 0 ? this.FacebookLiveTimeLimit - this.FacebookLiveTimeLimitTest : 0) <= 0)
             {
                 StopStream = true;
                 frmMessageBox.Show(string.Format(ParentProps.GetLocalizedText("msgStreamTimeLimitReached"), FacebookLiveTimeLimit / 60), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
