@@ -498,7 +498,7 @@ namespace FacebookLive
                         }
                         finally
                         {
-                            Enabled = true;
+                            frmEx.InvokeIfRequired(this, () => Enabled = true);
                             ProcessJSCallback("create-scheduled-live-callback", "");
                         }
                     }
@@ -775,9 +775,9 @@ namespace FacebookLive
                     if (string.IsNullOrEmpty(idForDeletion) || _liveVideos == null)
                         break;
 
-                    // A selection that already exists takes priority over idForDeletion, so the
-                    // removed item and the deleted id can differ.
-                    var selectedLiveVideo = selectedLive ??
+                    // The current selection is reused only when it matches idForDeletion;
+                    // otherwise the video with that id becomes the selection.
+                    var selectedLiveVideo = selectedLive != null && selectedLive.id == idForDeletion ? selectedLive :
                         (selectedLive = _liveVideos.Find(v => v.id == idForDeletion));
 
                     if (selectedLiveVideo == null)
