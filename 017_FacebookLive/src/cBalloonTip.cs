@@ -163,8 +163,10 @@ namespace FacebookLive
                     int height, width;
                     // A missing, unparsable or unchanged value falls back to the current client
                     // size.
-                    height = qString.ContainsKey("height") && System.Int32.TryParse(qString["height"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out height) && (height != ClientSize.Height) ? height : ClientSize.Height;
-                    width = qString.ContainsKey("width") && System.Int32.TryParse(qString["width"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out width) && (width != ClientSize.Width) ? width : ClientSize.Width;
+                    var curHeight = (int)Math.Round(ClientSize.Height / QuameLix.ControlLibrary.Utils.DpiScaleY, 0);
+                    var curWidth = (int)Math.Round(ClientSize.Width / QuameLix.ControlLibrary.Utils.DpiScaleX, 0);
+                    height = qString.ContainsKey("height") && System.Int32.TryParse(qString["height"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out height) && (height != curHeight) ? height : curHeight;
+                    width = qString.ContainsKey("width") && System.Int32.TryParse(qString["width"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out width) && (width != curWidth) ? width : curWidth;
 
                     // The page reports logical pixels, so they are scaled by the DPI factors. For
                     // example, 200 at 1.5 becomes 300.
