@@ -208,12 +208,11 @@ namespace JalroFen
                         // came back, which includes the "warning" case that still produces chex.
                         if (chex == null || !useMultitrackVideo && ingestEndpoints.Count >= 1)
                         {
-                            if (isRtmp)
+                            // Find returns null when the response has no endpoint for the
+                            // wanted protocol; the endpoint is then not applied.
+                            IngestEndpoint ingestEndpoint = ingestEndpoints.Find(e => e.protocol == (useRtmps ? "RTMPS" : "RTMP"));
+                            if (isRtmp && ingestEndpoint != null)
                             {
-                                // Find returns null when the response has no endpoint for the
-                                // wanted protocol. The dereferences below assume that such an
-                                // endpoint exists.
-                                IngestEndpoint ingestEndpoint = ingestEndpoints.Find(e => e.protocol == (useRtmps ? "RTMPS" : "RTMP"));
                                 if (isAuto)
                                 {
                                     streamArgs.AutoIngestUrl = ingestEndpoint.url_template.Replace(@"/{stream_key}", "");
