@@ -204,6 +204,18 @@ namespace QuameLix.Tests
         }
 
         [Fact]
+        public void InstallFromAUrlWithoutItsPrefixReportsAFailedDownload()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            Assert.Equal(6, Run("install", "http://127.0.0.1:" + port + "/plugins/" + name + ".zip", "-name:" + name, "-md5:0", "-email:" + Email));
+            Assert.False(File.Exists(Path.Combine(PluginDir, name + ".dll")));
+        }
+
+        [Fact]
         public void ExitCodesTellABadArgumentCountAndAMissingFile()
         {
             Assert.Equal(3, Run("install"));
