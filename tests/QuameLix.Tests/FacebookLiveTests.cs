@@ -221,6 +221,7 @@ namespace QuameLix.Tests
             Assert.Equal("Evening show", video.Title);
             Assert.Equal("Chess live", video.Description);
             Assert.Equal("SELF", video.Privacy);
+            Assert.Contains("6014257998345", video.ContentTags); // the broadcaster's own content tag
             Assert.Equal("rtmp://live-api-s.facebook.com:80/rtmp/", result.RtmpUrl);
             Assert.Equal(video.StreamKey, result.StreamName);
             actions.Stop(channel);
