@@ -136,6 +136,17 @@ namespace QuameLix.Tests
         }
 
         [Fact]
+        public void GoLiveKeepsTheLabelsThatStayChosenInThePrestreamDialog()
+        {
+            Channel channel = addSignedInOutput(Frankfurt);
+            Account.Labels.Add("Gambling");
+
+            using (PluginHostTestBase.PlayPageWhenShown("Twitch.StreamPopup", "start-broadcast", "title=Endgame%20study&categoryId=743&category=Chess&language=de&ccls=Gambling,ProfanityVulgarity"))
+                Assert.True(actions.GoLive(channel).Success);
+            Assert.Equal(new[] { "Gambling", "ProfanityVulgarity" }, Account.Labels.OrderBy(l => l));
+        }
+
+        [Fact]
         public void AnInvalidLocaleInThePatchIsReportedAndEnglishIsUsedOnYes()
         {
             Channel channel = addSignedInOutput();
