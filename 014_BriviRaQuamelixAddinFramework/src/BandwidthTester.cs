@@ -158,7 +158,6 @@ namespace BriviRa.Quamelix.AddinFramework
                 _channel.VCodec = _channel.VCodec + "64";
             }
 
-            // xspl-1403 / xspl-1838
             if (Regex.IsMatch(_channel.ServiceName, "CustomRTMP", RegexOptions.IgnoreCase))
             {
                 _testStage = TestStage.EndGetRtmp;
@@ -560,7 +559,6 @@ namespace BriviRa.Quamelix.AddinFramework
 
             }
 
-            // --xspl-2457
             isCustomAuth = String.Equals(args.Channel.GetRtmpConfig("rtmp_auth"), "custom", StringComparison.OrdinalIgnoreCase);
             if (useNewBWTest && !isCustomAuth)
             {
@@ -580,7 +578,7 @@ namespace BriviRa.Quamelix.AddinFramework
 
             _progress.Stage = _testStage = TestStage.Streaming;
 
-            // 1738 if plugin has a timeout (max rtmp response time) greater than the test timeout, 
+            // if plugin has a timeout (max rtmp response time) greater than the test timeout, 
             // then adapt to the plugin timeout
             if (!useNewBWTest || isCustomAuth)
             {
@@ -667,7 +665,6 @@ namespace BriviRa.Quamelix.AddinFramework
                 }
                 else
                 {
-                    // xspl-103
                     try
                     {
                         Int32 value;
@@ -711,7 +708,6 @@ namespace BriviRa.Quamelix.AddinFramework
                 // Caps at 100% because _buildUpTime can grow during build-up in the new test.
                 var pct = (int)Math.Min((_initCount * 1M / _buildUpTime * 100), 100);
 
-                // xspl-5729
                 var status = Localizer.GetLocalizedText("BwTester_Init2", "Initializing transmission to server...")
                     + string.Format(" ({0:0}%)", pct);
 
@@ -719,7 +715,6 @@ namespace BriviRa.Quamelix.AddinFramework
 
                 _progress.StageText = (_isAutoIngest ? string.Format(Localizer.GetLocalizedText("BwTester_Autosel1"), _ingestServerName) + Environment.NewLine : "")
                     + Localizer.GetLocalizedText("BwTester_Autosel2");
-                // --xspl-5729
                 FireOnBwProgressChanged(_progress);
                 // Build-up ends when its time runs out or a rejection is seen; the connection
                 // checks below apply only to the old broadcast path.
@@ -727,7 +722,6 @@ namespace BriviRa.Quamelix.AddinFramework
                 {
                     if (!useNewBWTest || isCustomAuth)
                     {
-                        // xspl-103
                         if (!_connectSuccess)
                         {
                             UpdateMessage(_progress.Status = status = _connectionRejected 
@@ -774,12 +768,10 @@ namespace BriviRa.Quamelix.AddinFramework
                     _progress.Stage = _testStage = TestStage.BeginSampling;
                     _progress.Status = "";
 
-                    // xspl-1812
                     _progress.Speed = 0;
                     // The gauge maximum is 10% above the target. Example: target 3000 gives 3300.
                     _progress.MaxSpeed = (int)Math.Ceiling(_targetDataRate * 1.1M);
 
-                    // xspl-876
                     if (useNewBWTest && !isCustomAuth) ExtractKBPS2(DateTime.Now.TimeOfDay);
                 }
             }
@@ -799,10 +791,8 @@ namespace BriviRa.Quamelix.AddinFramework
                 // Stays at 2000 ms when no readings arrived in the old test, so the log shows a
                 // two-second window with an average of zero.
                 double diff = 2000;
-                // -xspl-103
                 lock (_computeKbpsLock)
                 {
-                    // xspl-876
                     if (useNewBWTest && !isCustomAuth)
                     {
                         diff = Math.Round(GetTimeDiff(_bpsTimeRunning)*1000, 0);
@@ -814,7 +804,6 @@ namespace BriviRa.Quamelix.AddinFramework
                         avg = (int)Math.Round(bpsLast / 1000F * 8);
                         Utils.WriteToDebugView(String.Format("bpsLast: {0}, timeDiff: {1}, timeCount: {2}",bpsLast, diff, _bpsTimeRunning.Count));
                         _bpsRunning.Clear();
-                        // xspl-1859
                         // keep latest timespan
                         var lastTimeSpan = _bpsTimeRunning.LastOrDefault();
                         _bpsTimeRunning.Clear();
@@ -830,7 +819,6 @@ namespace BriviRa.Quamelix.AddinFramework
                         {
                             diff = Math.Round(GetTimeDiff(_bpsTimeRunning) * 1000, 0);
                             Utils.WriteToDebugView(string.Format("bpsSum: {0}, bpsCount: {1}, timeDiff: {2}, timeCount: {3}", bpsSum, bpsCount, diff, _bpsTimeRunning.Count));
-                            // xspl-1914
                             // keep latest timespan
                             var lastTimeSpan = _bpsTimeRunning.LastOrDefault();
                             _bpsTimeRunning.Clear();
@@ -865,7 +853,6 @@ namespace BriviRa.Quamelix.AddinFramework
                 _progress.BestLocationUrl = _ingestServerUrl;
                 _progress.Status = string.Format("{0} kbps ({1}/{2})", avg, _elapsedSec, _endSec);
 
-                // xspl-876
                 if (useNewBWTest && !isCustomAuth)
                 {
                     var count = _readings.Count;
@@ -1107,7 +1094,6 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
 
-        // --xspl-876
 
         bool useNewBWTest
         {
