@@ -408,7 +408,6 @@ namespace DailyMotion
         }
 
         /// <summary>
-        /// Workaround at BitBucket. Issue #529 - MessageBox should use default title.
         /// Displays an error message box to the user. If title is not specified, defaults to Form's title.
         /// </summary>
         internal DialogResult ShowError(string message, string title = null, IWin32Window owner = null,

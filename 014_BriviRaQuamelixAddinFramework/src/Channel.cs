@@ -552,7 +552,7 @@ namespace BriviRa.Quamelix.AddinFramework {
                         }
                         Int32 delay = 0;
                         decimal d1;
-                        if (decimal.TryParse(vmrq /*discord #996*/, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out d1)) delay = (Int32)(d1 / 8);
+                        if (decimal.TryParse(vmrq, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out d1)) delay = (Int32)(d1 / 8);
                         sbVCodec.Append("&ex:InitialDelayInKB:" + delay);
                     } else {
                         if (!String.IsNullOrEmpty(KeyInt))
@@ -616,7 +616,7 @@ namespace BriviRa.Quamelix.AddinFramework {
                     sbVCodec.Append("&ex:MBBRC:32");
                     Int32 delay = 0;
                     decimal d1;
-                    if (decimal.TryParse(vmrq /*discord #996*/, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out d1)) delay = (Int32)(d1 / 8);
+                    if (decimal.TryParse(vmrq, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out d1)) delay = (Int32)(d1 / 8);
                     sbVCodec.Append("&ex:InitialDelayInKB:" + delay);
 
                     if (!String.IsNullOrEmpty(CodecCommands))

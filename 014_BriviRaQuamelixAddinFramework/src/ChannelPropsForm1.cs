@@ -508,7 +508,7 @@ namespace BriviRa.Quamelix.AddinFramework
             }
             else
             {
-                lblNVFPS.Text = "Current";//Fixed Bug #6526 - "Encoding FPS" and "Video FPS" labels in some cases do not reflect change to previous default/current
+                lblNVFPS.Text = "Current";// so the "Encoding FPS" and "Video FPS" labels follow a change of the previous default/current
             }
         }
 

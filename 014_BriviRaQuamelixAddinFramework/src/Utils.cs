@@ -364,7 +364,7 @@ namespace BriviRa.Quamelix.AddinFramework
 
 		public static void OpenLinkInBrowser(string url)
 		{
-			// Mono 6 no longer hands a URL to the desktop's opener itself (mono/mono#19836), so off
+			// Mono 6 no longer hands a URL to the desktop's opener itself, so off
 			// Windows xdg-open is started with it.
 			if (Environment.OSVersion.Platform == PlatformID.Unix)
 				Process.Start(new ProcessStartInfo("xdg-open", "\"" + url + "\"") { UseShellExecute = false });
