@@ -233,12 +233,12 @@ namespace Vimeo
             auth.SaveOwnerId(Channel, Convert.ToString(cboStreamChannel.SelectedValue));
 
             string message;
-            bool? has_rtmp;
-            bool? has_lvxp;
+            bool? hasLiveSubscription;
+            bool? canCreateLive;
 
-            valid = auth.GetUserCapabilities(out message, out has_rtmp, out has_lvxp);
-            var has_lvxp_secondsTemp = has_rtmp ?? false;
-            var has_lvpx_minutes = has_lvxp ?? false;
+            valid = auth.GetUserCapabilities(out message, out hasLiveSubscription, out canCreateLive);
+            var userHasLiveSubscription = hasLiveSubscription ?? false;
+            var userCanCreateLive = canCreateLive ?? false;
 
             // If the capability lookup itself fails, the save or test is refused and the API
             // message is shown.
@@ -254,20 +254,20 @@ namespace Vimeo
             {
                 // The case where both capabilities are missing is handled first, so one combined
                 // message is shown instead of two separate ones.
-                if (!has_lvxp_secondsTemp && !has_lvpx_minutes)
+                if (!userHasLiveSubscription && !userCanCreateLive)
                 {
                     ShowError(GetLocalizedText("UserHasNoLiveSubscriptionAndRoleCantCreateLive"));
                     return false;
                 }
 
-                valid = has_lvxp_secondsTemp;
+                valid = userHasLiveSubscription;
                 if (!valid)
                 {
                     ShowError(GetLocalizedText("UserHasNoLiveSubscription"));
                     return false;
                 }
 
-                valid = has_lvpx_minutes;
+                valid = userCanCreateLive;
                 if (!valid)
                 {
                     ShowError(GetLocalizedText("UserRoleCantCreateLive"));
@@ -276,21 +276,21 @@ namespace Vimeo
             }
             else
             {
-                if (!has_lvxp_secondsTemp && !has_lvpx_minutes)
+                if (!userHasLiveSubscription && !userCanCreateLive)
                 {
                     var result = ShowError(this, GetLocalizedText("UserHasNoLiveSubscriptionAndRoleCantCreateLive1"), Text, MessageBoxButtons.YesNo, null, MessageBoxIcon.Exclamation);
                     // Answering Yes saves the settings even though the account cannot go live.
                     return result == DialogResult.Yes;
                 }
 
-                valid = has_lvxp_secondsTemp;
+                valid = userHasLiveSubscription;
                 if (!valid)
                 {
                     var result = ShowError(this, GetLocalizedText("UserHasNoLiveSubscription1"), Text, MessageBoxButtons.YesNo, null, MessageBoxIcon.Exclamation);
                     return result == DialogResult.Yes;
                 }
 
-                valid = has_lvpx_minutes;
+                valid = userCanCreateLive;
                 if (!valid)
                 {
                     var result = ShowError(this, GetLocalizedText("UserRoleCantCreateLive1"), Text, MessageBoxButtons.YesNo, null, MessageBoxIcon.Exclamation);
