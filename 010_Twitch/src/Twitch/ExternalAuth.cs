@@ -42,9 +42,9 @@ namespace Twitch
             // add-in.
             if (this.mainHandle != System.IntPtr.Zero)
             {
-                string compatibleStr = this.mainHandle.ToInt64().ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
-                QuameLix.ControlLibrary.Classes.ScriptPluginDllHelper.Instance.CallXjsDllMethod("QuameLix.Window.SetState", new System.Collections.Generic.List<string>() { compatibleStr });
-                QuameLix.ControlLibrary.Classes.ScriptPluginDllHelper.Instance.CallXjsDllMethod("QuameLix.Window.SetForegroundWindow", new System.Collections.Generic.List<string>() { compatibleStr });
+                string mainHandleStr = this.mainHandle.ToInt64().ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
+                QuameLix.ControlLibrary.Classes.ScriptPluginDllHelper.Instance.CallXjsDllMethod("QuameLix.Window.SetState", new System.Collections.Generic.List<string>() { mainHandleStr });
+                QuameLix.ControlLibrary.Classes.ScriptPluginDllHelper.Instance.CallXjsDllMethod("QuameLix.Window.SetForegroundWindow", new System.Collections.Generic.List<string>() { mainHandleStr });
             }
             // Only a JSON object payload is parsed; any other content just closes the dialog
             // without a token request.

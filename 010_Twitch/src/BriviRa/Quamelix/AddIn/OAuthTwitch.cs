@@ -1234,7 +1234,7 @@ namespace BriviRa.Quamelix.AddIn
     /// </summary>
     internal bool GetStreamKey()
     {
-      bool isStuff = false;
+      bool gotStreamKey = false;
 
       var account = channelResult = GetChannel(username, false);
 
@@ -1248,7 +1248,7 @@ namespace BriviRa.Quamelix.AddIn
 
           if (channel != null)
           {
-            if (isStuff = GetStreamKey(false, false))
+            if (gotStreamKey = GetStreamKey(false, false))
             {
               channel.StreamName = streamKey.stream_key;
               channel.Username = username;
@@ -1257,7 +1257,7 @@ namespace BriviRa.Quamelix.AddIn
         }
       }
 
-      return isStuff;
+      return gotStreamKey;
     }
 
     /// <summary>
@@ -2277,8 +2277,7 @@ namespace BriviRa.Quamelix.AddIn
         access_token = socialInfo.access_token
       };
 
-      bool asdf = AfterRequestToken2(tokenResult.access_token, true, false, true);
-      return asdf;
+      return AfterRequestToken2(tokenResult.access_token, true, false, true);
     }
 
     private SocialInfo siTokenDetails;
@@ -2677,7 +2676,7 @@ namespace BriviRa.Quamelix.AddIn
       string result = Utils.GenerateHttpWebRequestResponse(url_ingest_apiv3_get_client_config, postBody, "POST", null, null, "application/json", customHeader, ref exRequest);
 
       string etext = _parent.GetLocalizedText("msgEBAPIError");
-      OAuthTwitchGetClientConfigurationResponseBody clientConderation = null;      
+      OAuthTwitchGetClientConfigurationResponseBody clientConfiguration = null;      
 
       if (!string.IsNullOrEmpty(result) && exRequest == null)
       {
@@ -2685,11 +2684,11 @@ namespace BriviRa.Quamelix.AddIn
 
         try
         {
-          clientConderation = Utils.FromJson<OAuthTwitchGetClientConfigurationResponseBody>(result);
+          clientConfiguration = Utils.FromJson<OAuthTwitchGetClientConfigurationResponseBody>(result);
 
-          var vidEncs = clientConderation.encoder_configurations;
+          var vidEncs = clientConfiguration.encoder_configurations;
           
-          var status = clientConderation.status;
+          var status = clientConfiguration.status;
           // A missing status, an empty result or "warning" are all accepted as long as at least
           // one encoder configuration came back; any other status is treated as fatal below.
           if ((status == null || string.IsNullOrEmpty(status.result) || status.result == "warning") && vidEncs != null && vidEncs.Count > 0)
@@ -2830,20 +2829,20 @@ namespace BriviRa.Quamelix.AddIn
 
                   bool convertedAudios = false;
 
-                  if (clientConderation.audio_configurations != null && clientConderation.audio_configurations.live != null && clientConderation.audio_configurations.live.Count > 0)
+                  if (clientConfiguration.audio_configurations != null && clientConfiguration.audio_configurations.live != null && clientConfiguration.audio_configurations.live.Count > 0)
                   {
                     var cod = channel.ACodec;
-                    parseAudioConfig(clientConderation.audio_configurations.live[0], ref cod, out var br, out var af);
+                    parseAudioConfig(clientConfiguration.audio_configurations.live[0], ref cod, out var br, out var af);
                     channel.ACodec = cod;
                     channel.ABitRate = br;
                     channel.AudioFormat = channel.AudioFormat2 = af;
                     convertedAudios = true;
                   }
 
-                  if (clientConderation.audio_configurations != null && clientConderation.audio_configurations.vod != null && clientConderation.audio_configurations.vod.Count > 0)
+                  if (clientConfiguration.audio_configurations != null && clientConfiguration.audio_configurations.vod != null && clientConfiguration.audio_configurations.vod.Count > 0)
                   {
                     var cod = channel.ACodec;
-                    parseAudioConfig(clientConderation.audio_configurations.vod[0], ref cod, out var br, out var af);
+                    parseAudioConfig(clientConfiguration.audio_configurations.vod[0], ref cod, out var br, out var af);
                     // A separate VOD audio track is added only if the live audio was set and the
                     // VOD settings differ from it in codec, bitrate or format.
                     if (convertedAudios && (cod != channel.ACodec || br != channel.ABitRate || af != channel.AudioFormat))
@@ -2978,7 +2977,7 @@ namespace BriviRa.Quamelix.AddIn
         chex = new ShowMessageException(msg, exRequest);
       }
 
-      return clientConderation;
+      return clientConfiguration;
     }
 
     /// <summary>
@@ -3005,8 +3004,8 @@ namespace BriviRa.Quamelix.AddIn
     {
       get
       {
-        var salt = GetConfig("config", "enhancedBroadcastingUI", "0");
-        return salt == "1" || StaticClass.CheckConfig<bool>("TWITCHENHANCEDBROADCASTINGUI", "twitchenhancedbroadcastingui", false);
+        var enhancedBroadcastingUI = GetConfig("config", "enhancedBroadcastingUI", "0");
+        return enhancedBroadcastingUI == "1" || StaticClass.CheckConfig<bool>("TWITCHENHANCEDBROADCASTINGUI", "twitchenhancedbroadcastingui", false);
       }
     }
 
