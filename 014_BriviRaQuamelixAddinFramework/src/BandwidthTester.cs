@@ -546,8 +546,8 @@ namespace BriviRa.Quamelix.AddinFramework
                 var bv = channel.GetRtmpConfig("bv");
                 if (!String.IsNullOrEmpty(bv)) sbRtmpUrl.AppendFormat("|bv:{0}", bv);
 
-                var buffer_size_ms = channel.GetRtmpConfig("drop_ms");
-                if (!String.IsNullOrEmpty(buffer_size_ms)) sbRtmpUrl.AppendFormat("|drop_ms:{0}", buffer_size_ms);
+                var dropMs = channel.GetRtmpConfig("drop_ms");
+                if (!String.IsNullOrEmpty(dropMs)) sbRtmpUrl.AppendFormat("|drop_ms:{0}", dropMs);
 
                 channel.PreferredRtmpUrl = sbRtmpUrl.ToString();
 

@@ -1069,8 +1069,8 @@ namespace BriviRa.Quamelix.AddinFramework
 				// GetRtmpTargets runs on a pool thread, but this call waits for it to finish, so
 				// the caller is blocked just as with a direct call.
 				getRtmpTargetsRes.AsyncWaitHandle.WaitOne();
-				Dictionary<string, string> neutrals = getRtmpTargetsDel.EndInvoke(getRtmpTargetsRes);
-				args.Ingests = neutrals;
+				Dictionary<string, string> rtmpTargets = getRtmpTargetsDel.EndInvoke(getRtmpTargetsRes);
+				args.Ingests = rtmpTargets;
 				// Zero or negative ping settings are replaced with the PingThread defaults; the
 				// sample limit defaults to 300.
 				if (!(args.AutoIngestTime > 0))

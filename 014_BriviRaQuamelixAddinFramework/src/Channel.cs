@@ -526,8 +526,8 @@ namespace BriviRa.Quamelix.AddinFramework {
                 } else if (Regex.IsMatch(VCodec, AV1QuickSync2ExtEncoderKey)) {
                     if (isEB) RecordingFileType = Channel.RecordingFileTypes.Mp4; //Mp4 recording only
                     sbVCodec.Append(VCodec);
-                    String vmrq = null;
-                    if (!String.IsNullOrEmpty(MaxBitrate)) vmrq = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
+                    String maxBitrateKbps = null;
+                    if (!String.IsNullOrEmpty(MaxBitrate)) maxBitrateKbps = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
 
                     if (!String.IsNullOrEmpty(KeyInt)) {
                         if (Single.TryParse(KeyInt, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out flt2)) {
@@ -542,7 +542,7 @@ namespace BriviRa.Quamelix.AddinFramework {
                     sbVCodec.Append("&ex:inmemory:1");
 
                     if (!isEB) {
-                        if (!String.IsNullOrEmpty(vmrq)) sbVCodec.Append("&ex:bitrate:" + vmrq);
+                        if (!String.IsNullOrEmpty(maxBitrateKbps)) sbVCodec.Append("&ex:bitrate:" + maxBitrateKbps);
                         if (!String.IsNullOrEmpty(BufferSize)) {
                             var bufSize = Regex.Replace(BufferSize, "k", "", RegexOptions.IgnoreCase);
                             Int32 size = 0;
@@ -552,21 +552,21 @@ namespace BriviRa.Quamelix.AddinFramework {
                         }
                         Int32 delay = 0;
                         decimal d1;
-                        if (decimal.TryParse(vmrq, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out d1)) delay = (Int32)(d1 / 8);
+                        if (decimal.TryParse(maxBitrateKbps, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out d1)) delay = (Int32)(d1 / 8);
                         sbVCodec.Append("&ex:InitialDelayInKB:" + delay);
                     } else {
                         if (!String.IsNullOrEmpty(KeyInt))
                             sbVCodec.Append("&ex:MBBRC:16");
                         if (!CBR.Equals("0")) {
                             sbVCodec.Append("&ex:rc_method:14"); //VBR
-                            if (!String.IsNullOrEmpty(vmrq)) {
+                            if (!String.IsNullOrEmpty(maxBitrateKbps)) {
                                 Int32 delay = 0;
                                 decimal tempBitrate;
-                                if (decimal.TryParse(vmrq, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out tempBitrate)) delay = (Int32)(tempBitrate / 10m * 9m);
+                                if (decimal.TryParse(maxBitrateKbps, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out tempBitrate)) delay = (Int32)(tempBitrate / 10m * 9m);
                                 sbVCodec.Append("&ex:InitialDelayInKB:" + delay);
-                                sbVCodec.Append("&ex:TargetKbps:" + vmrq);
-                                sbVCodec.Append("&ex:MaxKbps:" + vmrq);
-                                sbVCodec.Append("&ex:BufferSizeInKB:" + vmrq); //reference to eb-plugin
+                                sbVCodec.Append("&ex:TargetKbps:" + maxBitrateKbps);
+                                sbVCodec.Append("&ex:MaxKbps:" + maxBitrateKbps);
+                                sbVCodec.Append("&ex:BufferSizeInKB:" + maxBitrateKbps); //reference to eb-plugin
                             }
                             if (!String.IsNullOrEmpty(Quality)) sbVCodec.Append("&ex:QVBRQuality:" + Quality);
                         }
@@ -580,19 +580,19 @@ namespace BriviRa.Quamelix.AddinFramework {
                     sbVCodec.Append(VCodec);
                     var isHevc = Regex.IsMatch(VCodec, QuickSyncHevcEncoderKey);
 
-                    String vmrq = null;
-                    if (!String.IsNullOrEmpty(MaxBitrate)) vmrq = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
+                    String maxBitrateKbps = null;
+                    if (!String.IsNullOrEmpty(MaxBitrate)) maxBitrateKbps = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
                     if (CBR.Equals("0")) {
-                        if (!String.IsNullOrEmpty(vmrq)) {
-                            sbVCodec.Append("&ex:maxkbps:" + vmrq);
+                        if (!String.IsNullOrEmpty(maxBitrateKbps)) {
+                            sbVCodec.Append("&ex:maxkbps:" + maxBitrateKbps);
                         }
                         if (!String.IsNullOrEmpty(Quality)) sbVCodec.Append("&ex:bitrate:" + Quality);
 
                     } else {
-                        if (!String.IsNullOrEmpty(vmrq))
-                            sbVCodec.Append("&ex:bitrate:" + vmrq);
-                        if (!String.IsNullOrEmpty(vmrq))
-                            sbVCodec.Append("&b:" + vmrq + "000");
+                        if (!String.IsNullOrEmpty(maxBitrateKbps))
+                            sbVCodec.Append("&ex:bitrate:" + maxBitrateKbps);
+                        if (!String.IsNullOrEmpty(maxBitrateKbps))
+                            sbVCodec.Append("&b:" + maxBitrateKbps + "000");
                     }
 
                     if (!String.IsNullOrEmpty(KeyInt)) {
@@ -616,7 +616,7 @@ namespace BriviRa.Quamelix.AddinFramework {
                     sbVCodec.Append("&ex:MBBRC:32");
                     Int32 delay = 0;
                     decimal d1;
-                    if (decimal.TryParse(vmrq, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out d1)) delay = (Int32)(d1 / 8);
+                    if (decimal.TryParse(maxBitrateKbps, NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out d1)) delay = (Int32)(d1 / 8);
                     sbVCodec.Append("&ex:InitialDelayInKB:" + delay);
 
                     if (!String.IsNullOrEmpty(CodecCommands))
@@ -633,18 +633,18 @@ namespace BriviRa.Quamelix.AddinFramework {
                     if (flt > 0)
                         sbVCodec.AppendFormat("&ex:{0}:{1},1", (isVCEAv1 || isVCE2 || isVCEHevc) ? String.Format("{0}FrameRate", streamType) : "encRateControlFrameRateNumerator", Convert.ToInt32(Math.Round(10000000f / flt, 0)));
 
-                    String vmrq = null;
-                    if (!String.IsNullOrEmpty(MaxBitrate)) vmrq = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
+                    String maxBitrateKbps = null;
+                    if (!String.IsNullOrEmpty(MaxBitrate)) maxBitrateKbps = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
                     if (CBR.Equals("0")) {
-                        if (!String.IsNullOrEmpty(vmrq))
-                            sbVCodec.AppendFormat("&ex:{0}:{1}", (isVCEAv1 || isVCE2 || isVCEHevc) ? String.Format("{0}PeakBitrate", streamType) : "encRateControlPeakBitRate", vmrq);
+                        if (!String.IsNullOrEmpty(maxBitrateKbps))
+                            sbVCodec.AppendFormat("&ex:{0}:{1}", (isVCEAv1 || isVCE2 || isVCEHevc) ? String.Format("{0}PeakBitrate", streamType) : "encRateControlPeakBitRate", maxBitrateKbps);
                         if (!String.IsNullOrEmpty(Quality)) sbVCodec.AppendFormat("&ex:{0}:{1}", (isVCEAv1 || isVCE2 || isVCEHevc) ? String.Format("{0}TargetBitrate", streamType) : "encRateControlTargetBitRate", Quality + "000");
 
                     } else {
-                        if (!String.IsNullOrEmpty(vmrq))
-                            sbVCodec.AppendFormat("&ex:{0}:{1}", (isVCEAv1 || isVCE2 || isVCEHevc) ? String.Format("{0}TargetBitrate", streamType) : "encRateControlTargetBitRate", vmrq + "000");
-                        if (!String.IsNullOrEmpty(vmrq))
-                            sbVCodec.Append("&b:" + vmrq + "000"); //required for rtmp playout check
+                        if (!String.IsNullOrEmpty(maxBitrateKbps))
+                            sbVCodec.AppendFormat("&ex:{0}:{1}", (isVCEAv1 || isVCE2 || isVCEHevc) ? String.Format("{0}TargetBitrate", streamType) : "encRateControlTargetBitRate", maxBitrateKbps + "000");
+                        if (!String.IsNullOrEmpty(maxBitrateKbps))
+                            sbVCodec.Append("&b:" + maxBitrateKbps + "000"); //required for rtmp playout check
                         if (isVCEAv1) {
                             sbVCodec.Append(string.Format("&ex:{0}RateControlMethod:3&ex:{0}FillerData:1", streamType));
                         } else if (isVCEHevc) {
@@ -708,21 +708,21 @@ namespace BriviRa.Quamelix.AddinFramework {
                         Utils.SetAttribute(xd, xnVideo, "nvencPresets", presetBuilder.ToString());
                     }
 
-                    String vmrq = null;
-                    if (!String.IsNullOrEmpty(MaxBitrate)) vmrq = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
+                    String maxBitrateKbps = null;
+                    if (!String.IsNullOrEmpty(MaxBitrate)) maxBitrateKbps = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
 
                     Int32 tempBitrate;
-                    if (Int32.TryParse(vmrq, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out tempBitrate) && tempBitrate > 0) {
+                    if (Int32.TryParse(maxBitrateKbps, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out tempBitrate) && tempBitrate > 0) {
                         existingParameters["ex:averageBitRate"] = (tempBitrate * 1000).ToString(NumberFormatInfo.InvariantInfo);
                     }
 
                     if (CBR.Equals("0")) {
-                        if (!String.IsNullOrEmpty(vmrq))
-                            existingParameters["ex:maxBitRate"] = vmrq;
+                        if (!String.IsNullOrEmpty(maxBitrateKbps))
+                            existingParameters["ex:maxBitRate"] = maxBitrateKbps;
                         if (isEB == false)
                             existingParameters[exRateControlMode] = TwoPass ? "32" : "1";
                     } else {
-                        if (!String.IsNullOrEmpty(vmrq)) {
+                        if (!String.IsNullOrEmpty(maxBitrateKbps)) {
                             existingParameters["b"] = existingParameters["ex:maxBitRate"] = existingParameters["ex:averageBitRate"];
                         }
                         existingParameters[exRateControlMode] = TwoPass ? "16" : "2";
@@ -1555,7 +1555,7 @@ namespace BriviRa.Quamelix.AddinFramework {
             public XmlNode ToXmlNode(XmlNode xdMain, Boolean isLR) {
                 var xd = xdMain.OwnerDocument;
                 var nodeVideo = xd.CreateNode(XmlNodeType.Element, "video", null);
-                var ssmNvHmqEnable = BriviRa.Quamelix.AddinFramework.Classes.StaticClass.VceHmqBoostEnable;
+                var vceHmqBoostEnable = BriviRa.Quamelix.AddinFramework.Classes.StaticClass.VceHmqBoostEnable;
                 String vcVceKey;
                 var kvpList = Utils.ParseEncoderParams(CodecCommands, out vcVceKey).ToList();
                 if (String.IsNullOrEmpty(vcVceKey)) vcVceKey = this.VCodec;
@@ -1596,30 +1596,30 @@ namespace BriviRa.Quamelix.AddinFramework {
                     Utils.SetAttribute(xd, nodeVideo, "nvencPresets", presetBuilder.ToString());
                 }
                 var streamType = isVCEAv1 ? "Av1" : isVCEHevc ? "Hevc" : "";
-                String vmrq = null;
+                String maxBitrateKbps = null;
                 if (!String.IsNullOrEmpty(MaxBitrate)) {
-                    vmrq = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
+                    maxBitrateKbps = Regex.Replace(MaxBitrate, "k", "", RegexOptions.IgnoreCase);
                     Utils.SetAttribute(xd, nodeVideo, "maxBitrate", MaxBitrate);
                 }
 
                 Int32 tempBitrate;
-                if (Int32.TryParse(vmrq, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out tempBitrate) && tempBitrate > 0) {
-                    vmrq = (tempBitrate * 1000).ToString(NumberFormatInfo.InvariantInfo);
-                    if (!isVCEAv1 && !isVCE2 && !isVCEHevc) kvpD["ex:averageBitRate"] = vmrq;
+                if (Int32.TryParse(maxBitrateKbps, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out tempBitrate) && tempBitrate > 0) {
+                    maxBitrateKbps = (tempBitrate * 1000).ToString(NumberFormatInfo.InvariantInfo);
+                    if (!isVCEAv1 && !isVCE2 && !isVCEHevc) kvpD["ex:averageBitRate"] = maxBitrateKbps;
                 }
                 if (CBR == "0") {
-                    if (!String.IsNullOrEmpty(vmrq)) {
+                    if (!String.IsNullOrEmpty(maxBitrateKbps)) {
                         if ((isVCEAv1 || isVCE2 || isVCEHevc)) {
-                            kvpD[$"ex:{streamType}PeakBitrate"] = vmrq;
-                            kvpD[$"ex:{streamType}TargetBitrate"] = vmrq;
-                        } else kvpD["ex:maxBitRate"] = vmrq;
+                            kvpD[$"ex:{streamType}PeakBitrate"] = maxBitrateKbps;
+                            kvpD[$"ex:{streamType}TargetBitrate"] = maxBitrateKbps;
+                        } else kvpD["ex:maxBitRate"] = maxBitrateKbps;
                     }
                     if (!isVCEAv1 && !isVCE2 && !isVCEHevc) kvpD[exRateControlMode] = TwoPass ? "32" : "1"; //VBR
                 } else {
-                    if (!String.IsNullOrEmpty(vmrq)) {
-                        kvpD["b"] = vmrq;
-                        if (isVCEAv1 || isVCE2 || isVCEHevc) kvpD[$"ex:{streamType}TargetBitrate"] = vmrq;
-                        else kvpD["ex:maxBitRate"] = kvpD["ex:averageBitRate"] = vmrq; //host override ex:averageBitRate
+                    if (!String.IsNullOrEmpty(maxBitrateKbps)) {
+                        kvpD["b"] = maxBitrateKbps;
+                        if (isVCEAv1 || isVCE2 || isVCEHevc) kvpD[$"ex:{streamType}TargetBitrate"] = maxBitrateKbps;
+                        else kvpD["ex:maxBitRate"] = kvpD["ex:averageBitRate"] = maxBitrateKbps; //host override ex:averageBitRate
                     }
                     if (isVCEAv1) {
                         kvpD[$"ex:{streamType}RateControlMethod"] = "3";
@@ -1707,7 +1707,7 @@ namespace BriviRa.Quamelix.AddinFramework {
                 }
 
                 if (isVCEAv1 || isVCE2 || isVCEHevc) {
-                    kvpD[$"ex:{streamType}HighMotionQualityBoost{(isVCEAv1 ? "" : "Enable")}"] = ssmNvHmqEnable ? "1" : "0";
+                    kvpD[$"ex:{streamType}HighMotionQualityBoost{(isVCEAv1 ? "" : "Enable")}"] = vceHmqBoostEnable ? "1" : "0";
                 }
 
                 if (isVCE2 && CodecCaps.SupportBFrames == 1) {
