@@ -64,8 +64,8 @@ namespace JalroFen
         private static int? streamNameUnmaskedLength;
         private string lastUsernameTxt = "";
         private float x1f = Utils.DpiScaleX;
-        private string mvMbr;
-        private string mbr1;
+        private string multitrackMaxBitrate;
+        private string savedMaxBitrate;
 
         public static string MenuName = "JalroFen";
         public static string ServiceName = "JalroFen";
@@ -489,10 +489,10 @@ namespace JalroFen
         {
             var serviceType = Convert.ToString(cboIngestServer.SelectedValue);
             bool useRtmps = serviceType == "auto-rtmps";
-            bool gcc = useRtmps || serviceType == "auto-rtmp";
+            bool isAutoIngest = useRtmps || serviceType == "auto-rtmp";
             bool useMultitrack = Channel.GetRtmpConfig("multitrack_video") == "1";
 
-            if (gcc || useMultitrack)
+            if (isAutoIngest || useMultitrack)
             {
                 var resp = auth.GetClientConfiguration(Channel, out var exc, out bool isMtEnabled);
                 var endpoints = resp.ingest_endpoints;
@@ -511,7 +511,7 @@ namespace JalroFen
                     return false;
                 }
 
-                if (!gcc)
+                if (!isAutoIngest)
                 {
                     // A specific server was picked, not an auto entry, so the selected value is
                     // itself the URL used for the test.
@@ -528,7 +528,7 @@ namespace JalroFen
 
                 // Keeps the user's MaxBitrate so OnAfterTestBandwidth3 can put it back after the
                 // test has run with the summed or fixed multitrack bitrate.
-                mbr1 = Channel.MaxBitrate;
+                savedMaxBitrate = Channel.MaxBitrate;
 
                 var mt_autoBitrate = useMultitrack ? Channel.GetRtmpConfig("multitrack_video_maxbitrate_auto") : null;
                 // In auto mode the test bitrate is the main track plus every extra video track.
@@ -551,13 +551,13 @@ namespace JalroFen
                             }
                         }
                     }
-                    mvMbr = sumMbr.ToString(NumberFormatInfo.InvariantInfo);
+                    multitrackMaxBitrate = sumMbr.ToString(NumberFormatInfo.InvariantInfo);
                 }
                 else
                 {
-                    mvMbr = Channel.GetRtmpConfig("multitrack_video_maxbitrate");
+                    multitrackMaxBitrate = Channel.GetRtmpConfig("multitrack_video_maxbitrate");
                 }
-                Channel.MaxBitrate = mvMbr + "k";
+                Channel.MaxBitrate = multitrackMaxBitrate + "k";
             }
 
             options.UseChannelPropsFromParentForm = true;
@@ -571,9 +571,9 @@ namespace JalroFen
         /// </summary>
         protected override bool OnAfterTestBandwidth3(TestBandwidthDialogOptions options)
         {
-            if (!string.IsNullOrEmpty(mbr1))
+            if (!string.IsNullOrEmpty(savedMaxBitrate))
             {
-                Channel.MaxBitrate = mbr1;
+                Channel.MaxBitrate = savedMaxBitrate;
             }
 
             return base.OnAfterTestBandwidth3(options);
