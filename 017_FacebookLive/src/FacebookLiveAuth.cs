@@ -1642,8 +1642,8 @@ namespace FacebookLive
                 // Row pixel count is compared against width * height, so a 1920x1080 input
                 // (2073600) matches the first row from the end whose res[2]*res[1] is at or below
                 // 2073600.
-                int ref_num = res[2] * res[1];
-                if (mw >= ref_num || i == 0)
+                int rowPixels = res[2] * res[1];
+                if (mw >= rowPixels || i == 0)
                 {
                     // Extra condition: Cannot set fps higher than what it's capable of.
                     if (closestFps < FacebookLiveProps.ResListByFps[res[0]])
@@ -1697,22 +1697,22 @@ namespace FacebookLive
         internal string ReadPostAsValues(string postAs, out string userId, out PostOnEnum postOn, out string target)
         {
             string tag2 = null;
-            string[] pavArr = postAs.Split('|');
-            userId = pavArr.Length > 0 ? pavArr[0] : "";
-            target = pavArr.Length > 1 ? pavArr[1] : "";
+            string[] postAsParts = postAs.Split('|');
+            userId = postAsParts.Length > 0 ? postAsParts[0] : "";
+            target = postAsParts.Length > 1 ? postAsParts[1] : "";
             tag2 = userId + "|" + target;
             postOn = PostOnEnum.USER_WALL;
             bool readFromTarget = !string.IsNullOrEmpty(userId) && !string.IsNullOrEmpty(target);
-            if (pavArr.Length > 2)
+            if (postAsParts.Length > 2)
             {
                 // "1" and "5" are checked before Enum.TryParse so both map to EVENT whatever their
                 // enum values are.
-                if (pavArr[2] == "1" || pavArr[2] == "5")
+                if (postAsParts[2] == "1" || postAsParts[2] == "5")
                 {
                     postOn = PostOnEnum.EVENT;
                     readFromTarget = false;
                 }
-                else if (Enum.TryParse(pavArr[2], out postOn))
+                else if (Enum.TryParse(postAsParts[2], out postOn))
                 {
                     readFromTarget = false;
                 }
@@ -1832,8 +1832,8 @@ namespace FacebookLive
         /// </summary>
         internal bool PostAdBreakIntent(string accessToken, string id)
         {
-            var eligible = "&ad_break_intent=true";
-            FacebookUpdateAction action = Api.UpdateFacebookObject(accessToken, id, eligible);
+            var adBreakIntentParams = "&ad_break_intent=true";
+            FacebookUpdateAction action = Api.UpdateFacebookObject(accessToken, id, adBreakIntentParams);
             return (action != null && action.id == LiveVideoId);
         }
 
@@ -2112,7 +2112,7 @@ namespace FacebookLive
                 }
                 else
                 {
-                    // Only a non-eligible account or a disabled break is relabelled. Any other
+                    // Only a non-adBreakIntentParams account or a disabled break is relabelled. Any other
                     // failure reason is passed through as the API reported it, and reasons without
                     // a case in ShowAdBreakGrowl show nothing.
                     if (!config.is_eligible_to_onboard)

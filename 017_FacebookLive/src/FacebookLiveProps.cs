@@ -251,12 +251,12 @@ namespace FacebookLive
             // An unparsable bitrate becomes 0, so the buffer floor is 0 and the buffer is left
             // unchanged.
             decimal.TryParse(channel.MaxBitrate.Replace("k", ""), out maxBitrate);
-            var min2 = MaxBitrateToBufferSizeMultiplier * maxBitrate;
+            var minBufferSize = MaxBitrateToBufferSizeMultiplier * maxBitrate;
             {
                 decimal bufferSize;
                 decimal.TryParse(channel.BufferSize.Replace("k", ""), out bufferSize);
-                if (bufferSize < min2)
-                    channel.BufferSize = min2.ToString("0k");
+                if (bufferSize < minBufferSize)
+                    channel.BufferSize = minBufferSize.ToString("0k");
             }
         }
         protected override void OnLoad(EventArgs e)
@@ -3164,10 +3164,10 @@ namespace FacebookLive
             for (int i = resFpsIndex; i >= 0; i--)
             {
                 var res = ResList_Adjusted[i];
-                var fpscheck = res[0];
+                var fpsIndex = res[0];
                 w = res[1];
                 h = res[2];
-                f = ResListByFps[fpscheck];
+                f = ResListByFps[fpsIndex];
 
                 // The pixel rate (width x height x fps) is divided by a configurable base factor.
                 // The encoding share measured by the CPU test is scaled by this ratio and added to
@@ -3261,8 +3261,8 @@ namespace FacebookLive
                 // Despite the name, index 2 is the row height, so the label reads like "720p @ 30
                 // fps".
                 int width = res[2];
-                var fpscheck = res[0];
-                decimal f = ResListByFps[fpscheck];
+                var fpsIndex = res[0];
+                decimal f = ResListByFps[fpsIndex];
                 formatList[width + "x" + f.ToString("0.##")] = width + "p @ " + f.ToString("0.##") + " fps";
             }
             formatList["currentStageFormat"] = GetLocalizedText("msgCurrentStageFormat");
