@@ -434,7 +434,7 @@ namespace InstUtil
 
             UninstallSwfPlugin(name, pluginType);
 
-            string dirTemp;
+            string pluginDir;
             try
             {
                 var plgFile = Path.Combine(zipExtractPath, name + ".plg");
@@ -445,10 +445,10 @@ namespace InstUtil
 
             var reposPath = (string)null;
             var foundFiles = Directory.GetFiles(zipExtractPath, name + ".*", SearchOption.TopDirectoryOnly);
-            dirTemp = pluginType == PluginTypes.Normal ? Utils.PlgPluginsPath : Utils.ExtensionsPath;
+            pluginDir = pluginType == PluginTypes.Normal ? Utils.PlgPluginsPath : Utils.ExtensionsPath;
             if (_useNewSourcePluginLocation)
             {
-                dirTemp = Path.Combine(dirTemp, name);
+                pluginDir = Path.Combine(pluginDir, name);
             }
 
             var installFiles = new[] { name + ".plg" };
@@ -470,20 +470,20 @@ namespace InstUtil
                 for (int i = 0, _ = installFiles.Length; i < _; i++)
                 {
                     var installFile = installFiles[i];
-                    var fiTemp = new FileInfo(Path.Combine(zipExtractPath, installFile));
-                    var destFile = Path.Combine(dirTemp, installFile);
-                    if (fiTemp.Exists)
+                    var extractedFile = new FileInfo(Path.Combine(zipExtractPath, installFile));
+                    var destFile = Path.Combine(pluginDir, installFile);
+                    if (extractedFile.Exists)
                     {
                         CreateDirectory(Path.GetDirectoryName(destFile));
-                        fiTemp.CopyTo(destFile, true);
+                        extractedFile.CopyTo(destFile, true);
 
                         if (!skipCopyToRepository)
                         {
                             try
                             {
-                                var reposFile = Path.Combine(reposPath, _useNewSourcePluginLocation ? fiTemp.Name : null);
+                                var reposFile = Path.Combine(reposPath, _useNewSourcePluginLocation ? extractedFile.Name : null);
                                 CreateDirectory(Path.GetDirectoryName(reposFile));
-                                fiTemp.CopyTo(reposFile, true);
+                                extractedFile.CopyTo(reposFile, true);
                             }
                             catch {}
                         }
@@ -550,8 +550,8 @@ namespace InstUtil
 
         private static void CreateDirectory(string directoryName)
         {
-            var doTemp = new DirectoryInfo(directoryName);
-            if (!doTemp.Exists) doTemp.Create();
+            var directory = new DirectoryInfo(directoryName);
+            if (!directory.Exists) directory.Create();
         }
 
         private static void UninstallSwfPlugin(string name, PluginTypes pluginType)
@@ -984,9 +984,9 @@ namespace InstUtil
             string newHash = GetFileHash(assemblyPath);
 
             string broadcastPluginsPath = Utils.BroadcastPluginsPath;
-            string dirTemp = Path.Combine(broadcastPluginsPath, Path.GetFileNameWithoutExtension(assemblyPath));
+            string pluginDir = Path.Combine(broadcastPluginsPath, Path.GetFileNameWithoutExtension(assemblyPath));
 
-            string oldAssemblyPath = Path.Combine(dirTemp, addinName + ".dll");
+            string oldAssemblyPath = Path.Combine(pluginDir, addinName + ".dll");
             bool foundOldAssembly = File.Exists(oldAssemblyPath);
             string oldVersion = foundOldAssembly
                 ? FileVersionInfo.GetVersionInfo(oldAssemblyPath).FileVersion
@@ -1017,7 +1017,7 @@ namespace InstUtil
                     Console.WriteLine("Copying files...");
                 }
 
-                CopyFolder(zipExtractPath, dirTemp);
+                CopyFolder(zipExtractPath, pluginDir);
 
                 Utils.WriteToDebugView("Copying files... Done.");
                 if (_console)
@@ -1043,7 +1043,7 @@ namespace InstUtil
                 _exitCode = ExitCodes.InstallFailed;
                 try
                 {
-                    Directory.Delete(dirTemp, true);
+                    Directory.Delete(pluginDir, true);
                 }
                 catch {}
             }
@@ -1051,8 +1051,8 @@ namespace InstUtil
             {
                 try
                 {
-                    dirTemp = Path.Combine(Utils.PluginRepositoryPath, Path.GetFileNameWithoutExtension(assemblyPath));
-                    Utils.CopyPlugin(zipExtractPath, dirTemp, Utils.CopyFolderOptions.SkipNewer);
+                    pluginDir = Path.Combine(Utils.PluginRepositoryPath, Path.GetFileNameWithoutExtension(assemblyPath));
+                    Utils.CopyPlugin(zipExtractPath, pluginDir, Utils.CopyFolderOptions.SkipNewer);
                 }
                 catch
                 {

@@ -467,12 +467,12 @@ namespace InstUtil
                 }
 
                 // NOTE: Import from repos
-                foreach (var srcDir in dstDirs)
+                foreach (var installedDir in dstDirs)
                 {
                     bool foundMatch = false;
-                    foreach (var s_rpd in repDirs)
+                    foreach (var repoDir in repDirs)
                     {
-                        if (s_rpd.Name.Equals(srcDir.Name, StringComparison.InvariantCultureIgnoreCase))
+                        if (repoDir.Name.Equals(installedDir.Name, StringComparison.InvariantCultureIgnoreCase))
                         {
                             // while certificates are not signed
                             // defend from malicious installation
@@ -481,7 +481,7 @@ namespace InstUtil
                                 // The repository copy is used only when its main DLL, named after
                                 // the folder, exists and passes the core compatibility check.
                                 // Otherwise the next repository entry is tried.
-                                var fi = s_rpd.GetFiles(s_rpd.Name + ".dll");
+                                var fi = repoDir.GetFiles(repoDir.Name + ".dll");
                                 if (fi.Length == 0) continue;
                                 if (!CoreAddinManager.IsVersionCompatible(new FileInfo(fi[0].FullName).FullName)) continue;
                             }
@@ -490,14 +490,14 @@ namespace InstUtil
                                 continue;
                             }
 
-                            bool s_dstExists = false, s_dstLower = true;
-                            var dstPluginDir = new DirectoryInfo(Path.Combine(userBaseDir.FullName, s_rpd.Name));
+                            bool s_dstExists = false, dstIsCompatible = true;
+                            var dstPluginDir = new DirectoryInfo(Path.Combine(userBaseDir.FullName, repoDir.Name));
                             if (dstPluginDir.Exists)
                             {
                                 var dstFi = dstPluginDir.GetFiles(dstPluginDir.Name + ".dll");
                                 s_dstExists = dstFi.Length != 0;
-                                // Without a main DLL in the destination, s_dstLower stays true.
-                                s_dstLower = s_dstExists ? CoreAddinManager.IsVersionCompatible(dstFi[0].FullName) : true;
+                                // Without a main DLL in the destination, dstIsCompatible stays true.
+                                dstIsCompatible = s_dstExists ? CoreAddinManager.IsVersionCompatible(dstFi[0].FullName) : true;
                             }
 
                             bool enabledPlugin =
@@ -510,13 +510,13 @@ namespace InstUtil
                                 // it is disabled by channels or fails the compatibility check.
                                 // CopyPlugin with SkipNewer still skips sources whose version is
                                 // not higher.
-                                if (!enabledPlugin || !s_dstLower)
-                                    Utils.CopyPlugin(s_rpd.FullName, dstPluginDir.FullName, Utils.CopyFolderOptions.SkipNewer);
+                                if (!enabledPlugin || !dstIsCompatible)
+                                    Utils.CopyPlugin(repoDir.FullName, dstPluginDir.FullName, Utils.CopyFolderOptions.SkipNewer);
 
                                 // Only plugins that were already installed count as local
                                 // recording. A repository match without a destination DLL does not
                                 // set the flag.
-                                includeLocalRecording = includeLocalRecording || s_rpd.Name.EndsWith(@"LocalRecording", StringComparison.InvariantCultureIgnoreCase);
+                                includeLocalRecording = includeLocalRecording || repoDir.Name.EndsWith(@"LocalRecording", StringComparison.InvariantCultureIgnoreCase);
                             }
                             foundMatch = true;
                             break;
@@ -556,7 +556,7 @@ namespace InstUtil
 
                             foreach (var srcPluginOldDir in oldUserBaseSubdirs)
                             {
-                                if (srcPluginOldDir.Name.Equals(srcDir.Name, StringComparison.InvariantCultureIgnoreCase))
+                                if (srcPluginOldDir.Name.Equals(installedDir.Name, StringComparison.InvariantCultureIgnoreCase))
                                 {
                                     // while certificates are not signed
                                     // defend from malicious installation
@@ -571,13 +571,13 @@ namespace InstUtil
                                         continue;
                                     }
 
-                                    bool s_dstExists = false, s_dstLower = true;
+                                    bool s_dstExists = false, dstIsCompatible = true;
                                     var dstPluginDir = new DirectoryInfo(Path.Combine(userBaseDir.FullName, srcPluginOldDir.Name));
                                     if (dstPluginDir.Exists)
                                     {
                                         var dstFi = dstPluginDir.GetFiles(dstPluginDir.Name + ".dll");
                                         s_dstExists = dstFi.Length != 0;
-                                        s_dstLower = s_dstExists ? CoreAddinManager.IsVersionCompatible(dstFi[0].FullName) : true;
+                                        dstIsCompatible = s_dstExists ? CoreAddinManager.IsVersionCompatible(dstFi[0].FullName) : true;
                                     }
 
                                     bool enabledPlugin =
@@ -589,7 +589,7 @@ namespace InstUtil
                                     // here.
                                     if (!s_dstExists) break;
 
-                                    if (!enabledPlugin || !s_dstLower)
+                                    if (!enabledPlugin || !dstIsCompatible)
                                         Utils.CopyPlugin(srcPluginOldDir.FullName, dstPluginDir.FullName, Utils.CopyFolderOptions.SkipNewer);
                                     includeLocalRecording = includeLocalRecording || srcPluginOldDir.Name.EndsWith(@"LocalRecording", StringComparison.InvariantCultureIgnoreCase);
                                     break;
@@ -606,15 +606,15 @@ namespace InstUtil
                     // not found in installation dir
                     // try to find in repos
                     bool foundMatch = false;
-                    foreach (var s_rpd in repDirs)
+                    foreach (var repoDir in repDirs)
                     {
-                        if (s_rpd.Name.EndsWith(@"LocalRecording", StringComparison.InvariantCultureIgnoreCase))
+                        if (repoDir.Name.EndsWith(@"LocalRecording", StringComparison.InvariantCultureIgnoreCase))
                         {
                             // while certificates are not signed
                             // defend from malicious installation
                             try
                             {
-                                var fi = s_rpd.GetFiles(s_rpd.Name + ".dll");
+                                var fi = repoDir.GetFiles(repoDir.Name + ".dll");
                                 if (fi.Length == 0) continue;
                                 if (!CoreAddinManager.IsVersionCompatible(new FileInfo(fi[0].FullName).FullName)) continue;
                             }
@@ -623,7 +623,7 @@ namespace InstUtil
                                 continue;
                             }
                             bool s_dstExists = false;
-                            var dstPluginDir = new DirectoryInfo(Path.Combine(userBaseDir.FullName, s_rpd.Name));
+                            var dstPluginDir = new DirectoryInfo(Path.Combine(userBaseDir.FullName, repoDir.Name));
                             if (dstPluginDir.Exists)
                             {
                                 var dstFi = dstPluginDir.GetFiles(dstPluginDir.Name + ".dll");
@@ -635,7 +635,7 @@ namespace InstUtil
                             // Unlike the loop above, a missing destination DLL triggers a copy
                             // here.
                             if (!enabledPlugin || !s_dstExists)
-                                Utils.CopyPlugin(s_rpd.FullName, dstPluginDir.FullName, Utils.CopyFolderOptions.SkipNewer);
+                                Utils.CopyPlugin(repoDir.FullName, dstPluginDir.FullName, Utils.CopyFolderOptions.SkipNewer);
 
                             foundMatch = true;
                             break;
@@ -715,9 +715,9 @@ namespace InstUtil
                     bool foundMatch = false;
                     // Matching is against dstDirs as last listed. Folders copied during this run
                     // are not included.
-                    foreach (var s_rpd in dstDirs)
+                    foreach (var dstDir in dstDirs)
                     {
-                        foundMatch = reposDir.Name.Equals(s_rpd.Name, StringComparison.InvariantCultureIgnoreCase);
+                        foundMatch = reposDir.Name.Equals(dstDir.Name, StringComparison.InvariantCultureIgnoreCase);
                         if (foundMatch)
                             break;
                     }
