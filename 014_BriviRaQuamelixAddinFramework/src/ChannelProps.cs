@@ -1752,8 +1752,8 @@ namespace BriviRa.Quamelix.AddinFramework
                         {
                             var controlRight = rightMostControl.Right;
                             var groupRight = grpVideoEncoding[0].Width - 4;
-                            var segPerHeight = controlRight - groupRight;
-                            rightMostControl.Width -= segPerHeight;
+                            var overflowWidth = controlRight - groupRight;
+                            rightMostControl.Width -= overflowWidth;
                         }
 
                         _cboMode = rightMostControl as ComboBox;
@@ -2453,10 +2453,10 @@ namespace BriviRa.Quamelix.AddinFramework
             var closestAacFormat = GetClosestAacAudioFormatEx(format, codec);
             if (string.IsNullOrEmpty(closestAacFormat))
             {
-                int abr;
-                if (int.TryParse(format, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out abr))
+                int formatNumber;
+                if (int.TryParse(format, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out formatNumber))
                 {
-                    closestAacFormat = GetClosestAacAudioFormat(abr).ToString();
+                    closestAacFormat = GetClosestAacAudioFormat(formatNumber).ToString();
                 }
             }
 
@@ -2662,13 +2662,13 @@ namespace BriviRa.Quamelix.AddinFramework
                     var fpsParsed = float.TryParse(getFps, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out fps);
                 }
 
-                var divSecs = 1F * maxBitrate / fps;
+                var kbitsPerFrame = 1F * maxBitrate / fps;
                 var mult = 3f;
                 if ((Control.ModifierKeys & Keys.Control) == Keys.Control)
                 {
                     mult = BandwidthTester.GetBufSizeMultiplier(mult);
                 }
-                use.BufferSize = string.Format("{0}k", (int)Math.Ceiling(divSecs * mult));
+                use.BufferSize = string.Format("{0}k", (int)Math.Ceiling(kbitsPerFrame * mult));
 
                 var sb = new StringBuilder();
                 sb.AppendFormat("ex:bitrate:{0}", maxBitrate);
@@ -2902,18 +2902,18 @@ namespace BriviRa.Quamelix.AddinFramework
             var rm9 = formats.Remove(9);
 
             var ret = fromFormat;
-            string sKHz2 = formats.ContainsKey(fromFormat) ? Regex.Match(formats[fromFormat], @"(.+)\sKHz", RegexOptions.IgnoreCase).Groups[1].Value : null;
-            decimal KHz2 = Convert.ToDecimal(sKHz2, CultureInfo.InvariantCulture);
+            string fromKhzText = formats.ContainsKey(fromFormat) ? Regex.Match(formats[fromFormat], @"(.+)\sKHz", RegexOptions.IgnoreCase).Groups[1].Value : null;
+            decimal fromKhz = Convert.ToDecimal(fromKhzText, CultureInfo.InvariantCulture);
             var minDiff = decimal.MaxValue;
 
             foreach (var kvp in formats)
             {
                 if (kvp.Key == 12) continue; // skip speex
-                string sKHz = Regex.Match(kvp.Value, @"(.+)\sKHz", RegexOptions.IgnoreCase).Groups[1].Value;
-                var KHz = Math.Abs(Convert.ToDecimal(sKHz, CultureInfo.InvariantCulture) - KHz2);
-                if (KHz >= minDiff)
+                string khzText = Regex.Match(kvp.Value, @"(.+)\sKHz", RegexOptions.IgnoreCase).Groups[1].Value;
+                var khzDiff = Math.Abs(Convert.ToDecimal(khzText, CultureInfo.InvariantCulture) - fromKhz);
+                if (khzDiff >= minDiff)
                     continue;
-                minDiff = KHz;
+                minDiff = khzDiff;
                 ret = kvp.Key;
                 if (ret == fromFormat)
                     break;
