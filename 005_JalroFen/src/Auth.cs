@@ -986,7 +986,7 @@ namespace JalroFen
                                     // The frametime comes from the rounded rate. For example,
                                     // 60000/1001 rounds to 59.94, which gives a frametime of
                                     // 166834 (100 ns units).
-                                    var newFrameRate = (decimal)Math.Round(((decimal)eFrNum / eFrDen), 2);
+                                    var newFrameRate = Math.Round(((decimal)eFrNum / eFrDen), 2);
                                     var newFrametime = (int)Math.Round(1e+7M / newFrameRate, 0);
                                     // The "0k" custom format appends a literal k. For example, a
                                     // bitrate of 6000 becomes "6000k".

@@ -839,8 +839,7 @@ namespace DailyMotion
         {
             // The id prefix keeps entries apart when titles repeat, e.g. id "x1" with title "Show"
             // gives "x1 - Show".
-            var newVideoTitle = string.Format("{0} - {1}", video.id, video.title);
-            return newVideoTitle;
+            return string.Format("{0} - {1}", video.id, video.title);
         }
 
         //Make Drop down list readonly
@@ -946,7 +945,7 @@ namespace DailyMotion
             {
                 // A reset derives both buffer fields from the max bitrate using the same
                 // multiplier as FixBufferSize.
-                custVec.numBuffer.Value = custVec.numBuffer2.Value = numMaxBitrate2.Value * (decimal)MaxBitrateToBufferSizeMultiplier;
+                custVec.numBuffer.Value = custVec.numBuffer2.Value = numMaxBitrate2.Value * MaxBitrateToBufferSizeMultiplier;
             }
         }
 

@@ -1074,8 +1074,7 @@ namespace BriviRa.Quamelix.AddinFramework
         /// </summary>
         public static float GetBufSizeMultiplier(float defaultMultiplier)
         {
-            float result = defaultMultiplier;
-            return result;
+            return defaultMultiplier;
         }
 
         private void Dispose()

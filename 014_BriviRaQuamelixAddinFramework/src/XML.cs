@@ -105,8 +105,7 @@ namespace BriviRa.Quamelix.AddinFramework
             StringWriter sw = new StringWriter();
             XmlTextWriter xw = new XmlTextWriter(sw);
             myxml.WriteTo(xw);
-            string XmlString = sw.ToString();
-            return XmlString;
+            return sw.ToString();
         }
 
         /// <summary>

@@ -1598,13 +1598,13 @@ namespace BriviRa.LocalRecording
                             if (frametime > 0) fps = Math.Round(10000000M / Convert.ToInt32(frametime), 2);
                         }
                         if (q == 0)
-                            bitrate = (int)(500 + (7500 * ((decimal)res / 2073600)) * ((decimal)fps / 30));
+                            bitrate = (int)(500 + (7500 * ((decimal)res / 2073600)) * (fps / 30));
                         else if (q == 1)
-                            bitrate = (int)(500 + (13500 * ((decimal)res / 2073600)) * ((decimal)fps / 30));
+                            bitrate = (int)(500 + (13500 * ((decimal)res / 2073600)) * (fps / 30));
                         else if (q == 2)
-                            bitrate = (int)(500 + (19500 * ((decimal)res / 2073600)) * ((decimal)fps / 30));
+                            bitrate = (int)(500 + (19500 * ((decimal)res / 2073600)) * (fps / 30));
                         else if (q == 3)
-                            bitrate = (int)(500 + (59500 * ((decimal)res / 2073600)) * ((decimal)fps / 30));
+                            bitrate = (int)(500 + (59500 * ((decimal)res / 2073600)) * (fps / 30));
                         Channel.MaxBitrate = string.Format("{0}k", bitrate);
                     }
                     else if (!isEditing && !isAdding && (av1qs || av1nv || av1vceg || qsHevc || nvHevc || vceHevc) && Channel.RecordingFileType != null && !DefaultRecordingFileType.Equals(Channel.RecordingFileType))

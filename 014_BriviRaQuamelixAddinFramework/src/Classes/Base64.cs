@@ -74,8 +74,7 @@ namespace BriviRa.Quamelix.AddinFramework.Classes {
 			using (var imageStream = new System.IO.MemoryStream()) {
 				image.Save(imageStream, format);
 				var imageBytes = imageStream.ToArray();
-				string base64String = Convert.ToBase64String(imageBytes);
-				return base64String;
+				return Convert.ToBase64String(imageBytes);
 			}
 		}
 
