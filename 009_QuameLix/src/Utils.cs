@@ -27,11 +27,11 @@ namespace QuameLix
         /// <summary>
         /// used for exception handler, to inform the user
         /// </summary>
-        private const string hA = "Some feature may not work well because of this problem.";
+        private const string DefaultHowUserIsAffected = "Some feature may not work well because of this problem.";
         /// <summary>
         /// used for exception handler
         /// </summary>
-        private const string wC =
+        private const string DefaultWhatUserCanDo =
             "Please help us know and resolve this issue by sending this info to us.";
 
         /// <summary>
@@ -65,9 +65,9 @@ namespace QuameLix
             // Blank or whitespace-only text is replaced with the standard messages so the report
             // always has all its fields.
             if ((string.IsNullOrEmpty(howUserIsAffected)) || (howUserIsAffected.Trim() == ""))
-                howUserIsAffected = hA;
+                howUserIsAffected = DefaultHowUserIsAffected;
             if ((string.IsNullOrEmpty(whatUserCanDo)) || (whatUserCanDo.Trim() == ""))
-                whatUserCanDo = wC;
+                whatUserCanDo = DefaultWhatUserCanDo;
             // All errors during reporting are swallowed, so logging can never raise from inside a
             // caller's catch block.
             try
@@ -106,9 +106,9 @@ namespace QuameLix
         public static bool ShowException(Exception ex, string wHappened, string hAffect, string wCando)
         {
             if ((hAffect == null) || (hAffect.Trim() == string.Empty))
-                hAffect = hA;
+                hAffect = DefaultHowUserIsAffected;
             if ((wCando == null) || (wCando.Trim() == string.Empty))
-                wCando = wC;
+                wCando = DefaultWhatUserCanDo;
             try
             {
                 if (UnhandledException.Instance.OnUnhandledExceptionCB2 != null)

@@ -927,10 +927,10 @@ namespace BriviRa.LocalRecording
                 // during the prompt cannot open a second one. Afterwards it is restored from
                 // Visible.
                 isInteractive = false;
-                MethodInfo pri = Host.GetType().GetMethod("ShowPrompt", BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(string), typeof(string) }, null);
-                if (pri != null)
+                MethodInfo showPrompt = Host.GetType().GetMethod("ShowPrompt", BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(string), typeof(string) }, null);
+                if (showPrompt != null)
                 {
-                    pri.Invoke(Host, new object[] { this.Text, recordingFileType });
+                    showPrompt.Invoke(Host, new object[] { this.Text, recordingFileType });
                 }
                 isInteractive = Visible;
                 return false;
