@@ -2112,7 +2112,7 @@ namespace FacebookLive
                 }
                 else
                 {
-                    // Only a non-adBreakIntentParams account or a disabled break is relabelled. Any other
+                    // Only a non-eligible account or a disabled break is relabelled. Any other
                     // failure reason is passed through as the API reported it, and reasons without
                     // a case in ShowAdBreakGrowl show nothing.
                     if (!config.is_eligible_to_onboard)
