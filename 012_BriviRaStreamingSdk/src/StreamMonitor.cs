@@ -136,11 +136,7 @@ namespace BriviRa.StreamingSdk
 				var viewersField = this.GetType().GetField("viewers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 				if (viewersField != null)
 				{
-					var viewers = (int)viewersField.GetValue(this);
-					if (viewers != this._viewers)
-					{
-						this._viewers = viewers;
-					}
+					this._viewers = (int)viewersField.GetValue(this);
 				}
 
 				return this._viewers;
