@@ -3115,14 +3115,6 @@ namespace FacebookLive
             #endregion
         }
 
-        private int getRecommendedBitrate(int bwtVideoBitrate)
-        {
-            int i;
-            var b = getRecommendedBitrate(bwtVideoBitrate, out i);
-            LastTestResult.resfpsindex = i;
-            return b;
-        }
-
         /// <summary>
         /// Walks the resolution/frame-rate table from the highest row down and stops at the first
         /// row the tested video bitrate can carry. If the bitrate reaches column 3 of that row, the
