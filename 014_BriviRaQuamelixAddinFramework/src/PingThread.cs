@@ -289,9 +289,9 @@ namespace BriviRa.Quamelix.AddinFramework
 					TcpClient tcpc = new TcpClient(addr.AddressFamily);
 					if (_pvDebug) Utils.WriteToDebugView(String.Format("{3}: ping {0} - {2} : {1}", host, port, addr, mdr[0]), "pvdebug");
 					sw.Reset();
+					ev.Reset();
 					IAsyncResult ar = tcpc.BeginConnect(addr, port, QuameLix.ControlLibrary.PingThread.ConnectCallback, new QuameLix.ControlLibrary.PingThread.ConnectionCallbackInfo { addr = host, host = mdr[0], ip = addr, mre = ev, port = port, pvDebug = _pvDebug });
 					sw.Start();
-					ev.Reset();
 					// WaitOne returns true when the callback signalled within the timeout, so
 					// didTimeout is true on success despite its name.
 					var didTimeout = ev.WaitOne((int)_pingTimeout);

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml;
 using BriviRa.Quamelix.AddinFramework;
 using Xunit;
@@ -151,6 +153,29 @@ namespace QuameLix.Tests
             // no reachable ingest clears the choice
             PingThread.FindBestLocation(new[] { new[] { "Down", "", "-- -- --$gray", "", "rtmp://down.example/app" } });
             Assert.Null(PingThread.BestLocationUrl);
+        }
+
+        [Fact]
+        public void PingThread_RecordsAReachableIngestAsASample()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var store = new QuameLix.ControlLibrary.DisplayStore(1, 100, 1000);
+                string[][] table = { new[] { "Local", "", "-- -- --$gray", "", "rtmp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/app" } };
+                var pinger = new PingThread(table[0], ref table, 0, 1000, 1, 100, false, false, store);
+                System.Threading.Thread.Sleep(3000);
+                pinger.killBGWorker();
+
+                // every round connects at once: none may count as a timeout
+                Assert.NotEmpty(store.GetSamples(0));
+                Assert.Equal(0, store.GetTimeouts(0));
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         private class Token
