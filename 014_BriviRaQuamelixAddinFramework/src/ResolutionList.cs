@@ -42,7 +42,7 @@ namespace BriviRa.Quamelix.AddinFramework
 						Desc = Utils.GetXmlValueDef(node, "desc", ""),
 						AspectRatio = Utils.GetXmlValueDef(node, "aspectRatio", ""),
 
-						MaxFPS = int.Parse(Utils.GetXmlValueDef(node, "maxFPS", "0")),
+						MaxFPS = decimal.Parse(Utils.GetXmlValueDef(node, "maxFPS", "0"), System.Globalization.NumberFormatInfo.InvariantInfo),
 						MinDataRate = int.Parse(Utils.GetXmlValueDef(node, "minDataRate", "0")),
 						SuggestedDataRate = int.Parse(Utils.GetXmlValueDef(node, "suggestedDataRate", "0")),
 						MaxDataRate = int.Parse(Utils.GetXmlValueDef(node, "maxDataRate", "0")),

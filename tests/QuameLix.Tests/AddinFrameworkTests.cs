@@ -114,13 +114,14 @@ namespace QuameLix.Tests
             File.WriteAllText(file,
                 "<config><videoCodecs>" +
                 "<videoCodec name=\"H.264\" key=\"x264\" framerates=\"29.97|NTSC,30,60,30\" maxEncode=\"6000\" fpsWarnOnly=\"yes\">" +
-                "<resolutions><resolution width=\"1280\" height=\"720\" desc=\"720p\"/><resolution width=\"1920\" height=\"1080\" desc=\"1080p\"/></resolutions>" +
+                "<resolutions><resolution width=\"1280\" height=\"720\" desc=\"720p\" maxFPS=\"29.97\"/><resolution width=\"1920\" height=\"1080\" desc=\"1080p\"/></resolutions>" +
                 "</videoCodec></videoCodecs></config>");
             var auth = new OAuth { ConfigFile = file };
 
             var res = auth.GetSupportedResolutions("x264");
             Assert.Equal(new[] { "720p", "1080p" }, res.Select(r => r.Desc));
             Assert.Equal(1920, res[1].Width);
+            Assert.Equal(29.97m, res[0].MaxFPS);
             Assert.Equal(new[] { 29.97m, 30m, 60m }, auth.GetSupportedFramerates("H.264"));
             bool warnOnly;
             Assert.Equal(new[] { "NTSC", "30", "60" }, auth.GetSupportedFramerates3("x264", out warnOnly).Keys);
