@@ -275,6 +275,7 @@ namespace GoogleServicesAPI
                 // constructor uses DataStoreUserId; the flow built for this exchange becomes the
                 // credential's flow.
                 _userCredential = new UserCredential(authorizationCodeFlow, authCode, tokenResponse);
+                _googleProfile = null;
 
                 // Reading GoogleProfile runs Authorized and, when no profile is cached, a profile
                 // request, so success means the token works and a profile could be fetched, not

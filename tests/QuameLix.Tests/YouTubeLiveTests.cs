@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using BriviRa.Quamelix.AddinFramework;
@@ -86,6 +87,24 @@ namespace QuameLix.Tests
             Assert.NotNull(grant);
             Assert.Equal(Google.SignedInSubject, grant.Subject);
             Assert.True(Google.RefreshTokens.ContainsKey(account.GetStringProperty("refresh_token") ?? ""));
+        }
+
+        [Fact]
+        public void ASignInWithANewCodeReadsTheNewAccountsProfile()
+        {
+            TokenGrant grant = standIn.Tokens.Issue("google", "test-client", Google.SignedInSubject, "https://www.googleapis.com/auth/youtube");
+            var client = new YouTubeClient("QuameLix Tests", "test-client", "test-secret", grant.AccessToken, grant.RefreshToken,
+                DateTime.UtcNow, DateTime.UtcNow.AddHours(1));
+            Assert.Equal("Stand-in Streamer", client.GoogleProfile.DisplayName);
+            Google.SignedInSubject = Google.Accounts[1].Subject;
+            var request = (HttpWebRequest)WebRequest.Create(client.GetAuthorizationUri());
+            request.AllowAutoRedirect = false;
+            string location;
+            using (var response = request.GetResponse())
+                location = response.Headers["Location"];
+
+            Assert.True(client.Authorize(Uri.UnescapeDataString(Regex.Match(location, "[?&]code=([^&]+)").Groups[1].Value)));
+            Assert.Equal("Other Creator", client.GoogleProfile.DisplayName);
         }
 
         private ServiceProperties storedAccount(Channel channel)
