@@ -787,6 +787,7 @@ namespace YouTubeLive
 					autoEndLive = popup.AutoEndLive;
 					
 					string thumbnailFile = popup.ThumbnailFile;
+					Exception exPrev = LastYtException;
 					if (!string.IsNullOrEmpty(popup.Id) && popup.Id != "0") {
 						var broadcastIds = new string[] {
 							popup.Id
@@ -795,7 +796,7 @@ namespace YouTubeLive
 						if (null != broadcasts)
 							liveBroadcast = broadcasts.ElementAtOrDefault(0);
 					}
-					if (null == liveBroadcast && null != LastYtException) {
+					if (null == liveBroadcast && null != LastYtException && exPrev != LastYtException) {
 						var gx = LastYtException as GoogleApiException;
 						string reason = GetGoogleApiExceptionReason(gx);
 						bool isSoft = false;

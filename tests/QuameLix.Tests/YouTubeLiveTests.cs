@@ -199,6 +199,19 @@ namespace QuameLix.Tests
         }
 
         [Fact]
+        public void ANewEventIsCreatedWhenTheEventListFailedToLoad()
+        {
+            Channel channel = addSignedInOutput();
+            standIn.Router.Map("www.googleapis.com", "GET", new Regex("^/youtube/v3/liveBroadcasts$"),
+                r => Response.Error(403, "forbidden", "The event list is refused."));
+
+            GoLiveResult result = goLive(channel);
+
+            Assert.True(result.Success, Log);
+            Assert.Equal("Endgame study", (string)Google.Broadcasts.Single()["snippet"]["title"]);
+        }
+
+        [Fact]
         public void AFileUploadsInChunksWithProgressAndLandsAsAVideo()
         {
             TokenGrant grant = standIn.Tokens.Issue("google", "test-client", Google.SignedInSubject, "https://www.googleapis.com/auth/youtube.upload");
